@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace FenreTra.Portable.Behavior
+{
+   /// <summary>
+   /// Adds nothing to WebView, so it behaves as a plain WebView.
+   /// </summary>
+   public class BehaviorYoutubeVideoPlayer: WebView
+    {
+        public BehaviorYoutubeVideoPlayer()
+        {
+        }
+    }
+}
