@@ -22,7 +22,7 @@ namespace FenreTra.Portable
         //Urls
         public static string urlCloudtest = "https://cloud.example/prod/";
         public static string urlCloud = "https://cloud.example/CloudWebApi/";
-        public static string urlApiReportes = "https://api.example/reportes/api/'";
+        public static string urlApiReportes = "https://api.example/reportes/api/";
         public static string urlApi = "https://api.example/prodv3/api/";
         public static string urlSignalR = "https://api.example/reportes/signalr";
 

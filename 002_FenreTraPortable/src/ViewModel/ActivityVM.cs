@@ -1,7 +1,6 @@
 using FenreTra.Portable.Models;
 using FenreTra.Portable.Views;
 using FenreTra.Portable.Helpers;
-using FenreTra.Portable.Proxys;
 using Xamarin.Forms;
 using System;
 using System.Collections.Generic;

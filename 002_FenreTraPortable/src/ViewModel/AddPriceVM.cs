@@ -1,5 +1,4 @@
 using FenreTra.Portable.Views;
-using FenreTra.Portable.Proxys;
 using Xamarin.Forms;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.SecureStorage;
 using Acr.UserDialogs;
-using FenreTra.Portable.Services;
 using FenreTra.Portable.Helpers;
 using System.Security;
 using Rg.Plugins.Popup.Services;
@@ -22,7 +21,6 @@ using static FenreTra.Portable.Models.TipoProductoGenerico;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms.PlatformConfiguration;
-using FenreTra.Portable.Helpers.Logs;
 
 namespace FenreTra.Portable.ViewModel
 {

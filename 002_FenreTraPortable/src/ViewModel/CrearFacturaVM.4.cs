@@ -2,7 +2,6 @@ using FenreTra.Portable.Helpers;
 using FenreTra.Portable.Models;
 using FenreTra.Portable.Views;
 using Newtonsoft.Json;
-using Plugin.Connectivity;
 using Plugin.SecureStorage;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Threading.Tasks;
-using FenreTra.Portable.Controls;
 using FenreTra.Portable.Helpers;
 using FenreTra.Portable.Models;
 using FenreTra.Portable.Views;

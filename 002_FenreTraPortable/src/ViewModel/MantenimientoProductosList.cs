@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 
-using Plugin.Connectivity;
 using Plugin.SecureStorage;
 using Newtonsoft.Json;
 

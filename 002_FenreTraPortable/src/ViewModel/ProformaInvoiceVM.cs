@@ -11,7 +11,6 @@ using Xamarin.Forms;
 using SecureStorage = Plugin.SecureStorage;
 using Rg.Plugins.Popup.Extensions;
 using Newtonsoft.Json;
-using Plugin.Connectivity;
 using System.ComponentModel;
 using Acr.UserDialogs;
 

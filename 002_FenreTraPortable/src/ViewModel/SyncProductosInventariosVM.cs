@@ -1,6 +1,5 @@
 using FenreTra.Portable.Helpers;
 using FenreTra.Portable.Models;
-using FenreTra.Portable.Services;
 using FenreTra.Portable.Views;
 using Newtonsoft.Json;
 using Plugin.SecureStorage;
@@ -16,7 +15,6 @@ using Xamarin.Forms.Xaml;
 using Acr.UserDialogs;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using Plugin.Connectivity;
 using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
 

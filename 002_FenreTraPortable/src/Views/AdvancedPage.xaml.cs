@@ -2,6 +2,7 @@ using FenreTra.Portable.Helpers;
 using FenreTra.Portable.ViewModel;
 using Plugin.SecureStorage;
 using Rg.Plugins.Popup.Services;
+using Rg.Plugins.Popup.Extensions;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

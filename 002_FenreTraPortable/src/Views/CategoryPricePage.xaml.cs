@@ -6,6 +6,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.ListView.XForms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 using System.Collections.ObjectModel;
 using FenreTra.Portable.DataPagerColor;
 

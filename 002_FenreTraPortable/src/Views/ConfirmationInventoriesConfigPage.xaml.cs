@@ -1,7 +1,6 @@
 using System;
 using Acr.UserDialogs;
 using FenreTra.Portable.Helpers;
-using FenreTra.Portable.ViewModels;
 using Newtonsoft.Json;
 using Plugin.SecureStorage;
 using Xamarin.Forms;

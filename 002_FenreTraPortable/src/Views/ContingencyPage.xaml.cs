@@ -1,5 +1,4 @@
 using System;
-using FenreTra.Portable.Factory;
 using FenreTra.Portable.ViewModel;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;

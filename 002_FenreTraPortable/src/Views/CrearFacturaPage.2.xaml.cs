@@ -1,4 +1,3 @@
-using FenreTra.Portable.API;
 using FenreTra.Portable.Helpers;
 using FenreTra.Portable.Models;
 using Newtonsoft.Json;
@@ -6,14 +5,11 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Acr.UserDialogs;
-using Plugin.Connectivity;
-using FenreTra.Portable.Services;
 using Xamarin.Essentials;
 using Syncfusion.SfDataGrid.XForms;
 using Rg.Plugins.Popup.Extensions;
 using Plugin.SecureStorage;
 using static Xamarin.Forms.Internals.Profile;
-using FenreTra.Portable.ViewModels;
 using Xamarin.Forms.Shapes;
 
 namespace FenreTra.Portable.Views

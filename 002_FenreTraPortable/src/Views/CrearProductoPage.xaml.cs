@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.SfDataGrid.XForms;
 using Acr.UserDialogs;
-using FenreTra.Portable.Api;
 using Plugin.SecureStorage;
 using Syncfusion.XForms.Buttons;
 using SuaveControls.FloatingActionButton;

@@ -1,8 +1,5 @@
-using FenreTra.Portable.Exceptions;
 using FenreTra.Portable.Helpers;
 using FenreTra.Portable.Models;
-using FenreTra.Portable.Models.Api;
-using FenreTra.Portable.ViewModels;
 using Newtonsoft.Json;
 using Plugin.SecureStorage;
 using Rg.Plugins.Popup.Extensions;

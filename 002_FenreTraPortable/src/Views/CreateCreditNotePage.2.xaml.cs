@@ -6,7 +6,6 @@ using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using System;
 using Xamarin.Forms;
-using FenreTra.Portable.Services;
 using Acr.UserDialogs;
 using Syncfusion.SfDataGrid.XForms;
 

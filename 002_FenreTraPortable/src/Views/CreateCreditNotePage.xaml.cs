@@ -2,7 +2,6 @@ using System;
 using Acr.UserDialogs;
 using FenreTra.Portable.Helpers;
 using FenreTra.Portable.Models;
-using FenreTra.Portable.Service;
 using FenreTra.Portable.ViewModel;
 using Newtonsoft.Json;
 using Plugin.SecureStorage;

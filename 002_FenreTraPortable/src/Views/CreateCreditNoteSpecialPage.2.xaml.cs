@@ -1,12 +1,10 @@
 using System;
-using FenreTra.Portable.CoreTablet;
 using Rg.Plugins.Popup.Extensions;
 using FenreTra.Portable.Helpers;
 using Xamarin.Essentials;
 using Plugin.SecureStorage;
 
 using Xamarin.Forms;
-using FenreTra.Portable.Services;
 using Syncfusion.SfDataGrid.XForms;
 using Acr.UserDialogs;
 using Syncfusion.GridCommon.ScrollAxis;

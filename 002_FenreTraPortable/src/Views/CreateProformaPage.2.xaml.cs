@@ -1,4 +1,3 @@
-using FenreTra.Portable.Controls;
 using FenreTra.Portable.Helpers;
 using FenreTra.Portable.Interfaces;
 using FenreTra.Portable.Models;
@@ -15,7 +14,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FenreTra.Portable.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CreateProformaPage : ContentPage
 	{
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)

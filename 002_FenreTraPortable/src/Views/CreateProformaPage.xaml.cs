@@ -1,5 +1,3 @@
-using FenreTra.Portable.Classes;
-using FenreTra.Portable.Dependecies;
 using FenreTra.Portable.Helpers;
 using FenreTra.Portable.Models;
 using FenreTra.Portable.ViewModel;

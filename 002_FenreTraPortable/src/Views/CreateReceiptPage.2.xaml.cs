@@ -1,6 +1,5 @@
 using System;
 using FenreTra.Portable.Helpers;
-using FenreTra.Portable.Helpers.Services;
 using FenreTra.Portable.Models;
 using FenreTra.Portable.Views;
 using Newtonsoft.Json;

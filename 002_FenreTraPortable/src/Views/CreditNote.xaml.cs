@@ -1,4 +1,3 @@
-using FenreTra.Portable.Controllers;
 using FenreTra.Portable.DataPagerColor;
 using FenreTra.Portable.ViewModel;
 using Rg.Plugins.Popup.Extensions;

@@ -3,12 +3,8 @@ using Plugin.SecureStorage;
 using Xamarin.Forms;
 using FenreTra.Portable.Models;
 using FenreTra.Portable.ViewModel;
-using FenreTra.Portable.Views.Popup;
-using FenreTra.Portable.ViewModel.NavegationModal;
 using Acr.UserDialogs;
-using FenreTra.Portable.DAL;
 using Syncfusion.XForms.Buttons;
-using FenreTra.Portable.Services;
 using Xamarin.Essentials;
 using SuaveControls.FloatingActionButton;
 

@@ -1,20 +1,14 @@
 using Xamarin.Forms;
 using FenreTra.Portable.Helpers;
 using FenreTra.Portable.Models;
-using FenreTra.Portable.Services;
-using FenreTra.Portable.Enums;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.Buttons;
-using ControlesCustomizados.Services;
 using Xamarin.Essentials;
-using FenreTra.Portable.ViewModels;
-using Plugin.Connectivity;
 using Rg.Plugins.Popup.Services;
 
 namespace FenreTra.Portable.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditarCliente : ContentPage
     {
         /// <summary>

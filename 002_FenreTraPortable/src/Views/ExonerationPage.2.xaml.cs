@@ -5,13 +5,11 @@ using Xamarin.Forms.Xaml;
 
 
 
-using FenreTra.Portable.Controls;
 using FenreTra.Portable.Models;
 using FenreTra.Portable.Views;
 using FenreTra.Portable.Helpers;
 using Syncfusion.SfPdfViewer.XForms;
 using Syncfusion.XForms.TextInputLayout;
-using Plugin.Connectivity;
 using System.Linq;
 
 namespace FenreTra.Portable.Views

@@ -1,4 +1,3 @@
-using FenreTra.Portable.Resx;
 using FenreTra.Portable.ViewModel;
 using Syncfusion.GridCommon.ScrollAxis;
 using System;

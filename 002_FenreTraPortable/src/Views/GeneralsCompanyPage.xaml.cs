@@ -1,7 +1,6 @@
 using FenreTra.Portable.Models;
 using FenreTra.Portable.ViewModel;
 using Newtonsoft.Json;
-using Plugin.Connectivity;
 using Plugin.SecureStorage;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -4,14 +4,12 @@ using System.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FenreTra.Portable.Helpers;
-using FenreTra.Portable.ViewModels;
 using FenreTra.Portable.Models;
 using dotMorten.Xamarin.Forms;
 using Syncfusion.XForms.TextInputLayout;
 
 namespace FenreTra.Portable.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GenerateReportsPage : PopupPage
     {
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using FenreTra.Portable.Models;
 using FenreTra.Portable.ViewModel;
-using Plugin.Connectivity;
 using Plugin.SecureStorage;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,4 @@
 using FenreTra.Portable.Models;
-using FenreTra.Portable.Services;
 using FenreTra.Portable.ViewModel;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;

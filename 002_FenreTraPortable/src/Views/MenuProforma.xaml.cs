@@ -1,5 +1,4 @@
 using System;
-using FenreTra.Portable.View;
 using FenreTra.Portable.ViewModel;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;

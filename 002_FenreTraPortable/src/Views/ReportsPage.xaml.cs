@@ -13,10 +13,10 @@ namespace FenreTra.Portable.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportsPage : ContentPage
     {
-        private ViewModel.ReportsVM reportsVM;
+        private FenreTra.Portable.ViewModel.ReportsVM reportsVM;
         public ReportsPage(string name)
         {
-            reportsVM = new ViewModel.ReportsVM(name);
+            reportsVM = new FenreTra.Portable.ViewModel.ReportsVM(name);
             InitializeComponent();
             BindingContext = reportsVM;
 

@@ -2,7 +2,6 @@ using FenreTra.Portable.ViewModel;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FenreTra.Portable.Enums;
 
 namespace FenreTra.Portable.Views
 {

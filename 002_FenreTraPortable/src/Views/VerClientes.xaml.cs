@@ -7,6 +7,8 @@ using Newtonsoft.Json;
 using Plugin.SecureStorage;
 using Rg.Plugins.Popup.Extensions;
 using Syncfusion.ListView.XForms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
+using SwipeEndedEventArgs = Syncfusion.ListView.XForms.SwipeEndedEventArgs;
 using Syncfusion.SfDataGrid.XForms.DataPager;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
