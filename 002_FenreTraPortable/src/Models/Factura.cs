@@ -87,6 +87,14 @@ namespace FenreTra.Portable.Models
         }
 
         /// <summary>
+        /// The XML of an invoice, ticket or note (tipo FC, TQ, NC, ND), or Hacienda's answer to it.
+        /// </summary>
+        public Task<byte[]> GetXML(string tipo, long idDocumento, bool respuesta)
+        {
+            return ServiceClient.GetBytes("Factura/GetXML", Token, new { cia_id = Cia_id, tipo, idDocumento, respuesta });
+        }
+
+        /// <summary>
         /// The invoice or ticket (tipo "FC" or "TQ") as printer text in Windows-1252.
         /// </summary>
         public Task<byte[]> GetReportPDFFormatPrint(long cia, string sucursal, string terminal, string serie, long encabezadoFactura_id, string tipo)

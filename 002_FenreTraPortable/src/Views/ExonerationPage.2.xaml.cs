@@ -16,6 +16,8 @@ namespace FenreTra.Portable.Views
 {
     public partial class ExonerationPage : ContentPage
     {
+        Picker exonerationPicker, exonerationInstitutionPicker;
+
         /// <summary>
         /// Builds the page in code; the two pickers are kept in fields so the tap handlers can
         /// reach them.
