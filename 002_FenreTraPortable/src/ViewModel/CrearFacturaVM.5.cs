@@ -74,7 +74,7 @@ namespace FenreTra.Portable.ViewModel
                 return false;
             }
 
-            if(SelectedTypePay.descripcion == "Credito")
+            if(SelectedTypePay.descripcion == "Crédito")
             {
                 // daysCredit must hold integer text, because int.Parse throws instead of showing
                 // an alert.
