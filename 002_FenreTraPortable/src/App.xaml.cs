@@ -106,7 +106,6 @@ namespace FenreTra.Portable
                 CrossSecureStorage.Current.DeleteKey("proformaEncabezado");
                 CrossSecureStorage.Current.DeleteKey("getProformaInvoice");
                 CrossSecureStorage.Current.DeleteKey("Done");
-                CrossSecureStorage.Current.DeleteKey("Language");
                 CrossSecureStorage.Current.DeleteKey("cMonId");
                 CrossSecureStorage.Current.DeleteKey("dataReport");
                 CrossSecureStorage.Current.DeleteKey("namePage");

@@ -75,6 +75,8 @@ namespace FenreTra.Portable.ViewModel
             try
             {
                 string name = customer.nombre;
+                // Stored as "0" when missing, as the editor does, so the save can parse it.
+                customer.exoneracion_porcentaje_compra = customer.exoneracion_porcentaje_compra ?? "0";
                 string percent = customer.exoneracion_porcentaje_compra;
                 bool exonerated = !string.IsNullOrEmpty(percent) && percent != "0" && percent != "0.0";
                 // Same label as the editor builds for a loaded document: "Name (13%)".
