@@ -185,7 +185,7 @@ namespace FenreTra.Portable.ViewModel
             {
                 selectedCoin = value;
                 OnPropertyChanged("SelectedCoin");
-                if (value == null || !IsCoinEnabled)
+                if (value == null)
                 {
                     return;
                 }
