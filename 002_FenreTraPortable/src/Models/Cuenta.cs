@@ -39,5 +39,13 @@ namespace FenreTra.Portable.Models
         {
             return ServiceClient.Post<Reply<bool>>("Cuenta/Register", null, new { nombre, identificacionTipo, identificacion, email, password });
         }
+
+        /// <summary>
+        /// Activates a recharge code bought for the account; Obj the documents left after it.
+        /// </summary>
+        public Task<Reply<int>> ActivateRecharge(string codigo)
+        {
+            return ServiceClient.Post<Reply<int>>("Cuenta/ActivateRecharge", Token, new { codigo });
+        }
     }
 }

@@ -25,6 +25,8 @@ namespace FenreTra.Portable.ViewModel
 
         public Command goPrincipalPage { get; set; }
 
+        int estado;
+
         /// <summary>
         /// estado 1 means about to expire, 2 means expired, and any other value shows the
         /// no-documents text.
@@ -32,6 +34,7 @@ namespace FenreTra.Portable.ViewModel
         public AlertEstadoCuentaVM(int estado)
         {
             goPrincipalPage = new Command(GoPrincipalPage);
+            this.estado = estado;
 
             // Fixed as "013", so the second paragraph always takes the Belsalia text.
             var empresa = "013";
@@ -58,8 +61,11 @@ namespace FenreTra.Portable.ViewModel
         void GoPrincipalPage()
         {
             // Replaces the whole navigation stack instead of pushing, so back does not return to
-            // the alert.
-            Application.Current.MainPage = new NavigationPage(new HamburgerMenu());
+            // the alert. With few documents left the recharge page opens over the start page.
+            var menu = new HamburgerMenu();
+            Application.Current.MainPage = new NavigationPage(menu);
+            if (estado == 3)
+                menu.Detail.Navigation.PushAsync(new AddRecargaCyvilor());
         }
     }
 }

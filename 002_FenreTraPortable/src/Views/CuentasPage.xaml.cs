@@ -10,8 +10,8 @@ namespace FenreTra.Portable.Views
     public partial class CuentasPage : ContentPage
     {
          /// <summary>
-         /// Builds a fresh LoginVM holding only Usuario and Cuentas from the caller, so other state
-         /// on the passed view model is not carried over.
+         /// Builds a fresh LoginVM holding Usuario, Cuentas and the "remember me" choice from the
+         /// caller, so other state on the passed view model is not carried over.
          /// </summary>
          public CuentasPage(LoginVM usuario)
         {
@@ -19,7 +19,8 @@ namespace FenreTra.Portable.Views
             BindingContext = new LoginVM()
             {
                 Usuario = usuario.Usuario,
-                Cuentas = usuario.Cuentas
+                Cuentas = usuario.Cuentas,
+                IsChecked = usuario.IsChecked
             };
         }
 
