@@ -11,6 +11,7 @@ namespace FenreTraApi
     {
         public bool Ok { get; set; }
         public string Msg { get; set; }
+        [Newtonsoft.Json.JsonProperty(NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)] // absent, not null: the app reads Reply<bool>/Reply<int>
         public object Obj { get; set; }
         public decimal Total { get; set; }
 
