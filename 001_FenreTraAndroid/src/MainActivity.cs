@@ -34,6 +34,8 @@ namespace FenreTra.Android
             Configuracion.urlApiReportes = OnServer(Configuracion.urlApiReportes, server);
             Configuracion.urlApi = OnServer(Configuracion.urlApi, server);
             Configuracion.urlSignalR = OnServer(Configuracion.urlSignalR, server);
+            // Android has the Windows code pages; the print text is decoded as 1252 (PrintPageVM).
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             DependencyService.Register<ILocalize, Localize>();
             DependencyService.Register<IFiles, Files>();
             DependencyService.Register<IBlueToothService, BlueToothService>();

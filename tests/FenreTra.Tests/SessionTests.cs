@@ -222,5 +222,27 @@ namespace FenreTra.Tests
             Do("menu");
             Assert.Contains("Documentos disponibles\nlabel: 60", Do("select navigationDrawerList Acerca de"));
         }
+
+        [Theory]
+        [InlineData(100, -3, "Su plan ha vencido.")]
+        [InlineData(10, 3, "su plan vence en 3 días")]
+        [InlineData(10, 400, "Su plan ya no tiene documentos disponibles")]
+        [InlineData(100, 400, "== Facturas ==")]
+        public void AlertFollowsAccountState(int documents, int days, string shown)
+        {
+            string email = NewUser(documents, days);
+            Boot();
+            Assert.Contains(shown, Login(email, "clave123"));
+        }
+
+        [Fact]
+        public void ServerUnreachableShowsConnectionError()
+        {
+            Environment.SetEnvironmentVariable("FENRETRA_DATA", Directory.CreateTempSubdirectory("fenretra").FullName);
+            Environment.SetEnvironmentVariable("FENRETRA_SERVER", "http://127.0.0.1:1/");
+            App = AndroidPlatform.Session.Start(FenreTra.Android.MainActivity.OnCreate);
+            Assert.Contains("No hay conexión a Internet", Login("demo@fenretra.test", "demo1234"));
+            Assert.StartsWith("== LoginPage ==", Do("answer Aceptar"));
+        }
     }
 }
