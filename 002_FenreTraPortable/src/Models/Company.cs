@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace FenreTra.Portable.Models
+{
+    /// <summary>
+    /// A company of the account (cached as JSON under "CiaAfectaSelected" and "ciaGetOne").
+    /// button1ID (row index) and icon are filled by the app for the company list.
+    /// </summary>
+    public class Company
+    {
+        public long Cia_id { get; set; }
+        public string Token { get; set; }
+        public string nombre { get; set; }
+        public string identificacion { get; set; }
+        public string logo { get; set; }
+        public int button1ID { get; set; }
+        public string icon { get; set; }
+
+        /// <summary>
+        /// One company of the account by its id.
+        /// </summary>
+        public Task<Reply<Company>> GetOne(long cia_id)
+        {
+            return ServiceClient.Get<Reply<Company>>("Company/GetOne", Token, new { cia_id });
+        }
+
+        /// <summary>
+        /// The account's companies whose text contains busqueda, cantidad of them from indice.
+        /// </summary>
+        public Task<Reply<List<Company>>> GetListCompanies(string busqueda, int cantidad, int indice)
+        {
+            return ServiceClient.Get<Reply<List<Company>>>("Company/GetListCompanies", Token, new { cia_id = Cia_id, busqueda, cantidad, indice });
+        }
+
+        /// <summary>
+        /// Whether the company Cia_id works with inventories (Obj).
+        /// </summary>
+        public Task<Reply<bool>> GetConfirmacionInventarios()
+        {
+            return ServiceClient.Get<Reply<bool>>("Company/GetConfirmacionInventarios", Token, new { cia_id = Cia_id });
+        }
+
+        /// <summary>
+        /// Saves a company's print format (ModelEditFormat: its logo).
+        /// </summary>
+        public Task<Reply<bool>> PostFormat<T>(T model)
+        {
+            return ServiceClient.Post<Reply<bool>>("Company/PostFormat", Token, model);
+        }
+    }
+}
