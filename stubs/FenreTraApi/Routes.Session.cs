@@ -57,9 +57,6 @@ namespace FenreTraApi
                 return Reply.Of(true);
             });
 
-            // GET -> Reply<ConfiguracionInventarios> of the caller's company, if it has one.
-            Map("ConfiguracionInventarios/GetConfiguracionInventarios", c =>
-                c.Mine("ConfiguracionInventarios").FirstOrDefault() is JObject conf ? Reply.Of(conf) : Reply.Fail("La compañía no tiene configuración de inventarios"));
         }
     }
 }
