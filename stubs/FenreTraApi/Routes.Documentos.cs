@@ -234,7 +234,7 @@ namespace FenreTraApi
                     ["doc_facturaDetalle"] = new JArray(lines.Select(l => new JObject
                     {
                         ["producto_id"] = l["producto_id"], ["nombre"] = l["nombre"], ["descripcion"] = l["descripcion"], ["unidad_id"] = l["unidad_id"],
-                        ["tipo"] = Store.Find("Producto", "producto_id", (string)l["producto_id"])?["tipo"], ["cabys"] = l["gen_producto"]?["segundo_codigo"],
+                        ["tipo"] = Store.Find("Producto", "producto_id", (string)l["producto_id"])?["tipo"], ["cabys"] = (l["gen_producto"] as JObject)?["segundo_codigo"],
                         ["cantidad"] = l["cantidad"], ["precio"] = l["precio"], ["regaliaPrecio"] = l["regaliaPrecio"], ["descuento"] = l["descuento"],
                         ["exoneracion_tipo_documento"] = l["exoneracion_tipo_documento"], ["exoneracion_numero_documento"] = l["exoneracion_numero_documento"],
                         ["exoneracion_nombre_institucion"] = l["exoneracion_nombre_institucion"], ["exoneracion_fecha_emision"] = Store.DateOf(l["exoneracion_fecha_emision"]),

@@ -156,7 +156,8 @@ namespace FenreTra.Portable.ViewModel
             addProductCommand = new Command(SaveLine);
             editProductCommand = new Command(SaveLine);
             deleteProductCommand = new Command(DeleteLine);
-            AfectaInventarios = CrossSecureStorage.Current.GetValue("AfectaInventarios") == "True";
+            // A service has no stock to check.
+            AfectaInventarios = CrossSecureStorage.Current.GetValue("AfectaInventarios") == "True" && !source.esServicio;
             if (AfectaInventarios)
             {
                 GetExistencias();
