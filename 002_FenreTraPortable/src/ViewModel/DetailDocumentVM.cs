@@ -70,10 +70,10 @@ namespace FenreTra.Portable.ViewModel
             payInvoice90DaysCommand = new Command(() =>
             {
                 invoice.DocumentoTipo = "3";
-                OpenEditor(new CrearFacturaPage());
+                OpenEditor(true);
             });
-            cloneIvoiceCommand = new Command(() => OpenEditor(name == "Factura" ? (Page)new CrearFacturaPage() : new CrearTiquetePage()));
-            convertIvoiceCommand = new Command(() => OpenEditor(name == "Factura" ? (Page)new CrearTiquetePage() : new CrearFacturaPage()));
+            cloneIvoiceCommand = new Command(() => OpenEditor(name == "Factura"));
+            convertIvoiceCommand = new Command(() => OpenEditor(name != "Factura"));
             downloadPDFCommand = new Command(DownloadPDF);
             downloadXMLCommand = new Command(() => DownloadXML(false));
             downloadXMLResponseHaciendaCommand = new Command(() => DownloadXML(true));
@@ -101,13 +101,13 @@ namespace FenreTra.Portable.ViewModel
         }
 
         /// <summary>
-        /// An editor filled from this document, which it reads from "getInvoice".
+        /// The invoice or ticket editor filled from this document, which it reads from "getInvoice".
         /// </summary>
-        async void OpenEditor(Page editor)
+        async void OpenEditor(bool toInvoice)
         {
             CrossSecureStorage.Current.SetValue("getInvoice", JsonConvert.SerializeObject(invoice));
             await Application.Current.MainPage.Navigation.PopPopupAsync();
-            await Application.Current.MainPage.Navigation.PushAsync(editor);
+            await Application.Current.MainPage.Navigation.PushAsync(toInvoice ? (Page)new CrearFacturaPage() : new CrearTiquetePage());
         }
 
         async void DownloadPDF()
