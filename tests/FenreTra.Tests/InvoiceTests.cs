@@ -1,0 +1,230 @@
+// Part of the tests: the invoices list and detail popup (issue 7) and creating and issuing an invoice (issue 8).
+using FenreTraApi;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace FenreTra.Tests
+{
+    [Collection("server")]
+    public class InvoiceTests : AppTest
+    {
+        public InvoiceTests(ServerFixture server) : base(server)
+        {
+        }
+
+        static string Data(string path) => Path.Combine(Environment.GetEnvironmentVariable("FENRETRA_DATA"), path);
+
+        static JObject LastInvoice() => Store.All("Factura").OrderBy(f => (long)f["FacturaId"]).Last();
+
+        /// <summary>A copy of seeded invoice 1 for a customer of its own, registered today in the given state.</summary>
+        static JObject AddInvoice(string customer, int estado, string documentoTipo = "1")
+        {
+            var invoice = (JObject)Store.Find("Factura", "FacturaId", 1).DeepClone();
+            invoice["FacturaId"] = invoice["facturaEncabezado_id"] = Store.All("Factura").Concat(Store.All("Tiquete")).Max(f => (long)f["FacturaId"]) + 1;
+            invoice["ClienteNombre"] = customer;
+            invoice["Clave"] = ((string)invoice["Clave"]).Substring(0, 40) + ((long)invoice["FacturaId"]).ToString("D10");
+            invoice["DocumentoTipo"] = documentoTipo;
+            invoice["FechaRegistro"] = DateTime.Now;
+            Docs.SetState(invoice, estado);
+            return Store.Add("Factura", invoice);
+        }
+
+        /// <summary>From the invoices list: a new invoice for María with one line of agua (its CABYS code blank or not).</summary>
+        void NewInvoiceWithLine(bool cabys = true)
+        {
+            Do("tap add.png");
+            Do("tap Agregar cliente");
+            Do("select ltvCustomers María");
+            Do("tap Agregar producto");
+            Do("select ltvProduct Agua");
+            if (!cabys)
+            {
+                Do("type CABYS ");
+            }
+        }
+
+        [Fact]
+        public void ListSearchAndAdvancedFilter()
+        {
+            for (int i = 0; i < 6; i++)
+            {
+                AddInvoice("Lista Prueba " + i, i == 0 ? 6 : 5);
+            }
+            var screen = SignIn();
+            Assert.Contains("list lstFacturas: 5 rows", screen);
+            Assert.Matches(@"page 1 of [2-9]", screen);
+            screen = Do("type Buscar lista prueba");
+            Assert.Contains("list lstFacturas: 5 rows", screen);
+            Assert.Contains("page 1 of 2", screen);
+            Assert.DoesNotContain("María", screen);
+            screen = Do("type Buscar 109870654");
+            Assert.Contains("María Rodríguez Mora", screen);
+            Assert.DoesNotContain("Lista Prueba", screen);
+            Assert.Contains("list lstFacturas: 5 rows", Do("type Buscar "));
+
+            Do("tap Búsqueda avanzada");
+            Do("pick Estado Rechazado");
+            screen = Do("tap search.png");
+            Assert.Contains("Lista Prueba 0", screen);
+            Assert.DoesNotContain("Aceptado", screen);
+        }
+
+        [Fact]
+        public void RetryPendingInvoice()
+        {
+            var invoice = AddInvoice("Pendiente Prueba", 1);
+            SignIn();
+            Assert.Contains("Estado del Documento:: Firmando", Do("select lstFacturas Pendiente Prueba"));
+            Assert.Matches("Pendiente Prueba \\| \\d+ \\| [-0-9]+ \\| CRC 66,600.00 \\| Aceptado", Do("answer Ejecutar Pendiente"));
+            Assert.Equal(5, (int)invoice["Estado"]);
+        }
+
+        [Fact]
+        public void IssuedInvoiceDetailActions()
+        {
+            var invoice = AddInvoice("Detalle Prueba", 5);
+            SignIn();
+            Do("type Buscar detalle prueba");
+            Assert.Contains("image imgDownloadXMLResponse", Do("hold lstFacturas 1"));
+            Assert.Contains("El documento PDF se descargó", Do("tap imgDownloadPDF"));
+            Assert.Contains("FACTURA ELECTRONICA", Do("answer Aceptar"));
+            Assert.True(File.Exists(Data("Download/Factura_" + invoice["FacturaId"] + ".pdf")));
+            Do("back");
+
+            Do("hold lstFacturas 1");
+            Do("tap imgDownloadXML");
+            Do("answer Aceptar");
+            Do("tap imgDownloadXMLResponse");
+            Do("answer Aceptar");
+            Assert.Contains("<Clave>" + invoice["Clave"] + "</Clave>", File.ReadAllText(Data("Download/Factura_" + invoice["FacturaId"] + ".xml")));
+            Assert.Contains("<Mensaje>1</Mensaje>", File.ReadAllText(Data("Download/Factura_" + invoice["FacturaId"] + "_respuesta.xml")));
+
+            var screen = Do("tap resend.png");
+            Assert.Contains("compras@lasabana.test", screen);
+            Assert.Contains("facturacion@lasabana.test", screen);
+            Do("back");
+
+            Do("hold lstFacturas 1");
+            Do("tap printerc.png");
+            Do("pick \"Seleccione el dispositivo\" Impresora");
+            Do("tap Imprimir");
+            Assert.Contains("Detalle Prueba", File.ReadAllText(Data("printers/Impresora.txt")));
+            Do("back");
+
+            Do("hold lstFacturas 1");
+            screen = Do("tap clone.png");
+            Assert.StartsWith("== Crear factura ==", screen);
+            Assert.Contains("entry [Ingrese el nombre]: Detalle Prueba", screen);
+            Assert.Contains("2 | Consultoría en TI (hora)", screen);
+            Assert.Contains("66600,00", screen);
+        }
+
+        [Fact]
+        public void IssueInvoiceInDollars()
+        {
+            SignIn();
+            Do("tap add.png");
+            Do("tap Agregar cliente");
+            Do("select ltvCustomers María");
+            Do("pick coinPicker Dólar estadounidense");
+            Assert.Contains("entry [Tipo de cambio]: 512,1", Do("tap Obtener tipo de cambio"));
+            Do("tap Agregar producto");
+            Do("select ltvProduct Agua");
+            Do("type Precio 2,5");
+            Do("type Descuento 10");
+            Do("tap Agregar producto");
+            Do("tap Agregar producto");
+            Do("select ltvProduct Consultoría");
+            Do("type Precio 40");
+            Do("tap Agregar producto");
+            Do("select lvtProducts Agua");
+            Assert.Contains("3 | Agua mineral 600 ml | 2,5 | 7,5", Do("type Cantidad 3") + Do("tap Editar producto"));
+            Do("tap add.png");
+            Do("tap add.png");
+            Do("pick otherchargesPicker Otros cargos");
+            Do("type txtOtherDocumentType Timbre");
+            Do("type Ingrese el detalle Cargo fijo");
+            Do("type txtAmountCharge 1,5");
+            Do("tap Guardar cargo");
+            var screen = Do("tap Cerrar");
+            // 7.50 + 40 - 0.75 discount + 6.08 tax (13% of 46.75) + 1.50 other charge
+            Assert.Contains("label: 54,33", screen);
+            Assert.Contains("Vista previa de factura", Do("tap Vista previa del formato"));
+            Do("back");
+
+            Assert.Contains("La factura se creó correctamente", Do("tap Crear factura"));
+            Assert.Contains("La factura en PDF se descargó", Do("answer Aceptar"));
+            Assert.Contains("TOTAL                          USD 54.33", Do("answer Aceptar"));
+            var invoice = LastInvoice();
+            Assert.Equal(512.1m, (decimal)invoice["TipoCambio"]);
+            Assert.Equal(2, ((JArray)invoice["doc_facturaDetalle"]).Count);
+            Assert.Equal(768.15m, (decimal)invoice["monto_otrosCargos"]);
+            Assert.Single(Directory.GetFiles(Data("Download"), "Factura_*.pdf"));
+            Do("back");
+            Assert.Contains("María Rodríguez Mora | " + invoice["FacturaId"] + " |", Do("back"));
+        }
+
+        [Fact]
+        public void SaveNeedsCustomerLineAndCabys()
+        {
+            SignIn();
+            int count = Store.All("Factura").Count;
+            Do("tap add.png");
+            Assert.Contains("Debe seleccionar un cliente.", Do("tap Crear factura"));
+            Do("answer Aceptar");
+            Do("tap Agregar cliente");
+            Do("select ltvCustomers María");
+            Assert.Contains("Debe agregar al menos una línea de detalle.", Do("tap Crear factura"));
+            Do("answer Aceptar");
+            Do("tap Agregar producto");
+            Do("select ltvProduct Agua");
+            Do("type CABYS ");
+            Do("tap Agregar producto");
+            Assert.Contains("Debe incluir el código Cabys en la línea Agua mineral 600 ml", Do("tap Crear factura"));
+            Assert.Equal(count, Store.All("Factura").Count);
+        }
+
+        [Fact]
+        public void ExonerationAndContingencyReachTheInvoice()
+        {
+            SignIn();
+            NewInvoiceWithLine();
+            Do("tap btnExoneration");
+            Do("pick exonerationPicker Compras autorizadas");
+            Do("type Ingrese el número de documento AL-123");
+            Do("pick exonerationInstitutionPicker Ministerio de Hacienda");
+            Do("type Ingrese el porcentaje 50");
+            Assert.Contains("entry: AL-123", Do("tap Guardar"));
+            // 13% of 800 is 104, half of it exonerated.
+            Assert.Contains("label: 52,00", Do("tap Agregar producto"));
+            Do("tap information.png");
+            Do("type \"Número del documento\" 123456");
+            Do("type Motivo Sin internet");
+            Do("tap Activar");
+            Do("tap Crear factura");
+            var invoice = LastInvoice();
+            var line = invoice["doc_facturaDetalle"][0];
+            Assert.Equal("AL-123", (string)line["exoneracion_numero_documento"]);
+            Assert.Equal(52m, (decimal)line["doc_facturaImpuesto"][0]["monto_exonerado"]);
+            Assert.Equal("123456", (string)invoice["Contingencia"]["numero"]);
+            Assert.Equal("Sin internet", (string)invoice["Contingencia"]["razon"]);
+        }
+
+        [Fact]
+        public void IvaOnCreditPicksTheCreditInvoice()
+        {
+            var credit = AddInvoice("María Rodríguez Mora", 5, "2");
+            credit["Cliente_id"] = 2;
+            SignIn();
+            NewInvoiceWithLine();
+            Do("tap Agregar producto");
+            Do("pick typePayPicker Consignación");
+            Do("tap Factura con IVA a crédito");
+            Assert.Contains("label: " + credit["Clave"], Do("select ltvInvoiceIVA 1"));
+            Do("tap Crear factura");
+            var invoice = LastInvoice();
+            Assert.Equal("3", (string)invoice["DocumentoTipo"]);
+            Assert.Equal((string)credit["Clave"], (string)invoice["InformacionReferencia"][0]["numero"]);
+        }
+    }
+}
