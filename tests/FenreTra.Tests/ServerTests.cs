@@ -1,7 +1,6 @@
 // Part of the tests: the server stand-in's shared parts (token check, SignalR connection).
 using System.Net;
 using System.Net.Http.Headers;
-using Microsoft.AspNet.SignalR.Client;
 using Xunit;
 
 namespace FenreTra.Tests
@@ -27,13 +26,18 @@ namespace FenreTra.Tests
         }
 
         [Fact]
-        public async Task SignalRGivesConnectionId()
+        public async Task SignalRServiceGetsConnectionId()
         {
-            var connection = new HubConnection(server.Url + "reportes/signalr", false);
-            connection.CreateHubProxy("myHub");
-            await connection.Start();
-            Assert.False(string.IsNullOrEmpty(connection.ConnectionId));
-            connection.Stop();
+            FenreTra.Portable.Configuracion.urlSignalR = server.Url + "reportes/signalr";
+            Assert.False(string.IsNullOrEmpty(await new FenreTra.Portable.Helpers.SignalRService().StartConnenctionHub()));
+        }
+
+        [Fact]
+        public async Task CheckConnectionTellsWhetherTheServerAnswers()
+        {
+            var check = new FenreTra.Portable.Helpers.CheckConnection();
+            Assert.True(await check.CheckConnectionAsync(server.Url + "prodv3/api/"));
+            Assert.False(await check.CheckConnectionAsync("http://127.0.0.1:1/prodv3/api/"));
         }
     }
 }
