@@ -91,5 +91,21 @@ namespace FenreTra.Portable.Models
         {
             return ServiceClient.Post<Reply<bool>>("Cliente/DeleteCustomer", Token, null, new { cia_id = Cia_id, cliente_id });
         }
+
+        /// <summary>
+        /// The registered name (nombre, identificacionTipo) of the taxpayer with that id; Ok false when unknown.
+        /// </summary>
+        public Task<Reply<Cliente>> GetNameCustomer(string identificacion)
+        {
+            return ServiceClient.Get<Reply<Cliente>>("Cliente/GetNameCustomer", Token, new { identificacion });
+        }
+
+        /// <summary>
+        /// The exoneration with that document number (exoneracion_* filled); Ok false when unknown.
+        /// </summary>
+        public Task<Reply<Cliente>> GetExoneration(string numeroDocumento)
+        {
+            return ServiceClient.Get<Reply<Cliente>>("Cliente/GetExoneration", Token, new { numeroDocumento });
+        }
     }
 }
