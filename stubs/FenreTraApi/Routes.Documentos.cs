@@ -316,6 +316,9 @@ namespace FenreTraApi
             static object PdfOf(Call c, JObject d, string formato)
             {
                 if (d == null) return NotFound(c);
+                // A resend (e-mails given, enviarCorreo not false) is recorded; no mail leaves this machine.
+                if (!string.IsNullOrEmpty(c.Q("emails")) && c.Q("enviarCorreo") != "False")
+                    Store.Add("Correo", new JObject { ["Cia_id"] = c.Cia, ["para"] = c.Q("emails"), ["documento"] = Title(d), ["fecha"] = DateTime.Now });
                 return Pdf.Lines(Title(d), Lines(d, formato));
             }
 

@@ -170,7 +170,7 @@ namespace FenreTra.Portable.ViewModel
             CodeActivity = cProduct.codigoActividad;
             SelectTypeCode = ListTypeCode.FirstOrDefault(t => t.id == cProduct.tipo) ?? SelectTypeCode;
             UpdatePickers();
-            decimal percent = ToDecimal(cProduct.exoneracion_porcentaje_compra);
+            decimal percent = ToDecimal(cProduct.porcentajeExoneracion);
             if (percent > 0)
             {
                 ShowOrHideData("1");
@@ -420,7 +420,7 @@ namespace FenreTra.Portable.ViewModel
             product.exoneracion_numero_documento = exonerated ? DocumentNumber : null;
             product.exoneracion_nombre_institucion = exonerated ? ExonerationInstitution : null;
             product.exoneracion_fecha_emision = exonerated ? string.Format(CultureInfo.InvariantCulture, "{0:yyyy/MM/dd H:mm:ss}", DateExoneration) : null;
-            product.exoneracion_porcentaje_compra = exonerated ? NumberPercent : null;
+            product.porcentajeExoneracion = exonerated ? NumberPercent : null;
             return product;
         }
 
@@ -430,7 +430,9 @@ namespace FenreTra.Portable.ViewModel
         async Task<bool> ValidateData()
         {
             string error = null;
-            if (string.IsNullOrEmpty(Name))
+            if (string.IsNullOrEmpty(Code))
+                error = Languages.ErrorCode;
+            else if (string.IsNullOrEmpty(Name))
                 error = Languages.ErrorNameProduct;
             else if (string.IsNullOrEmpty(Price))
                 error = Languages.ErrorPrice;
