@@ -59,15 +59,15 @@ namespace FenreTraApi
                 Map("Tiquete/RunPending", c => RunPending(c, "Tiquete", "FacturaId"));
                 Map("Document/RunPending", c => RunPending(c, "Document", "documentoId"));
 
-                // POST the invoice page's positional list -> Reply<FacturaPostResult>: the invoice issued, signed and sent (4 Hacienda).
+                // POST the invoice page's positional list -> Reply<FacturaPostResult>: the invoice (header tipo FC) or ticket (TQ) issued, signed and sent (4 Hacienda).
                 Map("Factura/PostInvoce", c =>
                 {
                     var a = c.Body as JArray;
                     var doc = a?.Count >= 9 ? Invoice(c, a) : null;
                     if (doc == null) return Reply.Fail("La factura no tiene encabezado, líneas o medios de pago");
                     if (!Store.Same(a[0], c.Cia)) return Reply.Fail("La compañía no corresponde a la sesión");
-                    string guid = (string)JToken.Parse((string)a[8]);
-                    var same = c.Mine("Factura").FirstOrDefault(f => (string)f["Guid"] == guid);
+                    string guid = (string)JToken.Parse((string)a[8]), coll = (string)a[1]["tipo"] == "TQ" ? "Tiquete" : "Factura";
+                    var same = c.Mine(coll).FirstOrDefault(f => (string)f["Guid"] == guid);
                     if (same != null) return Reply.Of(Result(same));
                     int used = Docs.Collections.Sum(n => c.Mine(n).Count(d => d["Clave"] != null));
                     if (used >= (int)c.Session.Cuenta["planDocumentos"]) return Reply.Fail("El plan no tiene documentos disponibles");
@@ -75,6 +75,7 @@ namespace FenreTraApi
                     var contingencia = a[5] as JObject;
                     bool enContingencia = Store.DateOf(contingencia?["fecha"])?.Year > 1900;
                     doc["Guid"] = guid;
+                    if (coll == "Tiquete") doc.Remove("DocumentoTipo");
                     doc["Bodega_id"] = JToken.Parse((string)a[7]);
                     doc["Contingencia"] = enContingencia ? contingencia : null;
                     doc["doc_facturaOtrosCargos"] = a[6];
@@ -85,9 +86,9 @@ namespace FenreTraApi
                         long id = Store.All("Factura").Concat(Store.All("Tiquete")).Select(f => (long)f["FacturaId"]).DefaultIfEmpty(0).Max() + 1;
                         doc["FacturaId"] = id;
                         doc["facturaEncabezado_id"] = id;
-                        Docs.Issue(c, doc, "01", enContingencia ? 2 : 1);
+                        Docs.Issue(c, doc, coll == "Tiquete" ? "04" : "01", enContingencia ? 2 : 1);
                         Docs.SetState(doc, 4);
-                        Store.Add("Factura", doc);
+                        Store.Add(coll, doc);
                     }
                     return Reply.Of(Result(doc));
                 });
@@ -248,7 +249,7 @@ namespace FenreTraApi
             }
 
             /// <summary>Fills in a document's customer, its lines' products and their taxes from the catalogues (snapshots of issue time).</summary>
-            static JObject Resolve(JObject d)
+            internal static JObject Resolve(JObject d)
             {
                 d["gen_cliente"] ??= ClienteDe((long?)F(d, "cliente_id") ?? 0, d);
                 foreach (var l in ((d["doc_facturaDetalle"] ?? d["doc_proformaDetalle"]) as JArray ?? new JArray()).Cast<JObject>())

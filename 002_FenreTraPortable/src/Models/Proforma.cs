@@ -66,6 +66,22 @@ namespace FenreTra.Portable.Models
         }
 
         /// <summary>
+        /// Saves a new quote; Obj is its id.
+        /// </summary>
+        public Task<Reply<long>> PostNewProforma(Proforma data)
+        {
+            return ServiceClient.Post<Reply<long>>("Proforma/PostNewProforma", Token, data, new { cia_id = Cia_id });
+        }
+
+        /// <summary>
+        /// Replaces the quote data.proformaEncabezado_id (not invoiced yet) with data.
+        /// </summary>
+        public Task<Reply<long>> PostEditProforma(Proforma data)
+        {
+            return ServiceClient.Post<Reply<long>>("Proforma/PostEditProforma", Token, data, new { cia_id = Cia_id });
+        }
+
+        /// <summary>
         /// Marks the quote as invoiced.
         /// </summary>
         public Task<Reply<bool>> GetUpdateStatusProforma(long proformaEncabezado_id)

@@ -13,6 +13,7 @@ namespace FenreTra.Portable.Models
         public long Cia_id { get; set; }
         public string Token { get; set; }
         public long FacturaId { get; set; }
+        public long Cliente_id { get; set; }
         public string ClienteNombre { get; set; }
         public string ClienteIdentificacion { get; set; }
         public DateTime FechaRegistro { get; set; }

@@ -16,6 +16,11 @@ namespace FenreTra.Portable.ViewModel
 {
     public partial class CrearFacturaVM : INotifyPropertyChanged
     {
+        /// <summary>
+        /// The header's document type: FC invoice, TQ ticket (CrearTiqueteVM).
+        /// </summary>
+        protected string tipoDocumento = "FC";
+
         #region Methods
         /// <summary>
         /// Save the Values in the database
@@ -317,7 +322,7 @@ namespace FenreTra.Portable.ViewModel
                         tipoCambio = Convert.ToSingle(typeChange),
                         documentoTipo = SelectedTypePay == null ? "1" : SelectedTypePay.value.ToString(),
                         diasCredito = Int32.Parse(daysCredit),
-                        tipo = "FC",
+                        tipo = tipoDocumento,
                         clienteNombre = Name,
                         clienteIdentificacion = Id,
                         clienteIdentificacionTipo = SelectTypeId.id,
@@ -508,7 +513,7 @@ namespace FenreTra.Portable.ViewModel
                     // The form is cleared before the PDF step. A PDF failure therefore leaves the
                     // invoice saved and the form empty.
                     ClearValues();
-                    await Application.Current.MainPage.DisplayAlert(Languages.Message, Languages.MessageResponseNewInvoice, Languages.Accept);
+                    await Application.Current.MainPage.DisplayAlert(Languages.Message, tipoDocumento == "TQ" ? Languages.MessageResponseNewTicket : Languages.MessageResponseNewInvoice, Languages.Accept);
                     // The PDF is requested only when the returned estado is 3 or higher.
                     if (response.Obj.estado >= 3)
                     {

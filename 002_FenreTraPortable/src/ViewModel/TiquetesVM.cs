@@ -183,6 +183,9 @@ namespace FenreTra.Portable.ViewModel
             // source for paging.
             if (!string.IsNullOrEmpty(CrossSecureStorage.Current.GetValue("Documents")))
                 Tickets = new ObservableCollection<Tiquete>(JsonConvert.DeserializeObject<List<Tiquete>>(CrossSecureStorage.Current.GetValue("Documents")));
+            // The page's instance loads nothing itself: it pages the list the paging behavior cached.
+            if (Tickets == null)
+                Tickets = new ObservableCollection<Tiquete>(JsonConvert.DeserializeObject<List<Tiquete>>(CrossSecureStorage.Current.GetValue("Tickets") ?? "[]"));
 
             // With nothing to show, Records becomes 0 and the current page is returned unchanged.
             if (Tickets.Count == 0)
