@@ -304,7 +304,7 @@ namespace FenreTraApi
                     var refs = (d["InformacionReferencia"] as JArray ?? new JArray()).Select(r => (string)r["numero"]);
                     checks.Add((c.Mine("Factura").Any(f => refs.Contains((string)f["Clave"]) && (string)f["DocumentoTipo"] is "2" or "10"), "No se indica la factura de IVA a crédito que se paga"));
                 }
-                if ((string)d["Tipo"] is "NC" or "ND")
+                if ((string)d["Tipo"] is "NC" or "ND" && (string)d["facturaTipo"] != "99")
                 {
                     var origen = Find(c, "Factura", "FacturaId", (long?)d["facturaId"] ?? 0) ?? Find(c, "Tiquete", "FacturaId", (long?)d["facturaId"] ?? 0);
                     checks.Add((origen != null && (int)origen["Estado"] == 5, "El documento de referencia no existe o no fue aceptado"));

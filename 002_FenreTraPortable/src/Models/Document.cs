@@ -56,6 +56,31 @@ namespace FenreTra.Portable.Models
             return ServiceClient.Post<Reply<string>>("Document/AnularRecibo", Token, null, new { cia_id = Cia_id, documentoId, serie, sucursal, terminal });
         }
 
+        /// <summary>
+        /// The issued invoice or ticket (tipoDocumento "FC" or "TQ") with that id, consecutive number or
+        /// key, for a note or receipt of type tipo; Ok false with Msg when there is none.
+        /// </summary>
+        public Task<Reply<Factura>> FindDocument(string tipo, string tipoDocumento, string numero)
+        {
+            return ServiceClient.Get<Reply<Factura>>("Document/FindDocument", Token, new { cia_id = Cia_id, tipo, tipoDocumento, numero });
+        }
+
+        /// <summary>
+        /// Issues a credit or debit note (encabezado.tipo "NC" or "ND").
+        /// </summary>
+        public Task<Reply<Document>> PostDocument(ModeloDocumentosEncabezado encabezado, ModeloFormaDePago formaPago)
+        {
+            return ServiceClient.Post<Reply<Document>>("Document/PostDocument", Token, new { encabezado, formaPago }, new { cia_id = Cia_id });
+        }
+
+        /// <summary>
+        /// Registers a payment of monto against the balance of the credit invoice facturaId.
+        /// </summary>
+        public Task<Reply<Document>> PostReceipt(long facturaId, decimal monto, string formaPago_id, string observacion)
+        {
+            return ServiceClient.Post<Reply<Document>>("Document/PostReceipt", Token, new { facturaId, monto, formaPago_id, observacion }, new { cia_id = Cia_id });
+        }
+
         public Task<byte[]> GetReportPDFFormat(string emails, long documentoId, string formato, string serie, string sucursal, string terminal, string tipo, bool enviarCorreo)
         {
             return ServiceClient.GetBytes("Document/GetReportPDFFormat", Token, new { cia_id = Cia_id, emails, documentoId, formato, serie, sucursal, terminal, tipo, enviarCorreo });

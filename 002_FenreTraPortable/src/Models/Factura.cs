@@ -44,6 +44,10 @@ namespace FenreTra.Portable.Models
         public string Sucursal_id { get; set; }
         public string Terminal_id { get; set; }
         public string Serie_id { get; set; }
+        /// <summary>
+        /// What a credit invoice still owes (Document.FindDocument).
+        /// </summary>
+        public decimal Saldo { get; set; }
         public Cliente gen_cliente { get; set; }
         public List<FacturaDetalle> doc_facturaDetalle { get; set; }
         public List<FacturaFormaPago> doc_facturaFormaPago { get; set; }

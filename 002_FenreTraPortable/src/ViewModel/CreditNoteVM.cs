@@ -139,14 +139,16 @@ namespace FenreTra.Portable.ViewModel
         }
         /// <summary>
         /// Returns a five-item page starting at offset index. With 12 documents, index 0 gives
-        /// items 0–4, 5 gives 5–9, 10 gives 10–11, and 15 gives an empty page. Requires CreditNote
-        /// to be set, either by GetDocumentPaging or from "DocumentsNote".
+        /// items 0–4, 5 gives 5–9, 10 gives 10–11, and 15 gives an empty page, of the list stored
+        /// by GetDocumentPaging ("Documents") or by the advanced search ("DocumentsNote").
         /// </summary>
         public ObservableCollection<Document> GetPaginDocument(int index)
         {
             List<Document> temporalList = new List<Document>();
             CreditNoteTemporal = new ObservableCollection<Document>(temporalList);
             int startIndex = 0;
+            // The last fetched list ("Documents"), so the page's own instance has one too.
+            CreditNote = new ObservableCollection<Document>(JsonConvert.DeserializeObject<List<Document>>(CrossSecureStorage.Current.GetValue("Documents") ?? "[]"));
             // A stored "DocumentsNote" list replaces the fetched one.
             if (!string.IsNullOrEmpty(CrossSecureStorage.Current.GetValue("DocumentsNote")))
             {

@@ -162,12 +162,14 @@ namespace FenreTra.Portable.ViewModel
         }
         /// <summary>
         /// Returns a five-item page starting at offset index. With 7 documents, index 0 gives items
-        /// 0–4, 5 gives 5–6, and 10 gives an empty page. Requires DebitNote to be set, either by
-        /// GetDocumentPaging or from "DocumentsNote".
+        /// 0–4, 5 gives 5–6, and 10 gives an empty page, of the list stored by GetDocumentPaging
+        /// ("Documents") or by the advanced search ("DocumentsNote").
         /// </summary>
         public ObservableCollection<Document> GetPaginDocument(int index)
         {
             List<Document> temporalList = new List<Document>();
+            // The last fetched list ("Documents"), so the page's own instance has one too.
+            DebitNote = new ObservableCollection<Document>(JsonConvert.DeserializeObject<List<Document>>(CrossSecureStorage.Current.GetValue("Documents") ?? "[]"));
             if (!string.IsNullOrEmpty(CrossSecureStorage.Current.GetValue("DocumentsNote")))
             {
                 DebitNote = new ObservableCollection<Document>(JsonConvert.DeserializeObject<List<Document>>(CrossSecureStorage.Current.GetValue("DocumentsNote")));

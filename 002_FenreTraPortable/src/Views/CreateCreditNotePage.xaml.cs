@@ -16,7 +16,9 @@ namespace FenreTra.Portable.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CreateCreditNotePage : ContentPage
     {
-        private CrearNotaCreditoVM crearNotaVM = new CrearNotaCreditoVM(Languages.CreditNote, "NC");
+        // The search page stores the note's name, so a debit note stays a debit note.
+        private CrearNotaCreditoVM crearNotaVM = CrossSecureStorage.Current.GetValue("NombreDocument") == Languages.DebitNote
+            ? new CrearNotaCreditoVM(Languages.DebitNote, "ND") : new CrearNotaCreditoVM(Languages.CreditNote, "NC");
         int cout = 0;
 
         public CreateCreditNotePage()

@@ -77,7 +77,7 @@ namespace FenreTra.Portable.Views
 
             // Draft and document data left by other pages is cleared on every appearance, so a new
             // note starts empty.
-            CrossSecureStorage.Current.DeleteKey("getDocumet");
+            CrossSecureStorage.Current.DeleteKey("getDocument");
             CrossSecureStorage.Current.DeleteKey("datosCliente");
             CrossSecureStorage.Current.DeleteKey("precio_id");
             CrossSecureStorage.Current.DeleteKey("nombreProducto");

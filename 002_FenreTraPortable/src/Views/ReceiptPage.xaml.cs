@@ -84,9 +84,8 @@ namespace FenreTra.Portable.Views
 
             Document document = new Document();
             document = (Document)e.ItemData;
-            // Only receipts whose anulado flag is true open details. Holding any other receipt
-            // does nothing.
-            if (document.anulado == true)
+            // Only receipts not voided yet open details (download, resend, print, void).
+            if (document.anulado == false)
             {
                 // The receipt is stored as JSON under "dataDocument" before navigation.
                 CrossSecureStorage.Current.SetValue("dataDocument", Newtonsoft.Json.JsonConvert.SerializeObject(document));
