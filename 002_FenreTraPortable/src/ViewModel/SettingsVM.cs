@@ -53,6 +53,7 @@ namespace FenreTra.Portable.ViewModel
             }
         }
         #endregion
+        public bool IsCheckedPos => !string.IsNullOrEmpty(CrossSecureStorage.Current.GetValue("defaultFormart"));
 
         public string Cia_id { get; set; }
 
@@ -512,6 +513,7 @@ namespace FenreTra.Portable.ViewModel
                 new TemplateStructure(){  dataBaseName = "ReporteFacturaPos",      name = "Punto de Venta" },
                 new TemplateStructure(){  dataBaseName = "ReporteFacturaPersonalizado", name = "Personalizado" }
             };
+            ListExportInvoiceTemplates = new ObservableCollection<TemplateStructure>(ListInvoiceTemplates.Select(t => new TemplateStructure { dataBaseName = t.dataBaseName, name = t.name }));
             ListTicketTemplates = new ObservableCollection<TemplateStructure>() {
                 new TemplateStructure(){  dataBaseName = "ReporteTiquetePos",      name = "Punto de Venta" },
                 new TemplateStructure(){  dataBaseName = "ReporteTiquetePersonalizado", name = "Personalizado" }
@@ -555,11 +557,10 @@ namespace FenreTra.Portable.ViewModel
         }
 
         /// <summary>
-        /// Being async void, callers cannot await this or see its errors; failures surface only
-        /// through the alert. The server configuration is stored as JSON under "ciaConfiguration".
+        /// Failures surface only through the alert. The server configuration is stored as JSON under "ciaConfiguration".
         /// "ciaFCL" must hold a number.
         /// </summary>
-        public async void GetConfig()
+        public async Task GetConfig()
         {
             using (UserDialogs.Instance.Loading(Languages.LoadingList, null, null, true, MaskType.Black))
             {
@@ -585,7 +586,7 @@ namespace FenreTra.Portable.ViewModel
         /// and puts the name in the entry. DataConfigation must be set. Any exception is swallowed,
         /// leaving the remaining pickers as they were.
         /// </summary>
-        void SetPickersfromConfiguration()
+        protected void SetPickersfromConfiguration()
         {
             try
             {
@@ -661,7 +662,7 @@ namespace FenreTra.Portable.ViewModel
         /// happens only if the first succeeds. It needs DataCompany, DataConfigation and every
         /// selected template to be set.
         /// </summary>
-        async void SaveFormatCompany()
+        protected async void SaveFormatCompany()
         {
             try
             {
@@ -1090,7 +1091,7 @@ namespace FenreTra.Portable.ViewModel
         /// The names passed in must match the property names exactly, or bound views will not
         /// refresh.
         /// </summary>
-        private void OnPropertyChanged(string name)
+        protected void OnPropertyChanged(string name)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }

@@ -15,6 +15,7 @@ namespace FenreTra.Portable.Views
             BindingContext = vm;
             SelectedTabColor = Color.FromHex (Configuracion.complementaryColorHex);
             UnselectedTabColor = Color.White;
+            mostrarInventariosOpcion();
         }
 
         async void mostrarInventariosOpcion(){

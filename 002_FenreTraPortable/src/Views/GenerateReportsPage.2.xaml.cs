@@ -12,6 +12,9 @@ namespace FenreTra.Portable.Views
 {
     public partial class GenerateReportsPage : PopupPage
     {
+        AutoSuggestBox customerPicker;
+        Picker coinPicker, activityPicker, documentPicker, userPicker, providerPicker;
+
         /// <summary>
         /// Builds the popup in code. The range and single-date pickers share grid row 0, so the
         /// IsDateShow and IsDate bindings decide which pair is visible.
