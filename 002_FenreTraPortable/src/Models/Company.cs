@@ -16,6 +16,54 @@ namespace FenreTra.Portable.Models
         public string logo { get; set; }
         public int button1ID { get; set; }
         public string icon { get; set; }
+        public string nombreComercial { get; set; }
+        public string identificacionTipo { get; set; }
+        public string email { get; set; }
+        public string telefono { get; set; }
+        public string sitioWeb { get; set; }
+        public string direccion { get; set; }
+        public string moneda_id { get; set; }
+        public int decimales { get; set; }
+        public string codigoActividad { get; set; }
+        public long pais_id { get; set; }
+        public long provincia_id { get; set; }
+        public long canton_id { get; set; }
+        public long distrito_id { get; set; }
+        public long barrio_id { get; set; }
+
+        /// <summary>
+        /// A session token for another company of the account (the company switch).
+        /// </summary>
+        public Task<Reply<Token>> UseCompany(long cia_id)
+        {
+            return ServiceClient.Post<Reply<Token>>("Company/UseCompany", Token, null, new { cia_id });
+        }
+
+        public Task<Reply<bool>> PostNewCompany(Company company)
+        {
+            return ServiceClient.Post<Reply<bool>>("Company/PostNewCompany", Token, company);
+        }
+
+        public Task<Reply<bool>> PostEditCompany(Company company)
+        {
+            return ServiceClient.Post<Reply<bool>>("Company/PostEditCompany", Token, company);
+        }
+
+        /// <summary>
+        /// The places of a kind (pais, provincia, canton, distrito, barrio) inside padre_id.
+        /// </summary>
+        public Task<Reply<List<Ubicacion>>> GetUbicaciones(string tipo, long padre_id)
+        {
+            return ServiceClient.Get<Reply<List<Ubicacion>>>("Company/GetUbicaciones", Token, new { tipo, padre_id });
+        }
+
+        /// <summary>
+        /// The registered name of an identification number.
+        /// </summary>
+        public Task<Reply<string>> GetNameTaxpayer(string identificacion)
+        {
+            return ServiceClient.Get<Reply<string>>("Company/GetNameTaxpayer", Token, new { identificacion });
+        }
 
         /// <summary>
         /// One company of the account by its id.

@@ -12,6 +12,7 @@ namespace FenreTra.Portable.Models
         public string Token { get; set; }
         public long configuracion_id { get; set; }
         public string plantillaFactura { get; set; }
+        public string plantillaFacturaExportacion { get; set; }
         public string plantillaTiquete { get; set; }
         public string plantillaRecibo { get; set; }
         public string plantillaNotaCredito { get; set; }
