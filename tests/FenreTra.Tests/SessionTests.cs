@@ -244,5 +244,40 @@ namespace FenreTra.Tests
             Assert.Contains("No hay conexión a Internet", Login("demo@fenretra.test", "demo1234"));
             Assert.StartsWith("== LoginPage ==", Do("answer Aceptar"));
         }
+
+        [Theory]
+        [InlineData("Facturas", "lstFacturas", "Aceptado", "FACTURA ELECTR")]
+        [InlineData("Tiquetes", "ltvTickets", "Aceptado", "TIQUETE ELECTR")]
+        [InlineData("Nota de crédito", "ltvDocuments", "Aceptado", "NOTA DE CR")]
+        [InlineData("Recibo", "ltvReceipt", "Aplicado", "RECIBO DE DINERO")]
+        [InlineData("Proforma", "lstProformas", "Comercial La Sabana", "PROFORMA")]
+        public void PrintsOnTheBluetoothPrinter(string entry, string list, string row, string heading)
+        {
+            SignIn();
+            Do("menu");
+            Do("select navigationDrawerList " + entry);
+            Do("hold " + list + " " + row);
+            Do("tap printerc.png");
+            Assert.Contains("Debe seleccionar una impresora.", Do("tap Imprimir"));
+            Do("answer OK");
+            Do("pick Seleccione el dispositivo Impresora");
+            Do("tap Imprimir");
+            var printed = Path.Combine(Environment.GetEnvironmentVariable("FENRETRA_DATA"), "printers", "Impresora.txt");
+            Assert.Contains(heading, File.ReadAllText(printed));
+        }
+
+        [Fact]
+        public void ContingencyGoesWithTheInvoiceFormUntilDisabled()
+        {
+            SignIn();
+            Do("tap add.png");
+            Do("tap information.png");
+            Do("type Número del documento 1-23.45");
+            Do("type Motivo Sin sistema");
+            Assert.StartsWith("== Crear factura ==", Do("tap Activar"));
+            Assert.Contains("[Número del documento]: 12345", Do("tap information.png"));
+            Do("tap Desactivar");
+            Assert.Contains("[Número del documento]: \n", Do("tap information.png"));
+        }
     }
 }
