@@ -98,9 +98,10 @@ namespace Syncfusion.SfDataGrid.XForms.DataPager
                 return;
             }
             this.pageIndex = pageIndex;
-            loaded = true;
             if (onDemandLoading != null)
             {
+                // Paging Source before a handler came does not count as the first on-demand load.
+                loaded = true;
                 onDemandLoading(this, new OnDemandLoadingEventArgs(pageIndex * PageSize, PageSize));
             }
             else
