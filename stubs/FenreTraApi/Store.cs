@@ -93,7 +93,7 @@ namespace FenreTraApi
         {
             string text = c.Q("busqueda") ?? c.Q("search") ?? "";
             var list = items.Where(r => text == "" || r.Properties().Any(p => p.Value.Type == JTokenType.String &&
-                ((string)p.Value).Contains(text, StringComparison.OrdinalIgnoreCase)));
+                ((string)p.Value)?.Contains(text, StringComparison.OrdinalIgnoreCase) == true));
             DateTime? from = c.Date("fechaInicio") ?? c.Date("dateStart") ?? c.Date("dateIn");
             DateTime? to = c.Date("fechaFin") ?? c.Date("dateEnd") ?? c.Date("dateFn");
             if (dateField != null)

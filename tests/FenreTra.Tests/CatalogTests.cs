@@ -135,7 +135,7 @@ namespace FenreTra.Tests
             Do("tap search.png");
             Assert.Contains("2391000000000", Do("select ltvCodeCabys Café"));
             Do("tap \"Buscar actividad económica\"");
-            Assert.Contains("472101", Do("select ltvCodeActivity 472101"));
+            Assert.Contains("472101", Do("select ltvCodeActivity Venta al por menor"));
             Assert.Contains("Té verde 100 g", Alert("tap Guardar", "El producto se creó correctamente."));
             var product = Record("Producto", "codigo", "TE-001");
             Assert.Equal(2500m, (decimal)product["precio"]);
@@ -169,7 +169,7 @@ namespace FenreTra.Tests
             Open("Productos");
             Do("select ltvProducts Agua mineral");
             Do("type \"Ingrese el precio\" 850");
-            Assert.Contains("850.00", Alert("tap \"Guardar cambios\"", "El producto se actualizó correctamente."));
+            Assert.Contains("850,00", Alert("tap \"Guardar cambios\"", "El producto se actualizó correctamente."));
             Assert.Equal(850m, (decimal)Record("Producto", "producto_id", 2)["precio"]);
             Do("select ltvProducts Agua mineral");
             Do("type \"Ingrese el precio\" 800");
@@ -199,7 +199,7 @@ namespace FenreTra.Tests
             Assert.Contains("IVA 4%", Alert("tap add.png", "Los impuestos del producto se actualizaron correctamente."));
             Assert.Equal(new[] { "2", "3" }, ((JArray)Record("Producto", "producto_id", 4)["impuestos"]).Select(t => (string)t));
             Alert("tap add.png", "Este impuesto ya está agregado al producto.");
-            Do("tap ltvTaxes \"IVA 4%\" delete.png");
+            Do("tap ltvTaxes 2 delete.png");
             Alert("answer Sí", "Los impuestos del producto se actualizaron correctamente.");
             Assert.Equal(new[] { "2" }, ((JArray)Record("Producto", "producto_id", 4)["impuestos"]).Select(t => (string)t));
         }

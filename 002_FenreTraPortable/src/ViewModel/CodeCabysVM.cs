@@ -47,7 +47,8 @@ namespace FenreTra.Portable.ViewModel
             {
                 selectCategory1 = value;
                 OnPropertyChanged("SelectCategory1");
-                if(SelectCategory1.categoria != "")
+                // The picker sets null while its list is replaced.
+                if(SelectCategory1 != null && SelectCategory1.categoria != "")
                 {
                     // Not awaited, so the level-2 list shows up after IsVisible is already true.
                     GetListeCategories2(SelectCategory1.codigo,"2");
