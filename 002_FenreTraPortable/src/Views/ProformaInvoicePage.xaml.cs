@@ -77,6 +77,8 @@ namespace FenreTra.Portable.Views
             // without losing the user's place.
             if (count != 0)
             {
+                // The customer and product pages share "buscador": the list takes back its own text.
+                CrossSecureStorage.Current.SetValue("buscador", searchBar.Text?.ToLower() ?? "");
                 int i = dataPager.PageIndex;
                 dataPager.MoveToPage(i);
             }

@@ -104,6 +104,8 @@ namespace FenreTra.Portable.Views
             // current page index reloads that page so status changes made elsewhere are shown.
             if (count != 0)
             {
+                // The customer and product pages share "buscador": the list takes back its own text.
+                CrossSecureStorage.Current.SetValue("buscador", searchBar.Text?.ToLower() ?? "");
                 var index = this.dataPager.PageIndex;
                 this.dataPager.MoveToPage(index);
             }
