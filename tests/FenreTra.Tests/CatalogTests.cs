@@ -109,15 +109,28 @@ namespace FenreTra.Tests
             Assert.Single(Store.All("Contactos").Where(k => Store.Same(k["Cliente_id"], 2)));
         }
 
-        // I1: the search narrows the list.
+        // I1: the search narrows the list, also when a customer has no code (a null text the search once failed on).
         [Fact]
         public void CustomerSearchNarrowsTheList()
         {
+            var other = Store.Add("Cliente", new JObject { ["Cia_id"] = 1, ["Cliente_id"] = 0, ["nombre"] = "Rosa Mora", ["codigo"] = (string)null, ["estado"] = true }, "Cliente_id");
             var screen = Open("Clientes");
             Assert.Contains("María", screen);
             screen = Do("type search sabana");
+            Store.Remove("Cliente", "Cliente_id", other["Cliente_id"]);
             Assert.Contains("Comercial La Sabana", screen);
             Assert.DoesNotContain("María", screen);
+        }
+
+        // Q4: the contacts popup resends a quote to the customer's contacts; the server records the mail.
+        [Fact]
+        public void QuoteIsResentToTheContacts()
+        {
+            Open("Proforma");
+            Do("hold lstProformas María");
+            Assert.Contains("maria.rodriguez@correo.test", Do("tap resend.png"));
+            Assert.DoesNotContain("ContactosCliente", Do("tap Reenviar"));
+            Assert.Contains(Store.All("Correo"), m => (string)m["para"] == "maria.rodriguez@correo.test");
         }
 
         // J3, O9, O10: a new product with its CABYS code and activity picked from the lookups.
@@ -202,6 +215,19 @@ namespace FenreTra.Tests
             Do("tap ltvTaxes 2 delete.png");
             Alert("answer Sí", "Los impuestos del producto se actualizaron correctamente.");
             Assert.Equal(new[] { "2" }, ((JArray)Record("Producto", "producto_id", 4)["impuestos"]).Select(t => (string)t));
+        }
+
+        // O9: a CABYS category narrows the lookup (its picker was left empty by the null it sets while its list changes).
+        [Fact]
+        public void CabysCategoryNarrowsTheLookup()
+        {
+            Open("Productos");
+            Do("tap add.png");
+            Assert.Contains("Productos metálicos", Do("tap \"Buscar código CABYS\""));
+            Assert.Contains("Bebidas", Do("pick codecabys1Picker 2"));
+            var screen = Do("tap search.png");
+            Assert.Contains("Agua mineral embotellada", screen);
+            Assert.DoesNotContain("Computadoras portátiles", screen);
         }
 
         // J1: the search narrows the list.
