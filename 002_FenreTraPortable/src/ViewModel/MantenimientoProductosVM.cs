@@ -189,12 +189,14 @@ namespace FenreTra.Portable.ViewModel
         #region List
         /// <summary>
         /// One page of products; estado 1 active, 0 inactive, 100 all. button1ID numbers the rows
-        /// of the page.
+        /// of the page. The rows' sync icons read AfectaInventarios of this (the paging behavior's)
+        /// instance, so it is read here too.
         /// </summary>
         public async Task<ObservableCollection<Producto>> GetProducts(string busqueda, int cantidad = 5, int indice = 0, int estado = 100)
         {
             try
             {
+                await GetConfiguracionInventarios();
                 var res = await NewProduct().GetProductsPaging(busqueda, cantidad, indice, estado);
                 int buttonId = 0;
                 res.Obj.ForEach(p => p.button1ID = buttonId++);
