@@ -64,23 +64,16 @@ namespace FenreTra.Tests
             Open("Nota de crédito");
             Find("", "Otro tipo de documento");
             Do("tap Agregar cliente");
-            Do("type Buscar Sabana");
-            Do("select ltvCustomers 1");
+            Do("select ltvCustomers Sabana");
             Assert.Contains("entry [Tipo de cambio]: 512,10", Do("pick coinPicker Dólar estadounidense"));
             Do("tap Agregar producto");
-            Do("type Buscar Agua");
-            Do("select ltvProduct 1");
+            Do("select ltvProduct Agua");
             Do("type Cantidad 10");
             Assert.Contains("10 | Agua mineral 600 ml | 1,37 | 13,70", Do("tap Agregar producto"));
             Do("tap Crear documento");
             Do("answer Aceptar");
             var note = Store.All("Document").Last();
             Assert.Equal(("USD", "99", null), ((string)note["Moneda_id"], (string)note["facturaTipo"], note["facturaId"]));
-            // The pickers' search text ("buscador") still filters this list; a new list page drops it.
-            Do("menu");
-            Do("select navigationDrawerList Nota de débito");
-            Do("menu");
-            Do("select navigationDrawerList Nota de crédito");
             Do("select ltvDocuments | " + note["documentoId"] + " | 0 |");
             Assert.Matches(@"\| " + note["documentoId"] + @" \| 0 \| [-0-9]+ \| USD [0-9.]+ \| Aceptado", Do("answer Ejecutar Pendiente"));
         }
