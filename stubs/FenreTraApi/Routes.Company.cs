@@ -70,8 +70,8 @@ namespace FenreTraApi
             Map("Company/GetUbicaciones", c => Reply.Of(Store.All("Ubicacion").Where(u => Store.Same(u["tipo"], c.Q("tipo")) && Store.Same(u["padre_id"], c.Long("padre_id")))
                 .Select(u => new JObject { ["id"] = u["id"], ["nombre"] = u["nombre"] }).ToList()));
 
-            // GET ?identificacion -> Reply<string>: the name registered for that number (companies and customers known here).
-            Map("Company/GetNameTaxpayer", c => Store.All("Company").Concat(Store.All("Cliente")).FirstOrDefault(r => Store.Same(r["identificacion"], c.Q("identificacion")))
+            // GET ?identificacion -> Reply<string>: the name registered for that number (companies, customers and the register of taxpayers).
+            Map("Company/GetNameTaxpayer", c => Store.All("Company").Concat(Store.All("Cliente")).Concat(Store.All("Contribuyente")).FirstOrDefault(r => Store.Same(r["identificacion"], c.Q("identificacion")))
                 is JObject r ? Reply.Of((string)r["nombre"]) : Reply.Fail("Identificación no registrada"));
         }
     }

@@ -93,14 +93,6 @@ namespace FenreTra.Portable.Models
         }
 
         /// <summary>
-        /// The registered name (nombre, identificacionTipo) of the taxpayer with that id; Ok false when unknown.
-        /// </summary>
-        public Task<Reply<Cliente>> GetNameCustomer(string identificacion)
-        {
-            return ServiceClient.Get<Reply<Cliente>>("Cliente/GetNameCustomer", Token, new { identificacion });
-        }
-
-        /// <summary>
         /// The exoneration with that document number (exoneracion_* filled); Ok false when unknown.
         /// </summary>
         public Task<Reply<Cliente>> GetExoneration(string numeroDocumento)

@@ -366,14 +366,14 @@ namespace FenreTra.Portable.ViewModel
             {
                 using (UserDialogs.Instance.Loading(Languages.Searching, null, null, true, MaskType.Black))
                 {
-                    var response = await NewCustomer().GetNameCustomer(Id);
+                    var taxpayer = new Company { Cia_id = long.Parse(Cia_id), Token = CrossSecureStorage.Current.GetValue("tokenFCL") };
+                    var response = await taxpayer.GetNameTaxpayer(Id);
                     if (!response.Ok)
                     {
                         await Application.Current.MainPage.DisplayAlert(Languages.Message, Languages.MessageResponseId, Languages.Accept);
                         return;
                     }
-                    Name = response.Obj.nombre;
-                    SelectTypeId = ListTypeId.FirstOrDefault(t => t.id == response.Obj.identificacionTipo) ?? SelectTypeId;
+                    Name = response.Obj;
                 }
             }
             catch (Exception)
