@@ -98,9 +98,9 @@ namespace Syncfusion.SfDataGrid.XForms.DataPager
                 return;
             }
             this.pageIndex = pageIndex;
-            loaded = true;
             if (onDemandLoading != null)
             {
+                loaded = true;
                 onDemandLoading(this, new OnDemandLoadingEventArgs(pageIndex * PageSize, PageSize));
             }
             else
