@@ -64,8 +64,10 @@ namespace FenreTraApi
                     });
                     return Reply.Of(true);
                 });
-                // GET ?cia_id -> Reply<List<ProductoMoneda>>: the products of the inventory that company draws its stock from.
+                // GET ?cia_id -> Reply<List<ProductoMoneda>>: the products of the inventory that company draws its stock from, less those
+                // its catalogue already has with the same code in the inventory's currency (colones).
                 Map("ConfiguracionInventarios/GetProductosInventarios", c => Cia(c) is JObject cia ? Reply.Of(Of("ProductoInventario", Stock(cia))
+                    .Where(p => !Of("Producto", cia["Cia_id"]).Any(x => Store.Same(x["codigo"], (string)p["codigo"]) && Store.Same(x["moneda_id"], "CRC")))
                     .Select(p => new JObject { ["codigo"] = p["codigo"], ["descripcion"] = p["descripcion"], ["precio_Venta"] = p["precio_Venta"], ["moneda"] = "CRC" }).ToList())
                     : Reply.Fail("La compañía no existe"));
                 // POST [cia, [ProductoMoneda...]] or [cia, ProductoMoneda] -> Reply<bool>: catalogue products made or updated from the inventory's, by code.
