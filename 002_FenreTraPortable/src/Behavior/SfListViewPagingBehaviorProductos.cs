@@ -27,6 +27,8 @@ namespace FenreTra.Portable.Behavior
             listView = bindable.FindByName<SfListView>("ltvProducts");
             dataPager = bindable.FindByName<SfDataPager>("dataPager");
             productViewModel = new MantenimientoProductosVM();
+            // The rows show their inventory icon from this instance's AfectaInventarios.
+            productViewModel.GetConfiguracionInventarios();
             listView.BindingContext = productViewModel;
             dataPager.Source = productViewModel.Products;
             dataPager.OnDemandLoading += DataPager_OnDemandLoading;
