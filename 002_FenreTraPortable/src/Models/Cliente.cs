@@ -91,5 +91,13 @@ namespace FenreTra.Portable.Models
         {
             return ServiceClient.Post<Reply<bool>>("Cliente/DeleteCustomer", Token, null, new { cia_id = Cia_id, cliente_id });
         }
+
+        /// <summary>
+        /// The exoneration with that document number (exoneracion_* filled); Ok false when unknown.
+        /// </summary>
+        public Task<Reply<Cliente>> GetExoneration(string numeroDocumento)
+        {
+            return ServiceClient.Get<Reply<Cliente>>("Cliente/GetExoneration", Token, new { numeroDocumento });
+        }
     }
 }
