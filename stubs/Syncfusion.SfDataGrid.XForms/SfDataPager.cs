@@ -124,8 +124,6 @@ namespace Syncfusion.SfDataGrid.XForms.DataPager
             PageCount = (Rows().Count() + PageSize - 1) / PageSize;
             pageIndex = 0;
             MoveToPage(0);
-            // A Source set before the handler is attached does not count as the first load.
-            loaded = false;
         }
     }
 
