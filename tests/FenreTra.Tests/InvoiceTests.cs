@@ -226,5 +226,53 @@ namespace FenreTra.Tests
             Assert.Equal("3", (string)invoice["DocumentoTipo"]);
             Assert.Equal((string)credit["Clave"], (string)invoice["InformacionReferencia"][0]["numero"]);
         }
+
+        [Fact]
+        public void LineQuantityStockAndCreditDays()
+        {
+            SignIn();
+            int count = Store.All("Factura").Count;
+            Do("tap add.png");
+            Do("tap Agregar cliente");
+            Do("select ltvCustomers María");
+            Do("tap Agregar producto");
+            Do("select ltvProduct Café");
+            Do("type Cantidad 0");
+            Assert.Contains("La cantidad debe ser mayor que cero.", Do("tap Agregar producto"));
+            Do("answer Aceptar");
+            // 40 in stock: more asks first, and No keeps the line out.
+            Do("type Cantidad 50");
+            Assert.Contains("No hay existencias suficientes", Do("tap Agregar producto"));
+            Assert.StartsWith("== Agregar producto ==", Do("tap No"));
+            Do("tap Agregar producto");
+            Assert.Contains("50 | Café sin tostar 1 kg", Do("tap Sí"));
+            Do("pick typePayPicker Crédito");
+            Assert.Contains("Debe ingresar los días de crédito.", Do("tap Crear factura"));
+            Do("answer Aceptar");
+            Assert.Equal(count, Store.All("Factura").Count);
+            Do("type \"Días de crédito\" 30");
+            Do("tap Crear factura");
+            Assert.Equal(30, (int)LastInvoice()["DiasCredito"]);
+        }
+
+        [Fact]
+        public void ServiceChargeFollowsTheLines()
+        {
+            SignIn();
+            NewInvoiceWithLine();
+            Do("tap Agregar producto");
+            Do("tap add.png");
+            Do("tap add.png");
+            Do("pick otherchargesPicker Impuesto de servicio 10%");
+            Do("type Ingrese el detalle Servicio");
+            Do("tap Guardar cargo");
+            Assert.Contains("label: 80,00", Do("tap Cerrar"));
+            Do("select lvtProducts Agua");
+            Do("type Cantidad 2");
+            // 10% of 1600, and 1600 + 208 tax + 160.
+            var screen = Do("tap Editar producto");
+            Assert.Contains("label: 160,00", screen);
+            Assert.Contains("label: 1968,00", screen);
+        }
     }
 }
