@@ -5,25 +5,12 @@ using System.Threading.Tasks;
 namespace FenreTra.Portable.Models
 {
     /// <summary>
-    /// Electronic ticket as the server lists it (same row fields as Factura), and the client of
-    /// the ticket routes.
+    /// Electronic ticket as the server lists it: the fields of an invoice (its customer, lines and
+    /// payments travel with it to the detail popup and the editors), and the client of the ticket
+    /// routes.
     /// </summary>
-    public class Tiquete
+    public class Tiquete : Factura
     {
-        public long Cia_id { get; set; }
-        public string Token { get; set; }
-        public long FacturaId { get; set; }
-        public long Cliente_id { get; set; }
-        public string ClienteNombre { get; set; }
-        public string ClienteIdentificacion { get; set; }
-        public DateTime FechaRegistro { get; set; }
-        public string TotalShow { get; set; }
-        public int Estado { get; set; }
-        public string NombreEstado { get; set; }
-        public string Sucursal_id { get; set; }
-        public string Terminal_id { get; set; }
-        public string Serie_id { get; set; }
-
         /// <summary>
         /// Tickets registered between the dates; estado 0 is every state, search matches the
         /// number, customer name or identification.
