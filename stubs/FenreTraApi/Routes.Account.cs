@@ -74,9 +74,10 @@ namespace FenreTraApi
                 // GET ?busqueda&cantidad&indice -> a page of the account's companies.
                 Map("Company/GetListCompanies", c => Store.Page(c, Store.All("Company").Where(r => Store.Same(r["cta_id"], (string)c.Session.Cuenta["cta_id"]))));
 
-                // GET ?cia_id -> Reply<bool>: whether the company has its inventories configured.
+                // GET ?cia_id -> Reply<bool>: whether the company works with the inventory system (a configuration or warehouses
+                // of its own), so that a deleted configuration can be made again.
                 Map("Company/GetConfirmacionInventarios", c => AccountCompany(c, c.Q("cia_id")) == null ? Reply.Fail("La compañía no existe")
-                    : Reply.Of(Store.All("ConfiguracionInventarios").Any(r => Store.Same(r["Cia_id"], c.Q("cia_id")))));
+                    : Reply.Of(new[] { "ConfiguracionInventarios", "Bodega" }.Any(k => Store.All(k).Any(r => Store.Same(r["Cia_id"], c.Q("cia_id"))))));
 
                 // POST ModelEditFormat {cia_Id, selectCia_Id, logo} -> Reply<bool>: the logo of that company.
                 Map("Company/PostFormat", c =>

@@ -94,10 +94,10 @@ namespace FenreTra.Tests
         }
 
         [Fact]
-        public void InventoryConfigurationDeletedThenNeedsWarehouseAndSupplier()
+        public void InventoryConfigurationDeletedThenMadeAgainAfterRepeatedCodes()
         {
             long cia = NewAccount();
-            Inventory(cia);
+            Inventory(cia, "DUP", "dup");
             Tab("Inventarios");
             var screen = Do("tap Eliminar");
             Assert.Null(Config(cia));
@@ -108,7 +108,19 @@ namespace FenreTra.Tests
             Said(Do("tap Guardar datos"), "Seleccione la bodega");
             Do("pick Seleccione la bodega Bodega norte");
             Said(Do("tap Guardar datos"), "Seleccione el proveedor");
+            Do("back");
+            Do("tap ltvCompanies 1 edit.png");
+            Do("tap Inventarios");
+            Do("check afectaInventariosSwitch");
+            Do("tap picker.png");
+            Do("tap ltvModalCompanies 1 go.png");
+            Do("pick Seleccione la bodega Bodega norte");
+            Do("tap btnProvider");
+            Do("select ltvProvider 1");
+            Assert.Contains("== Inventarios ==", Do("tap Guardar datos"));
             Assert.Null(Config(cia));
+            Said(Do("tap Aceptar"), "La configuración de inventarios se guardó correctamente.");
+            Assert.Equal(1, (long)Config(cia)["id_Proveedor"]);
         }
 
         [Fact]
