@@ -100,6 +100,7 @@ namespace Syncfusion.SfDataGrid.XForms.DataPager
             this.pageIndex = pageIndex;
             if (onDemandLoading != null)
             {
+                // Paging Source before a handler came does not count as the first on-demand load.
                 loaded = true;
                 onDemandLoading(this, new OnDemandLoadingEventArgs(pageIndex * PageSize, PageSize));
             }
@@ -123,6 +124,8 @@ namespace Syncfusion.SfDataGrid.XForms.DataPager
             PageCount = (Rows().Count() + PageSize - 1) / PageSize;
             pageIndex = 0;
             MoveToPage(0);
+            // A Source set before the handler is attached does not count as the first load.
+            loaded = false;
         }
     }
 

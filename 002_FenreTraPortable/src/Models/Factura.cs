@@ -44,6 +44,10 @@ namespace FenreTra.Portable.Models
         public string Sucursal_id { get; set; }
         public string Terminal_id { get; set; }
         public string Serie_id { get; set; }
+        /// <summary>
+        /// What a credit invoice still owes (Document.FindDocument).
+        /// </summary>
+        public decimal Saldo { get; set; }
         public Cliente gen_cliente { get; set; }
         public List<FacturaDetalle> doc_facturaDetalle { get; set; }
         public List<FacturaFormaPago> doc_facturaFormaPago { get; set; }
@@ -84,6 +88,14 @@ namespace FenreTra.Portable.Models
         public Task<byte[]> GetReportPDFFormat(string emails, long idDocumento, string formato, string serie, string sucursal, string terminal, bool enviarCorreo)
         {
             return ServiceClient.GetBytes("Factura/GetReportPDFFormat", Token, new { cia_id = Cia_id, emails, idDocumento, formato, serie, sucursal, terminal, enviarCorreo });
+        }
+
+        /// <summary>
+        /// The XML of an invoice, ticket or note (tipo FC, TQ, NC, ND), or Hacienda's answer to it.
+        /// </summary>
+        public Task<byte[]> GetXML(string tipo, long idDocumento, bool respuesta)
+        {
+            return ServiceClient.GetBytes("Factura/GetXML", Token, new { cia_id = Cia_id, tipo, idDocumento, respuesta });
         }
 
         /// <summary>
