@@ -128,7 +128,7 @@ namespace FenreTra.Tests
         {
             Open("Proforma");
             Do("hold lstProformas María");
-            Assert.Contains("maria.rodriguez@correo.test", Do("tap resend.png"));
+            Assert.Contains("maria.rodriguez@correo.test", Do("tap imgResend"));
             Assert.DoesNotContain("ContactosCliente", Do("tap Reenviar"));
             Assert.Contains(Store.All("Correo"), m => (string)m["para"] == "maria.rodriguez@correo.test");
         }
