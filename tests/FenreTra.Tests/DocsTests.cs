@@ -7,17 +7,31 @@ using Xunit;
 namespace FenreTra.Tests
 {
     [Collection("server")]
-    public class DocsTests : AppTest
+    public class DocsTests : AppTest, IDisposable
     {
+        static readonly (string name, string id)[] Lists = { ("Tiquete", "FacturaId"), ("Factura", "FacturaId"), ("Proforma", "proformaEncabezado_id") };
+        readonly List<JObject> seen = Lists.SelectMany(l => Store.All(l.name)).ToList();
+
         public DocsTests(ServerFixture server) : base(server)
         {
+        }
+
+        // What a test added goes again, so that other tests find the seeded documents on the lists' first pages.
+        void IDisposable.Dispose()
+        {
+            foreach (var (name, id) in Lists)
+            {
+                foreach (var added in Store.All(name).Except(seen))
+                {
+                    Store.Remove(name, id, (long)added[id]);
+                }
+            }
+            Dispose();
         }
 
         string Open(string item)
         {
             SignIn();
-            // What Languages' static constructor writes on every launch of the app, here once per test process.
-            Plugin.SecureStorage.CrossSecureStorage.Current.SetValue("Language", System.Globalization.CultureInfo.CurrentCulture.Name);
             Do("menu");
             return Do("select navigationDrawerList " + item);
         }
@@ -123,7 +137,7 @@ namespace FenreTra.Tests
             Assert.Contains("| Aceptado", Do("answer Ejecutar Pendiente").Split('\n').Single(l => l.Contains("Zeta Pendiente")));
         }
 
-        // D3: holding an issued ticket opens its detail popup; Convert opens the invoice form.
+        // D3: holding an issued ticket opens its detail popup; Clone opens the ticket form filled from it.
         [Fact]
         public void IssuedTicketOpensItsDetail()
         {
@@ -134,7 +148,9 @@ namespace FenreTra.Tests
             {
                 Assert.Contains(action, popup);
             }
-            Assert.StartsWith("== Crear factura ==", Do("tap convert.png"));
+            var form = Do("tap clone.png");
+            Assert.StartsWith("== Crear tiquete ==", form);
+            Assert.Contains("1 rows\n  1. 2 | Agua mineral 600 ml", form);
         }
 
         // G3: a proforma with two lines is saved and listed.
