@@ -102,7 +102,9 @@ namespace FenreTra.Tests
             var screen = Do("tap resend.png");
             Assert.Contains("compras@lasabana.test", screen);
             Assert.Contains("facturacion@lasabana.test", screen);
-            Do("back");
+            int mails = Store.All("Correo").Count;
+            Assert.DoesNotContain("ContactosCliente", Do("tap Reenviar"));
+            Assert.Contains("compras@lasabana.test", (string)Store.All("Correo")[mails]["para"]);
 
             Do("hold lstFacturas 1");
             Do("tap printerc.png");

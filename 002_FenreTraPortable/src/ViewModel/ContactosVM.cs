@@ -126,8 +126,9 @@ namespace FenreTra.Portable.ViewModel
         }
 
         /// <summary>
-        /// Sends the receipt stored under "getDocument" or the quote under "dataDocument" to every
-        /// contact, in the format chosen in the settings.
+        /// Sends the document of kind "resendDocument" (an invoice, ticket or note under "dataDocument",
+        /// the receipt under "getDocument", else the quote under "dataDocument") to every contact, in
+        /// the format chosen in the settings.
         /// </summary>
         async void ResendDocument()
         {
@@ -138,7 +139,20 @@ namespace FenreTra.Portable.ViewModel
                 {
                     string token = CrossSecureStorage.Current.GetValue("tokenFCL");
                     byte[] response;
-                    if (CrossSecureStorage.Current.GetValue("resendDocument") == "Recibo")
+                    string kind = CrossSecureStorage.Current.GetValue("resendDocument");
+                    if (kind == "Factura" || kind == "Tiquete")
+                    {
+                        var invoice = JsonConvert.DeserializeObject<Factura>(CrossSecureStorage.Current.GetValue("dataDocument"));
+                        var factura = new Factura { Cia_id = long.Parse(Cia_id), Token = token };
+                        response = await factura.GetReportPDFFormat(emails, invoice.FacturaId, kind == "Factura" ? Format("SelectedFormatInvoice", "ReporteFactura2") : Format("SelectedFormatTicket", "ReporteTiquetePos"), invoice.Serie_id, invoice.Sucursal_id, invoice.Terminal_id, true);
+                    }
+                    else if (kind == "Nota Credito" || kind == "Nota Debito")
+                    {
+                        var note = JsonConvert.DeserializeObject<Document>(CrossSecureStorage.Current.GetValue("dataDocument"));
+                        var document = new Document { Cia_id = long.Parse(Cia_id), Token = token };
+                        response = await document.GetReportPDFFormat(emails, note.documentoId, kind == "Nota Credito" ? Format("SelectedFormatCreditNote", "ReporteNotaCredito2") : Format("SelectedFormatDebitNote", "ReporteNotaDebito2"), note.Serie_id, note.Sucursal_id, note.Terminal_id, note.Tipo, true);
+                    }
+                    else if (kind == "Recibo")
                     {
                         var receipt = JsonConvert.DeserializeObject<Document>(CrossSecureStorage.Current.GetValue("getDocument"));
                         var document = new Document { Cia_id = long.Parse(Cia_id), Token = token };
