@@ -102,7 +102,8 @@ namespace FenreTra.Tests
             var screen = Do("tap resend.png");
             Assert.Contains("compras@lasabana.test", screen);
             Assert.Contains("facturacion@lasabana.test", screen);
-            Do("back");
+            Assert.StartsWith("== Facturas ==", Do("tap Reenviar"));
+            Assert.Equal("compras@lasabana.test;facturacion@lasabana.test", (string)Store.All("Correo").Last()["para"]);
 
             Do("hold lstFacturas 1");
             Do("tap printerc.png");

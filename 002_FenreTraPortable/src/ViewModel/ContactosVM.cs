@@ -137,8 +137,22 @@ namespace FenreTra.Portable.ViewModel
                 using (UserDialogs.Instance.Loading(Languages.Sending, null, null, true, MaskType.Black))
                 {
                     string token = CrossSecureStorage.Current.GetValue("tokenFCL");
+                    string kind = CrossSecureStorage.Current.GetValue("resendDocument");
                     byte[] response;
-                    if (CrossSecureStorage.Current.GetValue("resendDocument") == "Recibo")
+                    // Invoices and tickets, and credit and debit notes, from the detail popup (DetailDocumentVM).
+                    if (kind == "Factura" || kind == "Tiquete")
+                    {
+                        var sale = JsonConvert.DeserializeObject<Factura>(CrossSecureStorage.Current.GetValue("dataDocument"));
+                        var invoice = new Factura { Cia_id = long.Parse(Cia_id), Token = token };
+                        response = await invoice.GetReportPDFFormat(emails, sale.FacturaId, kind == "Factura" ? Format("SelectedFormatInvoice", "ReporteFactura2") : Format("SelectedFormatTicket", "ReporteTiquetePos"), sale.Serie_id, sale.Sucursal_id, sale.Terminal_id, true);
+                    }
+                    else if (kind == "Nota Credito" || kind == "Nota Debito")
+                    {
+                        var note = JsonConvert.DeserializeObject<Document>(CrossSecureStorage.Current.GetValue("dataDocument"));
+                        var document = new Document { Cia_id = long.Parse(Cia_id), Token = token };
+                        response = await document.GetReportPDFFormat(emails, note.documentoId, kind == "Nota Credito" ? Format("SelectedFormatCreditNote", "ReporteNotaCredito2") : Format("SelectedFormatDebitNote", "ReporteNotaDebito2"), note.Serie_id, note.Sucursal_id, note.Terminal_id, note.Tipo, true);
+                    }
+                    else if (kind == "Recibo")
                     {
                         var receipt = JsonConvert.DeserializeObject<Document>(CrossSecureStorage.Current.GetValue("getDocument"));
                         var document = new Document { Cia_id = long.Parse(Cia_id), Token = token };
