@@ -102,9 +102,8 @@ namespace FenreTra.Tests
             var screen = Do("tap resend.png");
             Assert.Contains("compras@lasabana.test", screen);
             Assert.Contains("facturacion@lasabana.test", screen);
-            int mails = Store.All("Correo").Count;
-            Assert.DoesNotContain("ContactosCliente", Do("tap Reenviar"));
-            Assert.Contains("compras@lasabana.test", (string)Store.All("Correo")[mails]["para"]);
+            Assert.StartsWith("== Facturas ==", Do("tap Reenviar"));
+            Assert.Equal("compras@lasabana.test;facturacion@lasabana.test", (string)Store.All("Correo").Last()["para"]);
 
             Do("hold lstFacturas 1");
             Do("tap printerc.png");

@@ -126,9 +126,8 @@ namespace FenreTra.Portable.ViewModel
         }
 
         /// <summary>
-        /// Sends the document of kind "resendDocument" (an invoice, ticket or note under "dataDocument",
-        /// the receipt under "getDocument", else the quote under "dataDocument") to every contact, in
-        /// the format chosen in the settings.
+        /// Sends the receipt stored under "getDocument" or the quote under "dataDocument" to every
+        /// contact, in the format chosen in the settings.
         /// </summary>
         async void ResendDocument()
         {
@@ -138,13 +137,14 @@ namespace FenreTra.Portable.ViewModel
                 using (UserDialogs.Instance.Loading(Languages.Sending, null, null, true, MaskType.Black))
                 {
                     string token = CrossSecureStorage.Current.GetValue("tokenFCL");
-                    byte[] response;
                     string kind = CrossSecureStorage.Current.GetValue("resendDocument");
+                    byte[] response;
+                    // Invoices and tickets, and credit and debit notes, from the detail popup (DetailDocumentVM).
                     if (kind == "Factura" || kind == "Tiquete")
                     {
-                        var invoice = JsonConvert.DeserializeObject<Factura>(CrossSecureStorage.Current.GetValue("dataDocument"));
-                        var factura = new Factura { Cia_id = long.Parse(Cia_id), Token = token };
-                        response = await factura.GetReportPDFFormat(emails, invoice.FacturaId, kind == "Factura" ? Format("SelectedFormatInvoice", "ReporteFactura2") : Format("SelectedFormatTicket", "ReporteTiquetePos"), invoice.Serie_id, invoice.Sucursal_id, invoice.Terminal_id, true);
+                        var sale = JsonConvert.DeserializeObject<Factura>(CrossSecureStorage.Current.GetValue("dataDocument"));
+                        var invoice = new Factura { Cia_id = long.Parse(Cia_id), Token = token };
+                        response = await invoice.GetReportPDFFormat(emails, sale.FacturaId, kind == "Factura" ? Format("SelectedFormatInvoice", "ReporteFactura2") : Format("SelectedFormatTicket", "ReporteTiquetePos"), sale.Serie_id, sale.Sucursal_id, sale.Terminal_id, true);
                     }
                     else if (kind == "Nota Credito" || kind == "Nota Debito")
                     {
