@@ -100,7 +100,7 @@ namespace FenreTraApi
                     if (doc == null) return null;
                     doc["Cia_id"] = c.Cia;
                     Totals(doc);
-                    return Convert.ToBase64String(Pdf.Lines("Vista previa de factura", Lines(doc, null)));
+                    return Convert.ToBase64String(Pdf.Lines("Vista previa de factura", Lines(doc, (string)((JArray)c.Body)[5])));
                 });
 
                 // GET idDocumento (an invoice or ticket), serie, sucursal, terminal, formato -> PDF.

@@ -266,6 +266,39 @@ namespace FenreTra.Tests
         }
 
         [Fact]
+        public void InvoiceFormatsFromSettingsUsedByPreviewAndIssuedInvoice()
+        {
+            long cia = NewAccount();
+            foreach (var (kind, field, name) in new[] { ("Cliente", "Cliente_id", "María Rodríguez Mora"), ("Producto", "producto_id", "Agua mineral 600 ml"), ("CodeActivity", "actividad_id", null) })
+            {
+                var copy = (JObject)Store.All(kind).First(r => Store.Same(r["Cia_id"], 1) && (name == null || Store.Same(r["nombre"], name))).DeepClone();
+                copy["Cia_id"] = cia;
+                copy[field] = 0;
+                Store.Add(kind, copy, field);
+            }
+            Open("Configuración");
+            Do("check Punto de venta");
+            Do("pick Seleccione la plantilla de factura Punto de Venta");
+            Said(Do("tap Guardar"), "Los formatos se guardaron correctamente.");
+            Open("Facturas");
+            Do("tap add.png");
+            Do("tap Agregar cliente");
+            Do("select ltvCustomers María");
+            Do("tap Agregar producto");
+            Do("select ltvProduct Agua");
+            Do("tap Agregar producto");
+            var screen = Do("tap Vista previa del formato");
+            Assert.Contains("TOTAL", screen);
+            Assert.DoesNotContain("Correo:", screen);
+            Do("back");
+            Do("tap Crear factura");
+            Do("answer Aceptar");
+            screen = Do("answer Aceptar");
+            Assert.Contains("TOTAL", screen);
+            Assert.DoesNotContain("Correo:", screen);
+        }
+
+        [Fact]
         public void CompanyCreatedAndListed()
         {
             NewAccount();
