@@ -150,27 +150,6 @@ namespace FenreTraApi
                 }
                 return Reply.Of(true);
             }
-
-            /// <summary>
-            /// Takes the lines' quantities (each {producto_id, cantidad}) from warehouse idBodega of the inventory the caller's
-            /// company draws from, when its configuration affects the inventory (for issuing documents).
-            /// </summary>
-            internal static void Rebajar(Call c, long idBodega, IEnumerable<JObject> lineas)
-            {
-                var cia = c.Company;
-                if ((bool?)Config(c.Cia)?["afectaInventarios"] != true) return;
-                lock (Store.Sync)
-                {
-                    foreach (var l in lineas)
-                    {
-                        string codigo = (string)Store.Find("Producto", "producto_id", (string)l["producto_id"])?["codigo"];
-                        var inv = Of("ProductoInventario", Stock(cia)).FirstOrDefault(p => Store.Same(p["codigo"], codigo));
-                        if (inv == null) continue;
-                        var existencias = (JObject)inv["existencias"];
-                        existencias[idBodega.ToString()] = ((decimal?)existencias[idBodega.ToString()] ?? 0) - Number(l["cantidad"]);
-                    }
-                }
-            }
         }
     }
 }
