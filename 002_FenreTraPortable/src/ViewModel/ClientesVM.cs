@@ -70,19 +70,75 @@ namespace FenreTra.Portable.ViewModel
         }
 
         string code, name, id, phones, email, address;
-        public string Code { get { return code; } set { code = value; OnPropertyChanged(nameof(Code)); } }
-        public string Name { get { return name; } set { name = value; OnPropertyChanged(nameof(Name)); } }
-        public string Id { get { return id; } set { id = value; OnPropertyChanged(nameof(Id)); } }
-        public string Phones { get { return phones; } set { phones = value; OnPropertyChanged(nameof(Phones)); } }
-        public string Email { get { return email; } set { email = value; OnPropertyChanged(nameof(Email)); } }
-        public string Address { get { return address; } set { address = value; OnPropertyChanged(nameof(Address)); } }
+        public string Code
+        {
+            get { return code; }
+            set
+            {
+                code = value;
+                OnPropertyChanged(nameof(Code));
+            }
+        }
+        public string Name
+        {
+            get { return name; }
+            set
+            {
+                name = value;
+                OnPropertyChanged(nameof(Name));
+            }
+        }
+        public string Id
+        {
+            get { return id; }
+            set
+            {
+                id = value;
+                OnPropertyChanged(nameof(Id));
+            }
+        }
+        public string Phones
+        {
+            get { return phones; }
+            set
+            {
+                phones = value;
+                OnPropertyChanged(nameof(Phones));
+            }
+        }
+        public string Email
+        {
+            get { return email; }
+            set
+            {
+                email = value;
+                OnPropertyChanged(nameof(Email));
+            }
+        }
+        public string Address
+        {
+            get { return address; }
+            set
+            {
+                address = value;
+                OnPropertyChanged(nameof(Address));
+            }
+        }
 
         /// <summary>
         /// Name of the chosen price list; its id is kept in precio_id.
         /// </summary>
         string categoryPrice;
         long? precio_id;
-        public string CategoryPrice { get { return categoryPrice; } set { categoryPrice = value; OnPropertyChanged(nameof(CategoryPrice)); } }
+        public string CategoryPrice
+        {
+            get { return categoryPrice; }
+            set
+            {
+                categoryPrice = value;
+                OnPropertyChanged(nameof(CategoryPrice));
+            }
+        }
 
         public ObservableCollection<TipoId> ListTypeId { get; set; }
 
@@ -103,31 +159,127 @@ namespace FenreTra.Portable.ViewModel
         }
 
         int maxLengthId = 20;
-        public int MaxLengthId { get { return maxLengthId; } set { maxLengthId = value; OnPropertyChanged(nameof(MaxLengthId)); } }
+        public int MaxLengthId
+        {
+            get { return maxLengthId; }
+            set
+            {
+                maxLengthId = value;
+                OnPropertyChanged(nameof(MaxLengthId));
+            }
+        }
 
         Keyboard keyboardType = Keyboard.Default;
-        public Keyboard KeyboardType { get { return keyboardType; } set { keyboardType = value; OnPropertyChanged(nameof(KeyboardType)); } }
+        public Keyboard KeyboardType
+        {
+            get { return keyboardType; }
+            set
+            {
+                keyboardType = value;
+                OnPropertyChanged(nameof(KeyboardType));
+            }
+        }
 
         bool isCheckedNone = true, isCheckedPorcent, isVisibleExoneration;
-        public bool IsCheckedNone { get { return isCheckedNone; } set { isCheckedNone = value; OnPropertyChanged(nameof(IsCheckedNone)); } }
-        public bool IsCheckedPorcent { get { return isCheckedPorcent; } set { isCheckedPorcent = value; OnPropertyChanged(nameof(IsCheckedPorcent)); } }
-        public bool IsVisibleExoneration { get { return isVisibleExoneration; } set { isVisibleExoneration = value; OnPropertyChanged(nameof(IsVisibleExoneration)); } }
+        public bool IsCheckedNone
+        {
+            get { return isCheckedNone; }
+            set
+            {
+                isCheckedNone = value;
+                OnPropertyChanged(nameof(IsCheckedNone));
+            }
+        }
+        public bool IsCheckedPorcent
+        {
+            get { return isCheckedPorcent; }
+            set
+            {
+                isCheckedPorcent = value;
+                OnPropertyChanged(nameof(IsCheckedPorcent));
+            }
+        }
+        public bool IsVisibleExoneration
+        {
+            get { return isVisibleExoneration; }
+            set
+            {
+                isVisibleExoneration = value;
+                OnPropertyChanged(nameof(IsVisibleExoneration));
+            }
+        }
 
         public ObservableCollection<TipoId> ListExonerationType { get; set; }
 
         TipoId selectExonerationType;
         int selectExonerationTypeIndex;
-        public TipoId SelectExonerationType { get { return selectExonerationType; } set { selectExonerationType = value; OnPropertyChanged(nameof(SelectExonerationType)); } }
-        public int SelectExonerationTypeIndex { get { return selectExonerationTypeIndex; } set { selectExonerationTypeIndex = value; OnPropertyChanged(nameof(SelectExonerationTypeIndex)); } }
+        public TipoId SelectExonerationType
+        {
+            get { return selectExonerationType; }
+            set
+            {
+                selectExonerationType = value;
+                OnPropertyChanged(nameof(SelectExonerationType));
+            }
+        }
+        public int SelectExonerationTypeIndex
+        {
+            get { return selectExonerationTypeIndex; }
+            set
+            {
+                selectExonerationTypeIndex = value;
+                OnPropertyChanged(nameof(SelectExonerationTypeIndex));
+            }
+        }
 
         string documentNumber, exonerationInstitution, numberPercent;
-        public string DocumentNumber { get { return documentNumber; } set { documentNumber = value; OnPropertyChanged(nameof(DocumentNumber)); } }
-        public string ExonerationInstitution { get { return exonerationInstitution; } set { exonerationInstitution = value; OnPropertyChanged(nameof(ExonerationInstitution)); } }
-        public string NumberPercent { get { return numberPercent; } set { numberPercent = value; OnPropertyChanged(nameof(NumberPercent)); } }
+        public string DocumentNumber
+        {
+            get { return documentNumber; }
+            set
+            {
+                documentNumber = value;
+                OnPropertyChanged(nameof(DocumentNumber));
+            }
+        }
+        public string ExonerationInstitution
+        {
+            get { return exonerationInstitution; }
+            set
+            {
+                exonerationInstitution = value;
+                OnPropertyChanged(nameof(ExonerationInstitution));
+            }
+        }
+        public string NumberPercent
+        {
+            get { return numberPercent; }
+            set
+            {
+                numberPercent = value;
+                OnPropertyChanged(nameof(NumberPercent));
+            }
+        }
 
         DateTime minDate, dateExoneration = DateTime.Today;
-        public DateTime MinDate { get { return minDate; } set { minDate = value; OnPropertyChanged(nameof(MinDate)); } }
-        public DateTime DateExoneration { get { return dateExoneration; } set { dateExoneration = value; OnPropertyChanged(nameof(DateExoneration)); } }
+        public DateTime MinDate
+        {
+            get { return minDate; }
+            set
+            {
+                minDate = value;
+                OnPropertyChanged(nameof(MinDate));
+            }
+        }
+        public DateTime DateExoneration
+        {
+            get { return dateExoneration; }
+            set
+            {
+                dateExoneration = value;
+                OnPropertyChanged(nameof(DateExoneration));
+            }
+        }
         #endregion
 
         #region Commands

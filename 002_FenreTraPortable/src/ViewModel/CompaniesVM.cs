@@ -21,20 +21,92 @@ namespace FenreTra.Portable.ViewModel
     {
         #region Properties
         decimal records;
-        public decimal Records { get { return records; } set { records = value; OnPropertyChanged("Records"); } }
+        public decimal Records
+        {
+            get { return records; }
+            set
+            {
+                records = value;
+                OnPropertyChanged("Records");
+            }
+        }
         public bool IsBelsalia => Configuracion.appName == "belsalia";
         public string Logo { get; set; }
         string exportInvoice;
-        public string ExportInvoice { get { return exportInvoice; } set { exportInvoice = value; OnPropertyChanged("ExportInvoice"); } }
+        public string ExportInvoice
+        {
+            get { return exportInvoice; }
+            set
+            {
+                exportInvoice = value;
+                OnPropertyChanged("ExportInvoice");
+            }
+        }
 
         string name, fantasy, id, phone, mail, web, addr;
-        public string Name { get { return name; } set { name = value; OnPropertyChanged("Name"); } }
-        public string nameFantasy { get { return fantasy; } set { fantasy = value; OnPropertyChanged("nameFantasy"); } }
-        public string Id { get { return id; } set { id = value; OnPropertyChanged("Id"); } }
-        public string Phone { get { return phone; } set { phone = value; OnPropertyChanged("Phone"); } }
-        public string email { get { return mail; } set { mail = value; OnPropertyChanged("email"); } }
-        public string webSite { get { return web; } set { web = value; OnPropertyChanged("webSite"); } }
-        public string address { get { return addr; } set { addr = value; OnPropertyChanged("address"); } }
+        public string Name
+        {
+            get { return name; }
+            set
+            {
+                name = value;
+                OnPropertyChanged("Name");
+            }
+        }
+        public string nameFantasy
+        {
+            get { return fantasy; }
+            set
+            {
+                fantasy = value;
+                OnPropertyChanged("nameFantasy");
+            }
+        }
+        public string Id
+        {
+            get { return id; }
+            set
+            {
+                id = value;
+                OnPropertyChanged("Id");
+            }
+        }
+        public string Phone
+        {
+            get { return phone; }
+            set
+            {
+                phone = value;
+                OnPropertyChanged("Phone");
+            }
+        }
+        public string email
+        {
+            get { return mail; }
+            set
+            {
+                mail = value;
+                OnPropertyChanged("email");
+            }
+        }
+        public string webSite
+        {
+            get { return web; }
+            set
+            {
+                web = value;
+                OnPropertyChanged("webSite");
+            }
+        }
+        public string address
+        {
+            get { return addr; }
+            set
+            {
+                addr = value;
+                OnPropertyChanged("address");
+            }
+        }
 
         public ObservableCollection<TipoId> ListTypeId { get; set; }
         TipoId selectTypeId;
@@ -54,28 +126,144 @@ namespace FenreTra.Portable.ViewModel
             }
         }
         int maxLengthId = 10;
-        public int MaxLengthId { get { return maxLengthId; } set { maxLengthId = value; OnPropertyChanged("MaxLengthId"); } }
+        public int MaxLengthId
+        {
+            get { return maxLengthId; }
+            set
+            {
+                maxLengthId = value;
+                OnPropertyChanged("MaxLengthId");
+            }
+        }
         Keyboard keyboardType = Keyboard.Numeric;
-        public Keyboard KeyboardType { get { return keyboardType; } set { keyboardType = value; OnPropertyChanged("KeyboardType"); } }
+        public Keyboard KeyboardType
+        {
+            get { return keyboardType; }
+            set
+            {
+                keyboardType = value;
+                OnPropertyChanged("KeyboardType");
+            }
+        }
 
         ObservableCollection<Moneda> listConis;
-        public ObservableCollection<Moneda> ListConis { get { return listConis; } set { listConis = value; OnPropertyChanged("ListConis"); } }
+        public ObservableCollection<Moneda> ListConis
+        {
+            get { return listConis; }
+            set
+            {
+                listConis = value;
+                OnPropertyChanged("ListConis");
+            }
+        }
         Moneda selectCoin;
-        public Moneda SelectCoin { get { return selectCoin; } set { selectCoin = value; OnPropertyChanged("SelectCoin"); } }
+        public Moneda SelectCoin
+        {
+            get { return selectCoin; }
+            set
+            {
+                selectCoin = value;
+                OnPropertyChanged("SelectCoin");
+            }
+        }
 
         // Address: each choice loads the places inside it.
         ObservableCollection<Ubicacion> countries, provinces, cantons, districts, neighborhoods;
         Ubicacion country, province, canton, district, neighborhood;
-        public ObservableCollection<Ubicacion> ListCountries { get { return countries; } set { countries = value; OnPropertyChanged("ListCountries"); } }
-        public ObservableCollection<Ubicacion> ListProvinces { get { return provinces; } set { provinces = value; OnPropertyChanged("ListProvinces"); } }
-        public ObservableCollection<Ubicacion> ListCanton { get { return cantons; } set { cantons = value; OnPropertyChanged("ListCanton"); } }
-        public ObservableCollection<Ubicacion> ListDistricts { get { return districts; } set { districts = value; OnPropertyChanged("ListDistricts"); } }
-        public ObservableCollection<Ubicacion> ListNeighborhood { get { return neighborhoods; } set { neighborhoods = value; OnPropertyChanged("ListNeighborhood"); } }
-        public Ubicacion SelectCountry { get { return country; } set { country = value; OnPropertyChanged("SelectCountry"); LoadPlaces(value, "provincia", l => ListProvinces = l); } }
-        public Ubicacion SelectProvince { get { return province; } set { province = value; OnPropertyChanged("SelectProvince"); LoadPlaces(value, "canton", l => ListCanton = l); } }
-        public Ubicacion SelectCanton { get { return canton; } set { canton = value; OnPropertyChanged("SelectCanton"); LoadPlaces(value, "distrito", l => ListDistricts = l); } }
-        public Ubicacion SelectDistrict { get { return district; } set { district = value; OnPropertyChanged("SelectDistrict"); LoadPlaces(value, "barrio", l => ListNeighborhood = l); } }
-        public Ubicacion SelectNeighborhood { get { return neighborhood; } set { neighborhood = value; OnPropertyChanged("SelectNeighborhood"); } }
+        public ObservableCollection<Ubicacion> ListCountries
+        {
+            get { return countries; }
+            set
+            {
+                countries = value;
+                OnPropertyChanged("ListCountries");
+            }
+        }
+        public ObservableCollection<Ubicacion> ListProvinces
+        {
+            get { return provinces; }
+            set
+            {
+                provinces = value;
+                OnPropertyChanged("ListProvinces");
+            }
+        }
+        public ObservableCollection<Ubicacion> ListCanton
+        {
+            get { return cantons; }
+            set
+            {
+                cantons = value;
+                OnPropertyChanged("ListCanton");
+            }
+        }
+        public ObservableCollection<Ubicacion> ListDistricts
+        {
+            get { return districts; }
+            set
+            {
+                districts = value;
+                OnPropertyChanged("ListDistricts");
+            }
+        }
+        public ObservableCollection<Ubicacion> ListNeighborhood
+        {
+            get { return neighborhoods; }
+            set
+            {
+                neighborhoods = value;
+                OnPropertyChanged("ListNeighborhood");
+            }
+        }
+        public Ubicacion SelectCountry
+        {
+            get { return country; }
+            set
+            {
+                country = value;
+                OnPropertyChanged("SelectCountry");
+                LoadPlaces(value, "provincia", l => ListProvinces = l);
+            }
+        }
+        public Ubicacion SelectProvince
+        {
+            get { return province; }
+            set
+            {
+                province = value;
+                OnPropertyChanged("SelectProvince");
+                LoadPlaces(value, "canton", l => ListCanton = l);
+            }
+        }
+        public Ubicacion SelectCanton
+        {
+            get { return canton; }
+            set
+            {
+                canton = value;
+                OnPropertyChanged("SelectCanton");
+                LoadPlaces(value, "distrito", l => ListDistricts = l);
+            }
+        }
+        public Ubicacion SelectDistrict
+        {
+            get { return district; }
+            set
+            {
+                district = value;
+                OnPropertyChanged("SelectDistrict");
+                LoadPlaces(value, "barrio", l => ListNeighborhood = l);
+            }
+        }
+        public Ubicacion SelectNeighborhood
+        {
+            get { return neighborhood; }
+            set
+            {
+                neighborhood = value;
+                OnPropertyChanged("SelectNeighborhood");
+            }
+        }
 
         public Command addCompanyCommand { get; set; }
         public Command saveCompanyCommand { get; set; }

@@ -24,11 +24,27 @@ namespace FenreTra.Portable.ViewModel
         public string Cia_id { get; set; }
 
         string title, email;
-        public string Title { get { return title; } set { title = value; OnPropertyChanged(nameof(Title)); } }
+        public string Title
+        {
+            get { return title; }
+            set
+            {
+                title = value;
+                OnPropertyChanged(nameof(Title));
+            }
+        }
         /// <summary>
         /// The address being typed.
         /// </summary>
-        public string Email { get { return email; } set { email = value; OnPropertyChanged(nameof(Email)); } }
+        public string Email
+        {
+            get { return email; }
+            set
+            {
+                email = value;
+                OnPropertyChanged(nameof(Email));
+            }
+        }
 
         /// <summary>
         /// Shows "Resend": the popup was opened to resend a receipt or a quote.
@@ -36,13 +52,37 @@ namespace FenreTra.Portable.ViewModel
         public bool IsReceipt { get; set; }
 
         bool isVisible;
-        public bool IsVisible { get { return isVisible; } set { isVisible = value; OnPropertyChanged(nameof(IsVisible)); } }
+        public bool IsVisible
+        {
+            get { return isVisible; }
+            set
+            {
+                isVisible = value;
+                OnPropertyChanged(nameof(IsVisible));
+            }
+        }
 
         int height;
-        public int Height { get { return height; } set { height = value; OnPropertyChanged(nameof(Height)); } }
+        public int Height
+        {
+            get { return height; }
+            set
+            {
+                height = value;
+                OnPropertyChanged(nameof(Height));
+            }
+        }
 
         ObservableCollection<Contactos> contacts = new ObservableCollection<Contactos>();
-        public ObservableCollection<Contactos> Contacts { get { return contacts; } set { contacts = value; OnPropertyChanged(nameof(Contacts)); } }
+        public ObservableCollection<Contactos> Contacts
+        {
+            get { return contacts; }
+            set
+            {
+                contacts = value;
+                OnPropertyChanged(nameof(Contacts));
+            }
+        }
 
         public Command resendReceiptCommand { get; set; }
 

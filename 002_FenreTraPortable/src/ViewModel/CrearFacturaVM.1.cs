@@ -76,40 +76,136 @@ namespace FenreTra.Portable.ViewModel
 
         #region Properties
         bool isRefreshing;
-        public bool IsRefreshing { get => isRefreshing; set { isRefreshing = value; OnPropertyChanged("IsRefreshing"); } }
+        public bool IsRefreshing
+        {
+            get => isRefreshing;
+            set
+            {
+                isRefreshing = value;
+                OnPropertyChanged("IsRefreshing");
+            }
+        }
 
         bool isEnabled = true;
-        public bool IsEnabled { get => isEnabled; set { isEnabled = value; OnPropertyChanged("IsEnabled"); } }
+        public bool IsEnabled
+        {
+            get => isEnabled;
+            set
+            {
+                isEnabled = value;
+                OnPropertyChanged("IsEnabled");
+            }
+        }
 
         bool isRunning;
-        public bool IsRunning { get => isRunning; set { isRunning = value; OnPropertyChanged("IsRunning"); } }
+        public bool IsRunning
+        {
+            get => isRunning;
+            set
+            {
+                isRunning = value;
+                OnPropertyChanged("IsRunning");
+            }
+        }
 
         string NameCustomer;
-        public string nameCustomer { get => NameCustomer; set { NameCustomer = value; OnPropertyChanged("nameCustomer"); } }
+        public string nameCustomer
+        {
+            get => NameCustomer;
+            set
+            {
+                NameCustomer = value;
+                OnPropertyChanged("nameCustomer");
+            }
+        }
 
         string name;
-        public string Name { get => name; set { name = value; OnPropertyChanged("Name"); } }
+        public string Name
+        {
+            get => name;
+            set
+            {
+                name = value;
+                OnPropertyChanged("Name");
+            }
+        }
 
         string email;
-        public string Email { get => email; set { email = value; OnPropertyChanged("Email"); } }
+        public string Email
+        {
+            get => email;
+            set
+            {
+                email = value;
+                OnPropertyChanged("Email");
+            }
+        }
 
         string id;
-        public string Id { get => id; set { id = value; OnPropertyChanged("Id"); } }
+        public string Id
+        {
+            get => id;
+            set
+            {
+                id = value;
+                OnPropertyChanged("Id");
+            }
+        }
 
         Cliente dataCustomer;
-        public Cliente DataCustomer { get => dataCustomer; set { dataCustomer = value; OnPropertyChanged("DataCustomer"); } }
+        public Cliente DataCustomer
+        {
+            get => dataCustomer;
+            set
+            {
+                dataCustomer = value;
+                OnPropertyChanged("DataCustomer");
+            }
+        }
 
         ObservableCollection<TipoId> listTypeId;
-        public ObservableCollection<TipoId> ListTypeId { get => listTypeId; set { listTypeId = value; OnPropertyChanged("ListTypeId"); } }
+        public ObservableCollection<TipoId> ListTypeId
+        {
+            get => listTypeId;
+            set
+            {
+                listTypeId = value;
+                OnPropertyChanged("ListTypeId");
+            }
+        }
 
         TipoId selectTypeId;
-        public TipoId SelectTypeId { get => selectTypeId; set { selectTypeId = value; OnPropertyChanged("SelectTypeId"); } }
+        public TipoId SelectTypeId
+        {
+            get => selectTypeId;
+            set
+            {
+                selectTypeId = value;
+                OnPropertyChanged("SelectTypeId");
+            }
+        }
 
         string Observation;
-        public string observation { get => Observation; set { Observation = value; OnPropertyChanged("observation"); } }
+        public string observation
+        {
+            get => Observation;
+            set
+            {
+                Observation = value;
+                OnPropertyChanged("observation");
+            }
+        }
 
         string DaysCredit;
-        public string daysCredit { get => DaysCredit; set { DaysCredit = value; OnPropertyChanged("daysCredit"); } }
+        public string daysCredit
+        {
+            get => DaysCredit;
+            set
+            {
+                DaysCredit = value;
+                OnPropertyChanged("daysCredit");
+            }
+        }
 
         string TypeChange;
         /// <summary>
@@ -131,48 +227,160 @@ namespace FenreTra.Portable.ViewModel
         }
 
         string ivaInvoiceOnCredit;
-        public string IvaInvoiceOnCredit { get => ivaInvoiceOnCredit; set { ivaInvoiceOnCredit = value; OnPropertyChanged("IvaInvoiceOnCredit"); } }
+        public string IvaInvoiceOnCredit
+        {
+            get => ivaInvoiceOnCredit;
+            set
+            {
+                ivaInvoiceOnCredit = value;
+                OnPropertyChanged("IvaInvoiceOnCredit");
+            }
+        }
 
         string messageAlert;
-        public string MessageAlert { get => messageAlert; set { messageAlert = value; OnPropertyChanged("MessageAlert"); } }
+        public string MessageAlert
+        {
+            get => messageAlert;
+            set
+            {
+                messageAlert = value;
+                OnPropertyChanged("MessageAlert");
+            }
+        }
 
         bool IsPagoDeIVAACredito;
-        public bool isPagoDeIVAACredito { get => IsPagoDeIVAACredito; set { IsPagoDeIVAACredito = value; OnPropertyChanged("isPagoDeIVAACredito"); } }
+        public bool isPagoDeIVAACredito
+        {
+            get => IsPagoDeIVAACredito;
+            set
+            {
+                IsPagoDeIVAACredito = value;
+                OnPropertyChanged("isPagoDeIVAACredito");
+            }
+        }
 
         string descountCustomer;
-        public string DescountCustomer { get => descountCustomer; set { descountCustomer = value; OnPropertyChanged("DescountCustomer"); } }
+        public string DescountCustomer
+        {
+            get => descountCustomer;
+            set
+            {
+                descountCustomer = value;
+                OnPropertyChanged("DescountCustomer");
+            }
+        }
 
         string exonerationCustomer;
-        public string ExonerationCustomer { get => exonerationCustomer; set { exonerationCustomer = value; OnPropertyChanged("ExonerationCustomer"); } }
+        public string ExonerationCustomer
+        {
+            get => exonerationCustomer;
+            set
+            {
+                exonerationCustomer = value;
+                OnPropertyChanged("ExonerationCustomer");
+            }
+        }
 
         bool haveDescountCustomer;
-        public bool HaveDescountCustomer { get => haveDescountCustomer; set { haveDescountCustomer = value; OnPropertyChanged("HaveDescountCustomer"); } }
+        public bool HaveDescountCustomer
+        {
+            get => haveDescountCustomer;
+            set
+            {
+                haveDescountCustomer = value;
+                OnPropertyChanged("HaveDescountCustomer");
+            }
+        }
 
         bool haveExonerationCustomer;
-        public bool HaveExonerationCustomer { get => haveExonerationCustomer; set { haveExonerationCustomer = value; OnPropertyChanged("HaveExonerationCustomer"); } }
+        public bool HaveExonerationCustomer
+        {
+            get => haveExonerationCustomer;
+            set
+            {
+                haveExonerationCustomer = value;
+                OnPropertyChanged("HaveExonerationCustomer");
+            }
+        }
 
         bool isCustomerSelected;
-        public bool IsCustomerSelected { get => isCustomerSelected; set { isCustomerSelected = value; OnPropertyChanged("IsCustomerSelected"); } }
+        public bool IsCustomerSelected
+        {
+            get => isCustomerSelected;
+            set
+            {
+                isCustomerSelected = value;
+                OnPropertyChanged("IsCustomerSelected");
+            }
+        }
 
         bool isCoinEnabled = true;
-        public bool IsCoinEnabled { get => isCoinEnabled; set { isCoinEnabled = value; OnPropertyChanged("IsCoinEnabled"); } }
+        public bool IsCoinEnabled
+        {
+            get => isCoinEnabled;
+            set
+            {
+                isCoinEnabled = value;
+                OnPropertyChanged("IsCoinEnabled");
+            }
+        }
 
         bool isTypeChange;
-        public bool IsTypeChange { get => isTypeChange; set { isTypeChange = value; OnPropertyChanged("IsTypeChange"); } }
+        public bool IsTypeChange
+        {
+            get => isTypeChange;
+            set
+            {
+                isTypeChange = value;
+                OnPropertyChanged("IsTypeChange");
+            }
+        }
 
         int sizeRowCustomer;
-        public int SizeRowCustomer { get => sizeRowCustomer; set { sizeRowCustomer = value; OnPropertyChanged("SizeRowCustomer"); } }
+        public int SizeRowCustomer
+        {
+            get => sizeRowCustomer;
+            set
+            {
+                sizeRowCustomer = value;
+                OnPropertyChanged("SizeRowCustomer");
+            }
+        }
 
         int sizeRowProduct;
-        public int SizeRowProduct { get => sizeRowProduct; set { sizeRowProduct = value; OnPropertyChanged("SizeRowProduct"); } }
+        public int SizeRowProduct
+        {
+            get => sizeRowProduct;
+            set
+            {
+                sizeRowProduct = value;
+                OnPropertyChanged("SizeRowProduct");
+            }
+        }
 
         public Contingency DataContingency { get; set; }
 
         ObservableCollection<Producto> listInvoicesProducts;
-        public ObservableCollection<Producto> ListInvoicesProducts { get => listInvoicesProducts; set { listInvoicesProducts = value; OnPropertyChanged("ListInvoicesProducts"); } }
+        public ObservableCollection<Producto> ListInvoicesProducts
+        {
+            get => listInvoicesProducts;
+            set
+            {
+                listInvoicesProducts = value;
+                OnPropertyChanged("ListInvoicesProducts");
+            }
+        }
 
         ObservableCollection<Moneda> listCoins;
-        public ObservableCollection<Moneda> ListCoins { get => listCoins; set { listCoins = value; OnPropertyChanged("ListCoins"); } }
+        public ObservableCollection<Moneda> ListCoins
+        {
+            get => listCoins;
+            set
+            {
+                listCoins = value;
+                OnPropertyChanged("ListCoins");
+            }
+        }
 
         Moneda selectedCoin;
         /// <summary>
@@ -200,13 +408,37 @@ namespace FenreTra.Portable.ViewModel
         }
 
         ObservableCollection<gen_actividadesEconomicas> activityEconomic;
-        public ObservableCollection<gen_actividadesEconomicas> ActivityEconomic { get => activityEconomic; set { activityEconomic = value; OnPropertyChanged("ActivityEconomic"); } }
+        public ObservableCollection<gen_actividadesEconomicas> ActivityEconomic
+        {
+            get => activityEconomic;
+            set
+            {
+                activityEconomic = value;
+                OnPropertyChanged("ActivityEconomic");
+            }
+        }
 
         gen_actividadesEconomicas selectedActivityEconomic;
-        public gen_actividadesEconomicas SelectedActivityEconomic { get => selectedActivityEconomic; set { selectedActivityEconomic = value; OnPropertyChanged("SelectedActivityEconomic"); } }
+        public gen_actividadesEconomicas SelectedActivityEconomic
+        {
+            get => selectedActivityEconomic;
+            set
+            {
+                selectedActivityEconomic = value;
+                OnPropertyChanged("SelectedActivityEconomic");
+            }
+        }
 
         ObservableCollection<FormaDePago> methodPayment;
-        public ObservableCollection<FormaDePago> MethodPayment { get => methodPayment; set { methodPayment = value; OnPropertyChanged("MethodPayment"); } }
+        public ObservableCollection<FormaDePago> MethodPayment
+        {
+            get => methodPayment;
+            set
+            {
+                methodPayment = value;
+                OnPropertyChanged("MethodPayment");
+            }
+        }
 
         FormaDePago selectedMethodPayment;
         /// <summary>
@@ -233,7 +465,15 @@ namespace FenreTra.Portable.ViewModel
         }
 
         ObservableCollection<TipoDePago> typePay;
-        public ObservableCollection<TipoDePago> TypePay { get => typePay; set { typePay = value; OnPropertyChanged("TypePay"); } }
+        public ObservableCollection<TipoDePago> TypePay
+        {
+            get => typePay;
+            set
+            {
+                typePay = value;
+                OnPropertyChanged("TypePay");
+            }
+        }
 
         TipoDePago selectedTypePay;
         public TipoDePago SelectedTypePay
@@ -251,16 +491,48 @@ namespace FenreTra.Portable.ViewModel
         }
 
         List<Bodega> listStorage;
-        public List<Bodega> ListStorage { get => listStorage; set { listStorage = value; OnPropertyChanged("ListStorage"); } }
+        public List<Bodega> ListStorage
+        {
+            get => listStorage;
+            set
+            {
+                listStorage = value;
+                OnPropertyChanged("ListStorage");
+            }
+        }
 
         Bodega bodegaSelect;
-        public Bodega BodegaSelect { get => bodegaSelect; set { bodegaSelect = value; OnPropertyChanged("BodegaSelect"); } }
+        public Bodega BodegaSelect
+        {
+            get => bodegaSelect;
+            set
+            {
+                bodegaSelect = value;
+                OnPropertyChanged("BodegaSelect");
+            }
+        }
 
         bool afectaInventarios;
-        public bool AfectaInventarios { get => afectaInventarios; set { afectaInventarios = value; OnPropertyChanged("AfectaInventarios"); } }
+        public bool AfectaInventarios
+        {
+            get => afectaInventarios;
+            set
+            {
+                afectaInventarios = value;
+                OnPropertyChanged("AfectaInventarios");
+            }
+        }
 
         bool bodegaEnabled;
-        public bool BodegaEnabled { get => bodegaEnabled; set { bodegaEnabled = value; OnPropertyChanged("BodegaEnabled"); } }
+        public bool BodegaEnabled
+        {
+            get => bodegaEnabled;
+            set
+            {
+                bodegaEnabled = value;
+                OnPropertyChanged("BodegaEnabled");
+            }
+        }
 
         // Pharmacy and special-tax inputs, cleared with the form.
         public string RegistroMedicamento { get; set; }
@@ -275,13 +547,69 @@ namespace FenreTra.Portable.ViewModel
 
         // Totals in colones and as shown in the document's currency.
         decimal DiscountTotalShow, SubTotalShow, TaxeTotalShow, TaxeTotalShowEspecial, OtherChargesShow, IvaDevueltoShow, TotalDocumentShow;
-        public decimal discountTotalShow { get => DiscountTotalShow; set { DiscountTotalShow = value; OnPropertyChanged("discountTotalShow"); } }
-        public decimal subTotalShow { get => SubTotalShow; set { SubTotalShow = value; OnPropertyChanged("subTotalShow"); } }
-        public decimal taxeTotalShow { get => TaxeTotalShow; set { TaxeTotalShow = value; OnPropertyChanged("taxeTotalShow"); } }
-        public decimal taxeTotalShowEspecial { get => TaxeTotalShowEspecial; set { TaxeTotalShowEspecial = value; OnPropertyChanged("taxeTotalShowEspecial"); } }
-        public decimal otherChargesShow { get => OtherChargesShow; set { OtherChargesShow = value; OnPropertyChanged("otherChargesShow"); } }
-        public decimal ivaDevueltoShow { get => IvaDevueltoShow; set { IvaDevueltoShow = value; OnPropertyChanged("ivaDevueltoShow"); } }
-        public decimal totalDocumentShow { get => TotalDocumentShow; set { TotalDocumentShow = value; OnPropertyChanged("totalDocumentShow"); } }
+        public decimal discountTotalShow
+        {
+            get => DiscountTotalShow;
+            set
+            {
+                DiscountTotalShow = value;
+                OnPropertyChanged("discountTotalShow");
+            }
+        }
+        public decimal subTotalShow
+        {
+            get => SubTotalShow;
+            set
+            {
+                SubTotalShow = value;
+                OnPropertyChanged("subTotalShow");
+            }
+        }
+        public decimal taxeTotalShow
+        {
+            get => TaxeTotalShow;
+            set
+            {
+                TaxeTotalShow = value;
+                OnPropertyChanged("taxeTotalShow");
+            }
+        }
+        public decimal taxeTotalShowEspecial
+        {
+            get => TaxeTotalShowEspecial;
+            set
+            {
+                TaxeTotalShowEspecial = value;
+                OnPropertyChanged("taxeTotalShowEspecial");
+            }
+        }
+        public decimal otherChargesShow
+        {
+            get => OtherChargesShow;
+            set
+            {
+                OtherChargesShow = value;
+                OnPropertyChanged("otherChargesShow");
+            }
+        }
+        public decimal ivaDevueltoShow
+        {
+            get => IvaDevueltoShow;
+            set
+            {
+                IvaDevueltoShow = value;
+                OnPropertyChanged("ivaDevueltoShow");
+            }
+        }
+        public decimal totalDocumentShow
+        {
+            get => TotalDocumentShow;
+            set
+            {
+                TotalDocumentShow = value;
+                OnPropertyChanged("totalDocumentShow");
+            }
+        }
         #endregion
     }
 }

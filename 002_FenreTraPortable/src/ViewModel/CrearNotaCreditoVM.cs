@@ -40,13 +40,37 @@ namespace FenreTra.Portable.ViewModel
         public ObservableCollection<TipoDocumento> TypeDocument { get; set; }
 
         string numberDocument;
-        public string NumberDocument { get => numberDocument; set { numberDocument = value; OnPropertyChanged("NumberDocument"); } }
+        public string NumberDocument
+        {
+            get => numberDocument;
+            set
+            {
+                numberDocument = value;
+                OnPropertyChanged("NumberDocument");
+            }
+        }
 
         TipoDocumento selectedTypeDocument;
-        public TipoDocumento SelectedTypeDocument { get => selectedTypeDocument; set { selectedTypeDocument = value; OnPropertyChanged("SelectedTypeDocument"); } }
+        public TipoDocumento SelectedTypeDocument
+        {
+            get => selectedTypeDocument;
+            set
+            {
+                selectedTypeDocument = value;
+                OnPropertyChanged("SelectedTypeDocument");
+            }
+        }
 
         string comment;
-        public string Comment { get => comment; set { comment = value; OnPropertyChanged("Comment"); } }
+        public string Comment
+        {
+            get => comment;
+            set
+            {
+                comment = value;
+                OnPropertyChanged("Comment");
+            }
+        }
 
         public Command FindDocument { get; set; }
         #endregion
@@ -56,30 +80,94 @@ namespace FenreTra.Portable.ViewModel
         public Command saveDocumentCommand { get; set; }
 
         bool isRefreshing;
-        public bool IsRefreshing { get => isRefreshing; set { isRefreshing = value; OnPropertyChanged("IsRefreshing"); } }
+        public bool IsRefreshing
+        {
+            get => isRefreshing;
+            set
+            {
+                isRefreshing = value;
+                OnPropertyChanged("IsRefreshing");
+            }
+        }
 
         string NameCustomer;
-        public string nameCustomer { get => NameCustomer; set { NameCustomer = value; OnPropertyChanged("nameCustomer"); } }
+        public string nameCustomer
+        {
+            get => NameCustomer;
+            set
+            {
+                NameCustomer = value;
+                OnPropertyChanged("nameCustomer");
+            }
+        }
 
         string name;
-        public string Name { get => name; set { name = value; OnPropertyChanged("Name"); } }
+        public string Name
+        {
+            get => name;
+            set
+            {
+                name = value;
+                OnPropertyChanged("Name");
+            }
+        }
 
         string email;
-        public string Email { get => email; set { email = value; OnPropertyChanged("Email"); } }
+        public string Email
+        {
+            get => email;
+            set
+            {
+                email = value;
+                OnPropertyChanged("Email");
+            }
+        }
 
         string id;
-        public string Id { get => id; set { id = value; OnPropertyChanged("Id"); } }
+        public string Id
+        {
+            get => id;
+            set
+            {
+                id = value;
+                OnPropertyChanged("Id");
+            }
+        }
 
         string Observation;
-        public string observation { get => Observation; set { Observation = value; OnPropertyChanged("observation"); } }
+        public string observation
+        {
+            get => Observation;
+            set
+            {
+                Observation = value;
+                OnPropertyChanged("observation");
+            }
+        }
 
         public ObservableCollection<TipoId> ListTypeId { get; set; } = TypesId();
 
         TipoId selectTypeId;
-        public TipoId SelectTypeId { get => selectTypeId; set { selectTypeId = value; OnPropertyChanged("SelectTypeId"); } }
+        public TipoId SelectTypeId
+        {
+            get => selectTypeId;
+            set
+            {
+                selectTypeId = value;
+                OnPropertyChanged("SelectTypeId");
+            }
+        }
 
         ObservableCollection<FormaDePago> methodPayment;
-        public ObservableCollection<FormaDePago> MethodPayment { get => methodPayment; set { methodPayment = value; OnPropertyChanged("MethodPayment"); } }
+        public ObservableCollection<FormaDePago> MethodPayment
+        {
+            get => methodPayment;
+            set
+            {
+                methodPayment = value;
+                OnPropertyChanged("MethodPayment");
+            }
+        }
 
         FormaDePago selectedMethodPayment;
         /// <summary>
@@ -97,27 +185,107 @@ namespace FenreTra.Portable.ViewModel
         }
 
         List<Bodega> listStorage;
-        public List<Bodega> ListStorage { get => listStorage; set { listStorage = value; OnPropertyChanged("ListStorage"); } }
+        public List<Bodega> ListStorage
+        {
+            get => listStorage;
+            set
+            {
+                listStorage = value;
+                OnPropertyChanged("ListStorage");
+            }
+        }
 
         Bodega bodegaSelect;
-        public Bodega BodegaSelect { get => bodegaSelect; set { bodegaSelect = value; OnPropertyChanged("BodegaSelect"); } }
+        public Bodega BodegaSelect
+        {
+            get => bodegaSelect;
+            set
+            {
+                bodegaSelect = value;
+                OnPropertyChanged("BodegaSelect");
+            }
+        }
 
         public bool AfectaInventarios { get; set; }
 
         ObservableCollection<Producto> listInvoicesProducts;
-        public ObservableCollection<Producto> ListInvoicesProducts { get => listInvoicesProducts; set { listInvoicesProducts = value; OnPropertyChanged("ListInvoicesProducts"); } }
+        public ObservableCollection<Producto> ListInvoicesProducts
+        {
+            get => listInvoicesProducts;
+            set
+            {
+                listInvoicesProducts = value;
+                OnPropertyChanged("ListInvoicesProducts");
+            }
+        }
 
         int sizeRowProduct = 135;
-        public int SizeRowProduct { get => sizeRowProduct; set { sizeRowProduct = value; OnPropertyChanged("SizeRowProduct"); } }
+        public int SizeRowProduct
+        {
+            get => sizeRowProduct;
+            set
+            {
+                sizeRowProduct = value;
+                OnPropertyChanged("SizeRowProduct");
+            }
+        }
 
         // Amounts are kept in colones and shown in the document's currency.
         decimal SubTotalShow, DiscountTotalShow, TaxeTotalShow, IvaDevueltoShow, OtherChargesShow, TotalDocumentShow;
-        public decimal subTotalShow { get => SubTotalShow; set { SubTotalShow = value; OnPropertyChanged("subTotalShow"); } }
-        public decimal discountTotalShow { get => DiscountTotalShow; set { DiscountTotalShow = value; OnPropertyChanged("discountTotalShow"); } }
-        public decimal taxeTotalShow { get => TaxeTotalShow; set { TaxeTotalShow = value; OnPropertyChanged("taxeTotalShow"); } }
-        public decimal ivaDevueltoShow { get => IvaDevueltoShow; set { IvaDevueltoShow = value; OnPropertyChanged("ivaDevueltoShow"); } }
-        public decimal otherChargesShow { get => OtherChargesShow; set { OtherChargesShow = value; OnPropertyChanged("otherChargesShow"); } }
-        public decimal totalDocumentShow { get => TotalDocumentShow; set { TotalDocumentShow = value; OnPropertyChanged("totalDocumentShow"); } }
+        public decimal subTotalShow
+        {
+            get => SubTotalShow;
+            set
+            {
+                SubTotalShow = value;
+                OnPropertyChanged("subTotalShow");
+            }
+        }
+        public decimal discountTotalShow
+        {
+            get => DiscountTotalShow;
+            set
+            {
+                DiscountTotalShow = value;
+                OnPropertyChanged("discountTotalShow");
+            }
+        }
+        public decimal taxeTotalShow
+        {
+            get => TaxeTotalShow;
+            set
+            {
+                TaxeTotalShow = value;
+                OnPropertyChanged("taxeTotalShow");
+            }
+        }
+        public decimal ivaDevueltoShow
+        {
+            get => IvaDevueltoShow;
+            set
+            {
+                IvaDevueltoShow = value;
+                OnPropertyChanged("ivaDevueltoShow");
+            }
+        }
+        public decimal otherChargesShow
+        {
+            get => OtherChargesShow;
+            set
+            {
+                OtherChargesShow = value;
+                OnPropertyChanged("otherChargesShow");
+            }
+        }
+        public decimal totalDocumentShow
+        {
+            get => TotalDocumentShow;
+            set
+            {
+                TotalDocumentShow = value;
+                OnPropertyChanged("totalDocumentShow");
+            }
+        }
         #endregion
 
         /// <summary>

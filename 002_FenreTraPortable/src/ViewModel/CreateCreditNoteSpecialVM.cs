@@ -20,7 +20,15 @@ namespace FenreTra.Portable.ViewModel
         public Command selectProductsCommand { get; set; }
 
         ObservableCollection<Moneda> listCoins;
-        public ObservableCollection<Moneda> ListCoins { get => listCoins; set { listCoins = value; OnPropertyChanged("ListCoins"); } }
+        public ObservableCollection<Moneda> ListCoins
+        {
+            get => listCoins;
+            set
+            {
+                listCoins = value;
+                OnPropertyChanged("ListCoins");
+            }
+        }
 
         Moneda selectedCoin;
         /// <summary>
@@ -70,10 +78,26 @@ namespace FenreTra.Portable.ViewModel
         }
 
         bool isTypeChange;
-        public bool IsTypeChange { get => isTypeChange; set { isTypeChange = value; OnPropertyChanged("IsTypeChange"); } }
+        public bool IsTypeChange
+        {
+            get => isTypeChange;
+            set
+            {
+                isTypeChange = value;
+                OnPropertyChanged("IsTypeChange");
+            }
+        }
 
         bool isCoinEnabled = true;
-        public bool IsCoinEnabled { get => isCoinEnabled; set { isCoinEnabled = value; OnPropertyChanged("IsCoinEnabled"); } }
+        public bool IsCoinEnabled
+        {
+            get => isCoinEnabled;
+            set
+            {
+                isCoinEnabled = value;
+                OnPropertyChanged("IsCoinEnabled");
+            }
+        }
 
         public CreateCreditNoteSpecialVM() : base(Languages.CreditNote, "NC")
         {

@@ -34,7 +34,15 @@ namespace FenreTra.Portable.ViewModel
         public decimal balance { get; set; }
 
         int maxLengthId = 12;
-        public int MaxLengthId { get => maxLengthId; set { maxLengthId = value; OnPropertyChanged("MaxLengthId"); } }
+        public int MaxLengthId
+        {
+            get => maxLengthId;
+            set
+            {
+                maxLengthId = value;
+                OnPropertyChanged("MaxLengthId");
+            }
+        }
 
         TipoId selectTypeId;
         /// <summary>
@@ -52,19 +60,59 @@ namespace FenreTra.Portable.ViewModel
         }
 
         ObservableCollection<Moneda> listCoins;
-        public ObservableCollection<Moneda> ListCoins { get => listCoins; set { listCoins = value; OnPropertyChanged("ListCoins"); } }
+        public ObservableCollection<Moneda> ListCoins
+        {
+            get => listCoins;
+            set
+            {
+                listCoins = value;
+                OnPropertyChanged("ListCoins");
+            }
+        }
 
         Moneda selectedCoin;
-        public Moneda SelectedCoin { get => selectedCoin; set { selectedCoin = value; OnPropertyChanged("SelectedCoin"); } }
+        public Moneda SelectedCoin
+        {
+            get => selectedCoin;
+            set
+            {
+                selectedCoin = value;
+                OnPropertyChanged("SelectedCoin");
+            }
+        }
 
         ObservableCollection<FormaDePago> methodPayment;
-        public ObservableCollection<FormaDePago> MethodPayment { get => methodPayment; set { methodPayment = value; OnPropertyChanged("MethodPayment"); } }
+        public ObservableCollection<FormaDePago> MethodPayment
+        {
+            get => methodPayment;
+            set
+            {
+                methodPayment = value;
+                OnPropertyChanged("MethodPayment");
+            }
+        }
 
         FormaDePago selectedMethodPayment;
-        public FormaDePago SelectedMethodPayment { get => selectedMethodPayment; set { selectedMethodPayment = value; OnPropertyChanged("SelectedMethodPayment"); } }
+        public FormaDePago SelectedMethodPayment
+        {
+            get => selectedMethodPayment;
+            set
+            {
+                selectedMethodPayment = value;
+                OnPropertyChanged("SelectedMethodPayment");
+            }
+        }
 
         decimal TotalDocument;
-        public decimal totalDocument { get => TotalDocument; set { TotalDocument = value; OnPropertyChanged("totalDocument"); } }
+        public decimal totalDocument
+        {
+            get => TotalDocument;
+            set
+            {
+                TotalDocument = value;
+                OnPropertyChanged("totalDocument");
+            }
+        }
 
         public Command cancelCommand { get; set; }
         public Command saveDocumentCommand { get; set; }

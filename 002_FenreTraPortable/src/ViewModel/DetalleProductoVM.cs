@@ -31,33 +31,105 @@ namespace FenreTra.Portable.ViewModel
 
         #region Properties
         bool isRefreshing;
-        public bool IsRefreshing { get => isRefreshing; set { isRefreshing = value; OnPropertyChanged("IsRefreshing"); } }
+        public bool IsRefreshing
+        {
+            get => isRefreshing;
+            set
+            {
+                isRefreshing = value;
+                OnPropertyChanged("IsRefreshing");
+            }
+        }
 
         public string codeProduct { get; set; }
 
         string NameProduct;
-        public string nameProduct { get => NameProduct; set { NameProduct = value; OnPropertyChanged("nameProduct"); } }
+        public string nameProduct
+        {
+            get => NameProduct;
+            set
+            {
+                NameProduct = value;
+                OnPropertyChanged("nameProduct");
+            }
+        }
 
         string DescriptionProduct;
-        public string descriptionProduct { get => DescriptionProduct; set { DescriptionProduct = value; OnPropertyChanged("descriptionProduct"); } }
+        public string descriptionProduct
+        {
+            get => DescriptionProduct;
+            set
+            {
+                DescriptionProduct = value;
+                OnPropertyChanged("descriptionProduct");
+            }
+        }
 
         string codeCabys;
-        public string CodeCabys { get => codeCabys; set { codeCabys = value; OnPropertyChanged("CodeCabys"); } }
+        public string CodeCabys
+        {
+            get => codeCabys;
+            set
+            {
+                codeCabys = value;
+                OnPropertyChanged("CodeCabys");
+            }
+        }
 
         string DiscountPorcent;
-        public string discountPorcent { get => DiscountPorcent; set { DiscountPorcent = value; OnPropertyChanged("discountPorcent"); } }
+        public string discountPorcent
+        {
+            get => DiscountPorcent;
+            set
+            {
+                DiscountPorcent = value;
+                OnPropertyChanged("discountPorcent");
+            }
+        }
 
         string PriceProductShow;
-        public string priceProductShow { get => PriceProductShow; set { PriceProductShow = value; OnPropertyChanged("priceProductShow"); } }
+        public string priceProductShow
+        {
+            get => PriceProductShow;
+            set
+            {
+                PriceProductShow = value;
+                OnPropertyChanged("priceProductShow");
+            }
+        }
 
         string quantityProduct;
-        public string QuantityProduct { get => quantityProduct; set { quantityProduct = value; OnPropertyChanged("QuantityProduct"); } }
+        public string QuantityProduct
+        {
+            get => quantityProduct;
+            set
+            {
+                quantityProduct = value;
+                OnPropertyChanged("QuantityProduct");
+            }
+        }
 
         string ExonerationProduct;
-        public string exonerationProduct { get => ExonerationProduct; set { ExonerationProduct = value; OnPropertyChanged("exonerationProduct"); } }
+        public string exonerationProduct
+        {
+            get => ExonerationProduct;
+            set
+            {
+                ExonerationProduct = value;
+                OnPropertyChanged("exonerationProduct");
+            }
+        }
 
         ObservableCollection<Impuestos> taxes;
-        public ObservableCollection<Impuestos> Taxes { get => taxes; set { taxes = value; OnPropertyChanged("Taxes"); } }
+        public ObservableCollection<Impuestos> Taxes
+        {
+            get => taxes;
+            set
+            {
+                taxes = value;
+                OnPropertyChanged("Taxes");
+            }
+        }
 
         Impuestos selectTypeTaxe;
         /// <summary>
@@ -75,18 +147,42 @@ namespace FenreTra.Portable.ViewModel
         }
 
         bool isEnabledExoneration;
-        public bool IsEnabledExoneration { get => isEnabledExoneration; set { isEnabledExoneration = value; OnPropertyChanged("IsEnabledExoneration"); } }
+        public bool IsEnabledExoneration
+        {
+            get => isEnabledExoneration;
+            set
+            {
+                isEnabledExoneration = value;
+                OnPropertyChanged("IsEnabledExoneration");
+            }
+        }
 
         public bool IsIvai { get; set; }
         public bool IsRegalia { get; set; }
 
         bool isSwitchedRegalia;
-        public bool IsSwitchedRegalia { get => isSwitchedRegalia; set { isSwitchedRegalia = value; OnPropertyChanged("IsSwitchedRegalia"); } }
+        public bool IsSwitchedRegalia
+        {
+            get => isSwitchedRegalia;
+            set
+            {
+                isSwitchedRegalia = value;
+                OnPropertyChanged("IsSwitchedRegalia");
+            }
+        }
 
         public bool AfectaInventarios { get; set; }
 
         Existencias exitenciasPro;
-        public Existencias ExitenciasPro { get => exitenciasPro; set { exitenciasPro = value; OnPropertyChanged("ExitenciasPro"); } }
+        public Existencias ExitenciasPro
+        {
+            get => exitenciasPro;
+            set
+            {
+                exitenciasPro = value;
+                OnPropertyChanged("ExitenciasPro");
+            }
+        }
 
         public bool IsEdit { get; set; }
         public ConfirmationModel modalConfirmationModel { get; set; }

@@ -67,10 +67,26 @@ namespace FenreTra.Portable.ViewModel
 
         #region Properties
         string exonerationSelected;
-        public string ExonerationSelected { get => exonerationSelected; set { exonerationSelected = value; OnPropertyChanged("ExonerationSelected"); } }
+        public string ExonerationSelected
+        {
+            get => exonerationSelected;
+            set
+            {
+                exonerationSelected = value;
+                OnPropertyChanged("ExonerationSelected");
+            }
+        }
 
         bool isExonetation;
-        public bool IsExonetation { get => isExonetation; set { isExonetation = value; OnPropertyChanged("IsExonetation"); } }
+        public bool IsExonetation
+        {
+            get => isExonetation;
+            set
+            {
+                isExonetation = value;
+                OnPropertyChanged("IsExonetation");
+            }
+        }
 
         public ObservableCollection<ExonerationItem> ListExonerationTipo { get; set; }
 
@@ -88,13 +104,37 @@ namespace FenreTra.Portable.ViewModel
         }
 
         bool showTipoDocumentoOtro;
-        public bool ShowTipoDocumentoOtro { get => showTipoDocumentoOtro; set { showTipoDocumentoOtro = value; OnPropertyChanged("ShowTipoDocumentoOtro"); } }
+        public bool ShowTipoDocumentoOtro
+        {
+            get => showTipoDocumentoOtro;
+            set
+            {
+                showTipoDocumentoOtro = value;
+                OnPropertyChanged("ShowTipoDocumentoOtro");
+            }
+        }
 
         string exonerationType;
-        public string ExonerationType { get => exonerationType; set { exonerationType = value; OnPropertyChanged("ExonerationType"); } }
+        public string ExonerationType
+        {
+            get => exonerationType;
+            set
+            {
+                exonerationType = value;
+                OnPropertyChanged("ExonerationType");
+            }
+        }
 
         string documentNumber;
-        public string DocumentNumber { get => documentNumber; set { documentNumber = value; OnPropertyChanged("DocumentNumber"); } }
+        public string DocumentNumber
+        {
+            get => documentNumber;
+            set
+            {
+                documentNumber = value;
+                OnPropertyChanged("DocumentNumber");
+            }
+        }
 
         public ObservableCollection<ExonerationItem> ListExonerationInstitution { get; set; }
 
@@ -111,27 +151,83 @@ namespace FenreTra.Portable.ViewModel
         }
 
         bool showInstitucionOtro;
-        public bool ShowInstitucionOtro { get => showInstitucionOtro; set { showInstitucionOtro = value; OnPropertyChanged("ShowInstitucionOtro"); } }
+        public bool ShowInstitucionOtro
+        {
+            get => showInstitucionOtro;
+            set
+            {
+                showInstitucionOtro = value;
+                OnPropertyChanged("ShowInstitucionOtro");
+            }
+        }
 
         string exonerationInstitution;
-        public string ExonerationInstitution { get => exonerationInstitution; set { exonerationInstitution = value; OnPropertyChanged("ExonerationInstitution"); } }
+        public string ExonerationInstitution
+        {
+            get => exonerationInstitution;
+            set
+            {
+                exonerationInstitution = value;
+                OnPropertyChanged("ExonerationInstitution");
+            }
+        }
 
         public DateTime MinDate { get; set; }
 
         DateTime dateExoneration;
-        public DateTime DateExoneration { get => dateExoneration; set { dateExoneration = value; OnPropertyChanged("DateExoneration"); } }
+        public DateTime DateExoneration
+        {
+            get => dateExoneration;
+            set
+            {
+                dateExoneration = value;
+                OnPropertyChanged("DateExoneration");
+            }
+        }
 
         string numberPercent;
-        public string NumberPercent { get => numberPercent; set { numberPercent = value; OnPropertyChanged("NumberPercent"); } }
+        public string NumberPercent
+        {
+            get => numberPercent;
+            set
+            {
+                numberPercent = value;
+                OnPropertyChanged("NumberPercent");
+            }
+        }
 
         bool showArticuloInciso;
-        public bool ShowArticuloInciso { get => showArticuloInciso; set { showArticuloInciso = value; OnPropertyChanged("ShowArticuloInciso"); } }
+        public bool ShowArticuloInciso
+        {
+            get => showArticuloInciso;
+            set
+            {
+                showArticuloInciso = value;
+                OnPropertyChanged("ShowArticuloInciso");
+            }
+        }
 
         string articulo;
-        public string Articulo { get => articulo; set { articulo = value; OnPropertyChanged("Articulo"); } }
+        public string Articulo
+        {
+            get => articulo;
+            set
+            {
+                articulo = value;
+                OnPropertyChanged("Articulo");
+            }
+        }
 
         string inciso;
-        public string Inciso { get => inciso; set { inciso = value; OnPropertyChanged("Inciso"); } }
+        public string Inciso
+        {
+            get => inciso;
+            set
+            {
+                inciso = value;
+                OnPropertyChanged("Inciso");
+            }
+        }
 
         public bool IsEnabled { get; set; } = true;
 

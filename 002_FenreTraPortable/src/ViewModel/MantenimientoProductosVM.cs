@@ -49,11 +49,35 @@ namespace FenreTra.Portable.ViewModel
         }
 
         bool isRefreshing, isEnabled = true;
-        public bool IsRefreshing { get { return isRefreshing; } set { isRefreshing = value; OnPropertyChanged(nameof(IsRefreshing)); } }
-        public bool IsEnabled { get { return isEnabled; } set { isEnabled = value; OnPropertyChanged(nameof(IsEnabled)); } }
+        public bool IsRefreshing
+        {
+            get { return isRefreshing; }
+            set
+            {
+                isRefreshing = value;
+                OnPropertyChanged(nameof(IsRefreshing));
+            }
+        }
+        public bool IsEnabled
+        {
+            get { return isEnabled; }
+            set
+            {
+                isEnabled = value;
+                OnPropertyChanged(nameof(IsEnabled));
+            }
+        }
 
         string title;
-        public string Title { get { return title; } set { title = value; OnPropertyChanged(nameof(Title)); } }
+        public string Title
+        {
+            get { return title; }
+            set
+            {
+                title = value;
+                OnPropertyChanged(nameof(Title));
+            }
+        }
 
         /// <summary>
         /// The product being edited; null in the create form.
@@ -61,15 +85,63 @@ namespace FenreTra.Portable.ViewModel
         public Producto DataProduct { get; set; }
 
         string code, name, description, price, codeCabys, codeActivity;
-        public string Code { get { return code; } set { code = value; OnPropertyChanged(nameof(Code)); } }
-        public string Name { get { return name; } set { name = value; OnPropertyChanged(nameof(Name)); } }
-        public string Description { get { return description; } set { description = value; OnPropertyChanged(nameof(Description)); } }
-        public string Price { get { return price; } set { price = value; OnPropertyChanged(nameof(Price)); } }
+        public string Code
+        {
+            get { return code; }
+            set
+            {
+                code = value;
+                OnPropertyChanged(nameof(Code));
+            }
+        }
+        public string Name
+        {
+            get { return name; }
+            set
+            {
+                name = value;
+                OnPropertyChanged(nameof(Name));
+            }
+        }
+        public string Description
+        {
+            get { return description; }
+            set
+            {
+                description = value;
+                OnPropertyChanged(nameof(Description));
+            }
+        }
+        public string Price
+        {
+            get { return price; }
+            set
+            {
+                price = value;
+                OnPropertyChanged(nameof(Price));
+            }
+        }
         /// <summary>
         /// Written from "Codecabys" (CodeCabysPage) and "Codeactivity" (CodeActivityPage).
         /// </summary>
-        public string CodeCabys { get { return codeCabys; } set { codeCabys = value; OnPropertyChanged(nameof(CodeCabys)); } }
-        public string CodeActivity { get { return codeActivity; } set { codeActivity = value; OnPropertyChanged(nameof(CodeActivity)); } }
+        public string CodeCabys
+        {
+            get { return codeCabys; }
+            set
+            {
+                codeCabys = value;
+                OnPropertyChanged(nameof(CodeCabys));
+            }
+        }
+        public string CodeActivity
+        {
+            get { return codeActivity; }
+            set
+            {
+                codeActivity = value;
+                OnPropertyChanged(nameof(CodeActivity));
+            }
+        }
 
         /// <summary>
         /// Hacienda's code types of a product.
@@ -83,22 +155,86 @@ namespace FenreTra.Portable.ViewModel
             new TipoId{id="99", name="Otros" }
         };
         TipoId selectTypeCode;
-        public TipoId SelectTypeCode { get { return selectTypeCode; } set { selectTypeCode = value; OnPropertyChanged(nameof(SelectTypeCode)); } }
+        public TipoId SelectTypeCode
+        {
+            get { return selectTypeCode; }
+            set
+            {
+                selectTypeCode = value;
+                OnPropertyChanged(nameof(SelectTypeCode));
+            }
+        }
 
         ObservableCollection<TipoId> listUnits;
         TipoId selectUnit;
-        public ObservableCollection<TipoId> ListUnits { get { return listUnits; } set { listUnits = value; OnPropertyChanged(nameof(ListUnits)); } }
-        public TipoId SelectUnit { get { return selectUnit; } set { selectUnit = value; OnPropertyChanged(nameof(SelectUnit)); } }
+        public ObservableCollection<TipoId> ListUnits
+        {
+            get { return listUnits; }
+            set
+            {
+                listUnits = value;
+                OnPropertyChanged(nameof(ListUnits));
+            }
+        }
+        public TipoId SelectUnit
+        {
+            get { return selectUnit; }
+            set
+            {
+                selectUnit = value;
+                OnPropertyChanged(nameof(SelectUnit));
+            }
+        }
 
         ObservableCollection<Moneda> listCoins;
         Moneda selectCoin;
-        public ObservableCollection<Moneda> ListCoins { get { return listCoins; } set { listCoins = value; OnPropertyChanged(nameof(ListCoins)); } }
-        public Moneda SelectCoin { get { return selectCoin; } set { selectCoin = value; OnPropertyChanged(nameof(SelectCoin)); } }
+        public ObservableCollection<Moneda> ListCoins
+        {
+            get { return listCoins; }
+            set
+            {
+                listCoins = value;
+                OnPropertyChanged(nameof(ListCoins));
+            }
+        }
+        public Moneda SelectCoin
+        {
+            get { return selectCoin; }
+            set
+            {
+                selectCoin = value;
+                OnPropertyChanged(nameof(SelectCoin));
+            }
+        }
 
         bool isCheckedNone = true, isCheckedPorcent, isVisibleExoneration;
-        public bool IsCheckedNone { get { return isCheckedNone; } set { isCheckedNone = value; OnPropertyChanged(nameof(IsCheckedNone)); } }
-        public bool IsCheckedPorcent { get { return isCheckedPorcent; } set { isCheckedPorcent = value; OnPropertyChanged(nameof(IsCheckedPorcent)); } }
-        public bool IsVisibleExoneration { get { return isVisibleExoneration; } set { isVisibleExoneration = value; OnPropertyChanged(nameof(IsVisibleExoneration)); } }
+        public bool IsCheckedNone
+        {
+            get { return isCheckedNone; }
+            set
+            {
+                isCheckedNone = value;
+                OnPropertyChanged(nameof(IsCheckedNone));
+            }
+        }
+        public bool IsCheckedPorcent
+        {
+            get { return isCheckedPorcent; }
+            set
+            {
+                isCheckedPorcent = value;
+                OnPropertyChanged(nameof(IsCheckedPorcent));
+            }
+        }
+        public bool IsVisibleExoneration
+        {
+            get { return isVisibleExoneration; }
+            set
+            {
+                isVisibleExoneration = value;
+                OnPropertyChanged(nameof(IsVisibleExoneration));
+            }
+        }
 
         /// <summary>
         /// Hacienda's exoneration document types.
@@ -115,15 +251,55 @@ namespace FenreTra.Portable.ViewModel
             new TipoId{id="99", name="Otros" }
         };
         TipoId selectExonerationType;
-        public TipoId SelectExonerationType { get { return selectExonerationType; } set { selectExonerationType = value; OnPropertyChanged(nameof(SelectExonerationType)); } }
+        public TipoId SelectExonerationType
+        {
+            get { return selectExonerationType; }
+            set
+            {
+                selectExonerationType = value;
+                OnPropertyChanged(nameof(SelectExonerationType));
+            }
+        }
 
         string documentNumber, exonerationInstitution, numberPercent;
-        public string DocumentNumber { get { return documentNumber; } set { documentNumber = value; OnPropertyChanged(nameof(DocumentNumber)); } }
-        public string ExonerationInstitution { get { return exonerationInstitution; } set { exonerationInstitution = value; OnPropertyChanged(nameof(ExonerationInstitution)); } }
-        public string NumberPercent { get { return numberPercent; } set { numberPercent = value; OnPropertyChanged(nameof(NumberPercent)); } }
+        public string DocumentNumber
+        {
+            get { return documentNumber; }
+            set
+            {
+                documentNumber = value;
+                OnPropertyChanged(nameof(DocumentNumber));
+            }
+        }
+        public string ExonerationInstitution
+        {
+            get { return exonerationInstitution; }
+            set
+            {
+                exonerationInstitution = value;
+                OnPropertyChanged(nameof(ExonerationInstitution));
+            }
+        }
+        public string NumberPercent
+        {
+            get { return numberPercent; }
+            set
+            {
+                numberPercent = value;
+                OnPropertyChanged(nameof(NumberPercent));
+            }
+        }
 
         DateTime dateExoneration = DateTime.Today;
-        public DateTime DateExoneration { get { return dateExoneration; } set { dateExoneration = value; OnPropertyChanged(nameof(DateExoneration)); } }
+        public DateTime DateExoneration
+        {
+            get { return dateExoneration; }
+            set
+            {
+                dateExoneration = value;
+                OnPropertyChanged(nameof(DateExoneration));
+            }
+        }
         #endregion
 
         #region Commands

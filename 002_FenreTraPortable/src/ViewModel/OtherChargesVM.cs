@@ -54,13 +54,37 @@ namespace FenreTra.Portable.ViewModel
 
         #region List
         bool isRefreshing;
-        public bool IsRefreshing { get => isRefreshing; set { isRefreshing = value; OnPropertyChanged("IsRefreshing"); } }
+        public bool IsRefreshing
+        {
+            get => isRefreshing;
+            set
+            {
+                isRefreshing = value;
+                OnPropertyChanged("IsRefreshing");
+            }
+        }
 
         ObservableCollection<OtherCharges> listOtherCharges;
-        public ObservableCollection<OtherCharges> ListOtherCharges { get => listOtherCharges; set { listOtherCharges = value; OnPropertyChanged("ListOtherCharges"); } }
+        public ObservableCollection<OtherCharges> ListOtherCharges
+        {
+            get => listOtherCharges;
+            set
+            {
+                listOtherCharges = value;
+                OnPropertyChanged("ListOtherCharges");
+            }
+        }
 
         int height;
-        public int Height { get => height; set { height = value; OnPropertyChanged("Height"); } }
+        public int Height
+        {
+            get => height;
+            set
+            {
+                height = value;
+                OnPropertyChanged("Height");
+            }
+        }
 
         public Command refreshCommand { get; set; }
         public Command clearListCommand { get; set; }
@@ -131,23 +155,111 @@ namespace FenreTra.Portable.ViewModel
         }
 
         bool isOther, isThird, isService = true, isPercent;
-        public bool IsOther { get => isOther; set { isOther = value; OnPropertyChanged("IsOther"); } }
-        public bool IsThird { get => isThird; set { isThird = value; OnPropertyChanged("IsThird"); } }
-        public bool IsService { get => isService; set { isService = value; OnPropertyChanged("IsService"); } }
-        public bool IsPercent { get => isPercent; set { isPercent = value; OnPropertyChanged("IsPercent"); } }
+        public bool IsOther
+        {
+            get => isOther;
+            set
+            {
+                isOther = value;
+                OnPropertyChanged("IsOther");
+            }
+        }
+        public bool IsThird
+        {
+            get => isThird;
+            set
+            {
+                isThird = value;
+                OnPropertyChanged("IsThird");
+            }
+        }
+        public bool IsService
+        {
+            get => isService;
+            set
+            {
+                isService = value;
+                OnPropertyChanged("IsService");
+            }
+        }
+        public bool IsPercent
+        {
+            get => isPercent;
+            set
+            {
+                isPercent = value;
+                OnPropertyChanged("IsPercent");
+            }
+        }
 
         string otherDocumentTypeText, idNumberThird, nameThird, detail, percent, amountCharge;
-        public string OtherDocumentTypeText { get => otherDocumentTypeText; set { otherDocumentTypeText = value; OnPropertyChanged("OtherDocumentTypeText"); } }
-        public string IdNumberThird { get => idNumberThird; set { idNumberThird = value; OnPropertyChanged("IdNumberThird"); } }
-        public string NameThird { get => nameThird; set { nameThird = value; OnPropertyChanged("NameThird"); } }
-        public string Detail { get => detail; set { detail = value; OnPropertyChanged("Detail"); } }
-        public string Percent { get => percent; set { percent = value; OnPropertyChanged("Percent"); } }
-        public string AmountCharge { get => amountCharge; set { amountCharge = value; OnPropertyChanged("AmountCharge"); } }
+        public string OtherDocumentTypeText
+        {
+            get => otherDocumentTypeText;
+            set
+            {
+                otherDocumentTypeText = value;
+                OnPropertyChanged("OtherDocumentTypeText");
+            }
+        }
+        public string IdNumberThird
+        {
+            get => idNumberThird;
+            set
+            {
+                idNumberThird = value;
+                OnPropertyChanged("IdNumberThird");
+            }
+        }
+        public string NameThird
+        {
+            get => nameThird;
+            set
+            {
+                nameThird = value;
+                OnPropertyChanged("NameThird");
+            }
+        }
+        public string Detail
+        {
+            get => detail;
+            set
+            {
+                detail = value;
+                OnPropertyChanged("Detail");
+            }
+        }
+        public string Percent
+        {
+            get => percent;
+            set
+            {
+                percent = value;
+                OnPropertyChanged("Percent");
+            }
+        }
+        public string AmountCharge
+        {
+            get => amountCharge;
+            set
+            {
+                amountCharge = value;
+                OnPropertyChanged("AmountCharge");
+            }
+        }
 
         public ObservableCollection<TipoId> ListTypeId { get; set; }
 
         TipoId selectTypeId;
-        public TipoId SelectTypeId { get => selectTypeId; set { selectTypeId = value; OnPropertyChanged("SelectTypeId"); } }
+        public TipoId SelectTypeId
+        {
+            get => selectTypeId;
+            set
+            {
+                selectTypeId = value;
+                OnPropertyChanged("SelectTypeId");
+            }
+        }
 
         public Command calculateAmountCommand { get; set; }
         public Command saveCommand { get; set; }

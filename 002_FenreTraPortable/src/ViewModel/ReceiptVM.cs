@@ -21,10 +21,26 @@ namespace FenreTra.Portable.ViewModel
     public class ReceiptVM : INotifyPropertyChanged
     {
         ObservableCollection<Document> receipt;
-        public ObservableCollection<Document> Receipt { get => receipt; set { receipt = value; OnPropertyChanged("Receipt"); } }
+        public ObservableCollection<Document> Receipt
+        {
+            get => receipt;
+            set
+            {
+                receipt = value;
+                OnPropertyChanged("Receipt");
+            }
+        }
 
         decimal records;
-        public decimal Records { get => records; set { records = value; OnPropertyChanged("Records"); } }
+        public decimal Records
+        {
+            get => records;
+            set
+            {
+                records = value;
+                OnPropertyChanged("Records");
+            }
+        }
 
         public DateTime DateStart { get; set; } = DateTime.Now;
         public DateTime DateEnd { get; set; } = DateTime.Now;
