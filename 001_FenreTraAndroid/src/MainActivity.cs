@@ -39,6 +39,8 @@ namespace FenreTra.Android
             DependencyService.Register<ILocalize, Localize>();
             DependencyService.Register<IFiles, Files>();
             DependencyService.Register<IBlueToothService, BlueToothService>();
+            DependencyService.Register<IPrintService, PrintService>();
+            DependencyService.Register<ISpeechToText, SpeechToText>();
             return new App();
         }
 

@@ -68,6 +68,23 @@ namespace FenreTra.Tests
             Assert.Null(Record("Cliente", "identificacion", "109990888"));
         }
 
+        // I4: the microphone fills the name with the words spoken; a cancelled prompt leaves the name as it was.
+        [Fact]
+        public void CustomerNameIsSpoken()
+        {
+            Open("Clientes");
+            Do("tap add.png");
+            Assert.Contains("Hable ahora", Do("tap record.png"));
+            Assert.Contains("entry [Ingrese el nombre]: \n", Do("answer Cancelar"));
+            Do("tap record.png");
+            Assert.Contains("entry [Ingrese el nombre]: Juan Pérez Soto", Do("answer Juan Pérez Soto"));
+            Do("pick \"Seleccione el tipo de identificación\" Cédula Física");
+            Do("type \"Ingrese el número de identificación\" 109870111");
+            Do("type \"Ingrese el correo electrónico\" juan@correo.test");
+            Alert("tap Guardar", "El cliente se creó correctamente.");
+            Assert.Equal("Juan Pérez Soto", (string)Record("Cliente", "identificacion", "109870111")["nombre"]);
+        }
+
         // I5: editing a customer changes its e-mail.
         [Fact]
         public void CustomerEmailIsEdited()

@@ -120,6 +120,21 @@ namespace FenreTra.Tests
             Assert.Contains("66600,00", screen);
         }
 
+        // The viewer's print sends the downloaded PDF to the printer; the viewer stays open.
+        [Fact]
+        public void IssuedInvoicePdfIsPrintedFromTheViewer()
+        {
+            var invoice = AddInvoice("Imprimir Prueba", 5);
+            SignIn();
+            Do("type Buscar imprimir prueba");
+            Do("hold lstFacturas 1");
+            Do("tap imgDownloadPDF");
+            Do("answer Aceptar");
+            Assert.Contains("FACTURA ELECTRONICA", Do("tap printer.png"));
+            var file = "Factura_" + invoice["FacturaId"] + ".pdf";
+            Assert.Equal(File.ReadAllBytes(Data("Download/" + file)), File.ReadAllBytes(Data("printers/" + file)));
+        }
+
         [Fact]
         public void IssueInvoiceInDollars()
         {
