@@ -539,34 +539,49 @@ namespace FenreTra.Portable.ViewModel
         /// </summary>
         async void GetExoneration()
         {
-            if (string.IsNullOrEmpty(DocumentNumber))
+            var data = await FindExoneration(NewCustomer(), DocumentNumber);
+            if (data == null)
+            {
+                return;
+            }
+            SetExonerationType(data.exoneracion_tipo_documento);
+            ExonerationInstitution = data.exoneracion_nombre_institucion;
+            NumberPercent = ToDecimal(data.exoneracion_porcentaje_compra).ToString(CultureInfo.InvariantCulture);
+            if (DateTime.TryParse(data.exoneracion_fecha_emision, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
+            {
+                DateExoneration = date;
+            }
+        }
+
+        /// <summary>
+        /// The exoneration of that document number, as a customer's exoneracion_* fields; null,
+        /// once the user is told why, when the number is empty or unknown. The line's exoneration
+        /// page looks it up here too.
+        /// </summary>
+        internal static async Task<Cliente> FindExoneration(Cliente customer, string documentNumber)
+        {
+            if (string.IsNullOrEmpty(documentNumber))
             {
                 await Application.Current.MainPage.DisplayAlert(Languages.Error, Languages.ErrorDocumentNumberExoneration, Languages.Accept);
-                return;
+                return null;
             }
             try
             {
                 using (UserDialogs.Instance.Loading(Languages.Searching, null, null, true, MaskType.Black))
                 {
-                    var response = await NewCustomer().GetExoneration(DocumentNumber);
+                    var response = await customer.GetExoneration(documentNumber);
                     if (!response.Ok)
                     {
                         await Application.Current.MainPage.DisplayAlert(Languages.Message, Languages.MessageNotFound, Languages.Accept);
-                        return;
+                        return null;
                     }
-                    var data = response.Obj;
-                    SetExonerationType(data.exoneracion_tipo_documento);
-                    ExonerationInstitution = data.exoneracion_nombre_institucion;
-                    NumberPercent = ToDecimal(data.exoneracion_porcentaje_compra).ToString(CultureInfo.InvariantCulture);
-                    if (DateTime.TryParse(data.exoneracion_fecha_emision, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
-                    {
-                        DateExoneration = date;
-                    }
+                    return response.Obj;
                 }
             }
             catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(Languages.Error, Languages.ErrorMessage, Languages.Accept);
+                return null;
             }
         }
 

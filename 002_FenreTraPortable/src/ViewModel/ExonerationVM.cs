@@ -62,6 +62,7 @@ namespace FenreTra.Portable.ViewModel
             calculateExonerationCommand = new Command(() => NumberPercent = "100");
             clearExonerationCommand = new Command(() => Save(new Producto()));
             saveExonerationCommand = new Command(SaveExoneration);
+            getExonerationCommand = new Command(GetExoneration);
             Select("Personalizado");
         }
 
@@ -237,6 +238,7 @@ namespace FenreTra.Portable.ViewModel
         public Command calculateExonerationCommand { get; set; }
         public Command clearExonerationCommand { get; set; }
         public Command saveExonerationCommand { get; set; }
+        public Command getExonerationCommand { get; set; }
         #endregion
 
         void Select(string scope)
@@ -251,7 +253,27 @@ namespace FenreTra.Portable.ViewModel
         void SelectCustomer()
         {
             Select("Cliente");
-            Cliente customer = JsonConvert.DeserializeObject<Cliente>(CrossSecureStorage.Current.GetValue("datosCliente") ?? "{}");
+            Fill(JsonConvert.DeserializeObject<Cliente>(CrossSecureStorage.Current.GetValue("datosCliente") ?? "{}"));
+        }
+
+        /// <summary>
+        /// The exoneration of the typed document number, looked up as the customer form does.
+        /// </summary>
+        async void GetExoneration()
+        {
+            var customer = new Cliente { Cia_id = long.Parse(CrossSecureStorage.Current.GetValue("ciaFCL")), Token = CrossSecureStorage.Current.GetValue("tokenFCL") };
+            Cliente data = await ClientesVM.FindExoneration(customer, DocumentNumber);
+            if (data != null)
+            {
+                Fill(data);
+            }
+        }
+
+        /// <summary>
+        /// The fields from a customer's exoneracion_* fields.
+        /// </summary>
+        void Fill(Cliente customer)
+        {
             SelectExonerationTipo = ListExonerationTipo.FirstOrDefault(t => t.codigo == customer.exoneracion_tipo_documento);
             DocumentNumber = customer.exoneracion_numero_documento;
             SelectExonerationInstitution = ListExonerationInstitution.FirstOrDefault(i => i.codigo == customer.exoneracion_nombre_institucion_codigo)
