@@ -231,6 +231,11 @@ namespace FenreTra.Portable.ViewModel
 
                     
                 }
+                else
+                {
+                    // No line stored, none shown: also once the last one is deleted.
+                    ListInvoicesProducts = new ObservableCollection<Producto>();
+                }
 
                 // With no lines, the currency can be changed again. The exchange-rate field is
                 // shown only for a currency other than CRC.

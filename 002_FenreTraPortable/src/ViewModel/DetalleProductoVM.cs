@@ -515,7 +515,8 @@ namespace FenreTra.Portable.ViewModel
 
         /// <summary>
         /// Takes the old line's share off the stored totals, adds the new line's, and stores the
-        /// lines with the document total: subtotal - discount + tax - VAT returned.
+        /// lines with the document total: subtotal - discount + tax - VAT returned. With no line
+        /// left the list's key goes, as the documents' save checks expect.
         /// </summary>
         void Store(List<Producto> lines, Producto old, Producto line)
         {
@@ -535,7 +536,14 @@ namespace FenreTra.Portable.ViewModel
             CrossSecureStorage.Current.SetValue("impuestoTotalEspecial", taxEspecial.ToString());
             CrossSecureStorage.Current.SetValue("ivaDevuelto", ivaDevuelto.ToString());
             CrossSecureStorage.Current.SetValue("totalDocumento", total.ToString());
-            CrossSecureStorage.Current.SetValue("listaProductosDocumento", JsonConvert.SerializeObject(lines));
+            if (lines.Count == 0)
+            {
+                CrossSecureStorage.Current.DeleteKey("listaProductosDocumento");
+            }
+            else
+            {
+                CrossSecureStorage.Current.SetValue("listaProductosDocumento", JsonConvert.SerializeObject(lines));
+            }
             CrossSecureStorage.Current.SetValue("SizeRowProduct", (135 + Math.Max(lines.Count - 1, 0) * 45).ToString());
         }
 
