@@ -289,7 +289,14 @@ namespace FenreTra.Portable.ViewModel
                     Cia_id = long.Parse(CrossSecureStorage.Current.GetValue("ciaFCL")),
                     Token = CrossSecureStorage.Current.GetValue("tokenFCL")
                 };
-                var res = await inventories.GetExistencias(product.codigo, long.Parse(CrossSecureStorage.Current.GetValue("bodegaIdSelected")));
+                string code = product.codigo;
+                // A saved document's lines come without their code: the catalogue gives it by the product's id.
+                if (string.IsNullOrEmpty(code))
+                {
+                    var catalogue = new Producto { Cia_id = inventories.Cia_id, Token = inventories.Token };
+                    code = (await catalogue.GetProducts()).FirstOrDefault(p => p.producto_id == product.producto_id)?.codigo;
+                }
+                var res = await inventories.GetExistencias(code, long.Parse(CrossSecureStorage.Current.GetValue("bodegaIdSelected")));
                 ExitenciasPro = res.Obj;
             }
             catch (Exception e)

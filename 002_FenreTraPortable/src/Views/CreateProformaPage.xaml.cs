@@ -67,6 +67,9 @@ namespace FenreTra.Portable.Views
                 //-------- Limpiando datos
                 CrossSecureStorage.Current.DeleteKey("ivaDevuelto");
                 CrossSecureStorage.Current.DeleteKey("datosExoneracion");
+                // The line editor looks the stock up in this warehouse, as on the invoice page.
+                if (proformaVM.AfectaInventarios)
+                    CrossSecureStorage.Current.SetValue("bodegaIdSelected", $"{proformaVM.BodegaSelect.idBodega}");
 
                 Models.Producto dataProduct = (Models.Producto)e.RowData;
                 CrossSecureStorage.Current.SetValue("precioProductoOriginal", dataProduct.precioOriginal.ToString());
