@@ -218,7 +218,6 @@ namespace FenreTra.Tests
             Do("select lvtProducts 1");
             Do("type Cantidad 5");
             Do("tap Editar producto");
-            Do("tap Sí");
             Assert.Contains("La proforma se actualizó correctamente.", Do("tap Editar proforma"));
             Assert.Contains("Zeta Edición | ", Do("answer Aceptar"));
             Assert.Contains("| CRC 4,920.00 | Pendiente", App.Screen());

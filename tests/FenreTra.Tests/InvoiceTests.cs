@@ -121,6 +121,32 @@ namespace FenreTra.Tests
         }
 
         [Fact]
+        public void ReceiptAndVatPaymentOpenFromTheDetail()
+        {
+            var invoice = AddInvoice("Noventa Prueba", 5, "10");
+            SignIn();
+            Do("type Buscar noventa prueba");
+            Do("hold lstFacturas 1");
+            Assert.Contains("entry [Ingrese el número de factura]: " + invoice["FacturaId"], Do("tap imgReceipt"));
+            Do("back");
+            Do("hold lstFacturas 1");
+            Assert.Contains("PAGO DEL IVA A CRÉDITO del documeto: " + invoice["FacturaId"], Do("tap imgPayInvoice90Days"));
+        }
+
+        [Fact]
+        public void ProformaLineOpensWithItsStock()
+        {
+            // Its line comes without the product's code; its stock (120 of 10) is found by the product's id.
+            SignIn();
+            Do("menu");
+            Do("select navigationDrawerList Proforma");
+            Do("hold lstProformas Comercial");
+            Do("tap imgInvoice");
+            Assert.Contains("label: Con existencias", Do("select lvtProducts 1"));
+            Assert.StartsWith("== Crear factura ==", Do("tap Editar producto"));
+        }
+
+        [Fact]
         public void IssueInvoiceInDollars()
         {
             SignIn();
@@ -183,6 +209,35 @@ namespace FenreTra.Tests
             Do("tap Agregar producto");
             Assert.Contains("Debe incluir el código Cabys en la línea Agua mineral 600 ml", Do("tap Crear factura"));
             Assert.Equal(count, Store.All("Factura").Count);
+        }
+
+        [Fact]
+        public void DeletingTheOnlyLineLeavesNone()
+        {
+            SignIn();
+            NewInvoiceWithLine();
+            Do("tap Agregar producto");
+            Do("select lvtProducts Agua");
+            Do("tap Eliminar producto");
+            Assert.Contains("lvtProducts: (Cantidad | Descripción | Precio | Total) 0 rows", Do("answer Sí"));
+            Assert.Contains("Debe agregar al menos una línea de detalle.", Do("tap Crear factura"));
+        }
+
+        [Fact]
+        public void ExonerationLookupFillsTheLine()
+        {
+            // A seeded exoneration number fills type, institution, date and percent; an unknown one says so.
+            SignIn();
+            NewInvoiceWithLine();
+            Do("tap btnExoneration");
+            Do("type \"Ingrese el número de documento\" AL-00012345-24");
+            var screen = Do("tap search.png");
+            Assert.Contains("exonerationPicker [Tipo de documento de exoneración]: Autorizado por ley especial {", screen);
+            Assert.Contains("exonerationInstitutionPicker [Institución emisora]: Ministerio de Hacienda {", screen);
+            Assert.Contains("date: 2024-03-01", screen);
+            Assert.Contains("entry [Ingrese el porcentaje]: 13", screen);
+            Do("type \"Ingrese el número de documento\" AL-0");
+            Assert.Contains("dialog: Mensaje: No se encontró", Do("tap search.png"));
         }
 
         [Fact]
@@ -274,6 +329,28 @@ namespace FenreTra.Tests
             var screen = Do("tap Editar producto");
             Assert.Contains("label: 160,00", screen);
             Assert.Contains("label: 1968,00", screen);
+        }
+
+        [Fact]
+        public void ThirdPartyChargeReachesTheInvoice()
+        {
+            SignIn();
+            NewInvoiceWithLine();
+            Do("tap Agregar producto");
+            Do("tap add.png");
+            Do("tap add.png");
+            Do("pick otherchargesPicker Cobro de un tercero");
+            Do("pick idPickerTipoId Cédula Física");
+            Do("type txtIdNumberThird 114560789");
+            Do("type txtNameThird Carlos Jiménez Solano");
+            Do("type Ingrese el detalle Flete");
+            Do("type txtAmountCharge 500");
+            Do("tap Guardar cargo");
+            Do("tap Cerrar");
+            Do("tap Crear factura");
+            var charge = LastInvoice()["doc_facturaOtrosCargos"][0];
+            Assert.Equal("114560789", (string)charge["numeroIdentidadTercero"]);
+            Assert.Equal("Carlos Jiménez Solano", (string)charge["nombreTercero"]);
         }
     }
 }
