@@ -289,7 +289,14 @@ namespace FenreTra.Portable.ViewModel
                     Cia_id = long.Parse(CrossSecureStorage.Current.GetValue("ciaFCL")),
                     Token = CrossSecureStorage.Current.GetValue("tokenFCL")
                 };
-                var res = await inventories.GetExistencias(product.codigo, long.Parse(CrossSecureStorage.Current.GetValue("bodegaIdSelected")));
+                string code = product.codigo;
+                // A saved document's lines come without their code: the catalogue gives it by the product's id.
+                if (string.IsNullOrEmpty(code))
+                {
+                    var catalogue = new Producto { Cia_id = inventories.Cia_id, Token = inventories.Token };
+                    code = (await catalogue.GetProducts()).FirstOrDefault(p => p.producto_id == product.producto_id)?.codigo;
+                }
+                var res = await inventories.GetExistencias(code, long.Parse(CrossSecureStorage.Current.GetValue("bodegaIdSelected")));
                 ExitenciasPro = res.Obj;
             }
             catch (Exception e)
@@ -515,7 +522,8 @@ namespace FenreTra.Portable.ViewModel
 
         /// <summary>
         /// Takes the old line's share off the stored totals, adds the new line's, and stores the
-        /// lines with the document total: subtotal - discount + tax - VAT returned.
+        /// lines with the document total: subtotal - discount + tax - VAT returned. With no line
+        /// left the list's key goes, as the documents' save checks expect.
         /// </summary>
         void Store(List<Producto> lines, Producto old, Producto line)
         {
@@ -535,7 +543,14 @@ namespace FenreTra.Portable.ViewModel
             CrossSecureStorage.Current.SetValue("impuestoTotalEspecial", taxEspecial.ToString());
             CrossSecureStorage.Current.SetValue("ivaDevuelto", ivaDevuelto.ToString());
             CrossSecureStorage.Current.SetValue("totalDocumento", total.ToString());
-            CrossSecureStorage.Current.SetValue("listaProductosDocumento", JsonConvert.SerializeObject(lines));
+            if (lines.Count == 0)
+            {
+                CrossSecureStorage.Current.DeleteKey("listaProductosDocumento");
+            }
+            else
+            {
+                CrossSecureStorage.Current.SetValue("listaProductosDocumento", JsonConvert.SerializeObject(lines));
+            }
             CrossSecureStorage.Current.SetValue("SizeRowProduct", (135 + Math.Max(lines.Count - 1, 0) * 45).ToString());
         }
 
