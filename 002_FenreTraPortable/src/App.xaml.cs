@@ -106,8 +106,7 @@ namespace FenreTra.Portable
                 CrossSecureStorage.Current.DeleteKey("proformaEncabezado");
                 CrossSecureStorage.Current.DeleteKey("getProformaInvoice");
                 CrossSecureStorage.Current.DeleteKey("Done");
-                // Languages writes this once per process; each start writes it again for the checks of "es-CR".
-                CrossSecureStorage.Current.SetValue("Language", DependencyService.Get<Interfaces.ILocalize>().GetCurrentCultureInfo().Name);
+                CrossSecureStorage.Current.DeleteKey("Language");
                 CrossSecureStorage.Current.DeleteKey("cMonId");
                 CrossSecureStorage.Current.DeleteKey("dataReport");
                 CrossSecureStorage.Current.DeleteKey("namePage");

@@ -1,5 +1,8 @@
 // Part of the tests: boots the app through the head's start on the stand-in platform, against the server stand-in.
 using AndroidPlatform;
+using FenreTra.Portable.Interfaces;
+using Plugin.SecureStorage;
+using Xamarin.Forms;
 using Xunit;
 
 namespace FenreTra.Tests
@@ -10,6 +13,7 @@ namespace FenreTra.Tests
     /// </summary>
     public abstract class AppTest : IDisposable
     {
+        static bool started;
         protected readonly ServerFixture Server;
         protected Session App;
 
@@ -23,8 +27,23 @@ namespace FenreTra.Tests
         {
             Environment.SetEnvironmentVariable("FENRETRA_SERVER", Server.Url);
             Environment.SetEnvironmentVariable("FENRETRA_DATA", Directory.CreateTempSubdirectory("fenretra").FullName);
-            App = Session.Start(FenreTra.Android.MainActivity.OnCreate);
+            App = Start();
             return App.Screen();
+        }
+
+        /// <summary>
+        /// Starts the app as MainActivity does. Languages writes the "Language" key once a process, when first used;
+        /// on a later start in this process the key is written here as a fresh process's Languages would.
+        /// </summary>
+        protected static Session Start()
+        {
+            var app = Session.Start(FenreTra.Android.MainActivity.OnCreate);
+            if (started)
+            {
+                CrossSecureStorage.Current.SetValue("Language", DependencyService.Get<ILocalize>().GetCurrentCultureInfo().Name);
+            }
+            started = true;
+            return app;
         }
 
         /// <summary>Boots the app and signs in as the seeded user; returns the first page after sign-in.</summary>

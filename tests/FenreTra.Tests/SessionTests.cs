@@ -63,7 +63,7 @@ namespace FenreTra.Tests
             Login("dos@fenretra.test", "dos12345");
             Do("select lstCuentas 1");
             Do("tap Seleccionar");
-            App = AndroidPlatform.Session.Start(FenreTra.Android.MainActivity.OnCreate);
+            App = Start();
             var screen = App.Screen();
             Assert.Contains("txtEmail [Ingrese el correo electrónico]: dos@fenretra.test", screen);
             Assert.Contains("chkRemember: on", screen);
@@ -71,7 +71,7 @@ namespace FenreTra.Tests
             Do("tap btnLogin");
             Do("select lstCuentas 1");
             Do("tap Seleccionar");
-            App = AndroidPlatform.Session.Start(FenreTra.Android.MainActivity.OnCreate);
+            App = Start();
             Assert.Contains("txtEmail [Ingrese el correo electrónico]: \n", App.Screen());
         }
 
@@ -240,7 +240,7 @@ namespace FenreTra.Tests
         {
             Environment.SetEnvironmentVariable("FENRETRA_DATA", Directory.CreateTempSubdirectory("fenretra").FullName);
             Environment.SetEnvironmentVariable("FENRETRA_SERVER", "http://127.0.0.1:1/");
-            App = AndroidPlatform.Session.Start(FenreTra.Android.MainActivity.OnCreate);
+            App = Start();
             Assert.Contains("No hay conexión a Internet", Login("demo@fenretra.test", "demo1234"));
             Assert.StartsWith("== LoginPage ==", Do("answer Aceptar"));
         }
