@@ -55,12 +55,9 @@ namespace Android.Content
 
         public Intent(string action)
         {
-            Action = action;
         }
 
-        public string Action { get; }
         public Android.Net.Uri Data { get; private set; }
-        public ActivityFlags Flags { get; private set; }
 
         public Intent SetData(Android.Net.Uri data)
         {
@@ -70,7 +67,6 @@ namespace Android.Content
 
         public Intent SetFlags(ActivityFlags flags)
         {
-            Flags = flags;
             return this;
         }
     }

@@ -32,7 +32,7 @@ namespace AndroidPlatform
         public Application App { get; private set; }
 
         /// <summary>How long Execute and Start wait for the app to become idle.</summary>
-        public TimeSpan IdleTimeout { get; set; } = TimeSpan.FromSeconds(30);
+        public TimeSpan IdleTimeout { get; } = TimeSpan.FromSeconds(30);
 
         /// <summary>True after quit, or when the app asked to close.</summary>
         public bool Ended { get; private set; }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Contracts;
-using Rg.Plugins.Popup.Events;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 
@@ -12,26 +11,9 @@ namespace Rg.Plugins.Popup.Contracts
 {
     public interface IPopupNavigation
     {
-        event EventHandler<PopupNavigationEventArgs> Pushed;
-        event EventHandler<PopupNavigationEventArgs> Popped;
         IReadOnlyList<PopupPage> PopupStack { get; }
         Task PushAsync(PopupPage page, bool animate = true);
         Task PopAsync(bool animate = true);
-    }
-}
-
-namespace Rg.Plugins.Popup.Events
-{
-    public class PopupNavigationEventArgs : EventArgs
-    {
-        public PopupNavigationEventArgs(PopupPage page, bool isAnimated)
-        {
-            Page = page;
-            IsAnimated = isAnimated;
-        }
-
-        public PopupPage Page { get; }
-        public bool IsAnimated { get; }
     }
 }
 
@@ -51,9 +33,6 @@ namespace Rg.Plugins.Popup.Services
                 readOnlyStack = stack.AsReadOnly();
             }
 
-            public event EventHandler<PopupNavigationEventArgs> Pushed;
-            public event EventHandler<PopupNavigationEventArgs> Popped;
-
             public IReadOnlyList<PopupPage> PopupStack => readOnlyStack;
 
             public Task PushAsync(PopupPage page, bool animate = true)
@@ -62,7 +41,6 @@ namespace Rg.Plugins.Popup.Services
                 page.Parent = (Element)Application.Current?.MainPage ?? Application.Current;
                 stack.Add(page);
                 page.SendAppearing();
-                Pushed?.Invoke(this, new PopupNavigationEventArgs(page, animate));
                 return Task.CompletedTask;
             }
 
@@ -75,7 +53,6 @@ namespace Rg.Plugins.Popup.Services
                 var page = stack[stack.Count - 1];
                 stack.RemoveAt(stack.Count - 1);
                 page.SendDisappearing();
-                Popped?.Invoke(this, new PopupNavigationEventArgs(page, animate));
                 return Task.CompletedTask;
             }
         }

@@ -29,10 +29,6 @@ namespace Syncfusion.SfDataGrid.XForms
 
         public event EventHandler<GridTappedEventArgs> GridTapped;
 
-#pragma warning disable CS0067 // Nothing is selected while SelectionMode is None, the only mode there is.
-        public event EventHandler<GridSelectionChangedEventArgs> SelectionChanged;
-#pragma warning restore CS0067
-
         public object ItemsSource
         {
             get { return GetValue(ItemsSourceProperty); }
