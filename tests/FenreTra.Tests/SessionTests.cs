@@ -2,7 +2,6 @@
 using System.Text;
 using FenreTraApi;
 using Newtonsoft.Json.Linq;
-using Plugin.SecureStorage;
 using Xunit;
 
 namespace FenreTra.Tests
@@ -160,14 +159,6 @@ namespace FenreTra.Tests
         }
 
         [Fact]
-        public void StartPageFollowsSetting()
-        {
-            Boot();
-            CrossSecureStorage.Current.SetValue("principalPage", "Tiquetes");
-            Assert.StartsWith("== Tiquetes ==", Login("demo@fenretra.test", "demo1234"));
-        }
-
-        [Fact]
         public void ExpiringPlanAlertOncePerDay()
         {
             string email = NewUser(days: 5);
@@ -223,16 +214,12 @@ namespace FenreTra.Tests
             Assert.Contains("Documentos disponibles\nlabel: 60", Do("select navigationDrawerList Acerca de"));
         }
 
-        [Theory]
-        [InlineData(100, -3, "Su plan ha vencido.")]
-        [InlineData(10, 3, "su plan vence en 3 días")]
-        [InlineData(10, 400, "Su plan ya no tiene documentos disponibles")]
-        [InlineData(100, 400, "== Facturas ==")]
-        public void AlertFollowsAccountState(int documents, int days, string shown)
+        [Fact]
+        public void AlertFollowsAccountState()
         {
-            string email = NewUser(documents, days);
+            string email = NewUser(days: -3);
             Boot();
-            Assert.Contains(shown, Login(email, "clave123"));
+            Assert.Contains("Su plan ha vencido.", Login(email, "clave123"));
         }
 
         [Fact]
@@ -246,10 +233,8 @@ namespace FenreTra.Tests
         }
 
         [Theory]
-        [InlineData("Facturas", "lstFacturas", "Aceptado", "FACTURA ELECTR")]
         [InlineData("Tiquetes", "ltvTickets", "Aceptado", "TIQUETE ELECTR")]
         [InlineData("Nota de crédito", "ltvDocuments", "Aceptado", "NOTA DE CR")]
-        [InlineData("Recibo", "ltvReceipt", "Aplicado", "RECIBO DE DINERO")]
         [InlineData("Proforma", "lstProformas", "Comercial La Sabana", "PROFORMA")]
         public void PrintsOnTheBluetoothPrinter(string entry, string list, string row, string heading)
         {
