@@ -1,4 +1,4 @@
-// Part of the tests: customers, products and price lists (issues 13, 14, 15), driven through the app's pages.
+// Part of the tests: customers, products and price lists, driven through the app's pages.
 using FenreTraApi;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -29,7 +29,7 @@ namespace FenreTra.Tests
 
         static JObject Record(string collection, string field, object value) => Store.Find(collection, field, value);
 
-        // I4, I6: a new customer with id type, id (its name looked up), phone, e-mail, price category and exoneration percent.
+        // A new customer with id type, id (its name looked up), phone, e-mail, price category and exoneration percent.
         [Fact]
         public void CustomerIsCreatedAndListed()
         {
@@ -53,7 +53,7 @@ namespace FenreTra.Tests
             Assert.Equal("13.0", (string)customer["exoneracion_porcentaje_compra"]);
         }
 
-        // I4 checks: an empty name or a malformed e-mail stops the save.
+        // An empty name or a malformed e-mail stops the save.
         [Fact]
         public void CustomerWithoutNameOrWithBadEmailIsNotSaved()
         {
@@ -68,7 +68,7 @@ namespace FenreTra.Tests
             Assert.Null(Record("Cliente", "identificacion", "109990888"));
         }
 
-        // I5: editing a customer changes its e-mail.
+        // Editing a customer changes its e-mail.
         [Fact]
         public void CustomerEmailIsEdited()
         {
@@ -82,7 +82,7 @@ namespace FenreTra.Tests
             Alert("tap \"Guardar cambios\"", "El cliente se actualizó correctamente.");
         }
 
-        // I2: swiping left inactivates a customer that documents name, swiping right activates it again.
+        // Swiping left inactivates a customer that documents name, swiping right activates it again.
         [Fact]
         public void CustomerIsDeactivatedAndReactivated()
         {
@@ -95,7 +95,7 @@ namespace FenreTra.Tests
             Assert.True((bool)Record("Cliente", "Cliente_id", 2)["estado"]);
         }
 
-        // I3: the contacts popup adds an e-mail and deletes it.
+        // The contacts popup adds an e-mail and deletes it.
         [Fact]
         public void ContactIsAddedAndDeleted()
         {
@@ -109,7 +109,7 @@ namespace FenreTra.Tests
             Assert.Single(Store.All("Contactos").Where(k => Store.Same(k["Cliente_id"], 2)));
         }
 
-        // I1: the search narrows the list, also when a customer has no code (a null text the search once failed on).
+        // The search narrows the list, also when a customer has no code.
         [Fact]
         public void CustomerSearchNarrowsTheList()
         {
@@ -122,18 +122,7 @@ namespace FenreTra.Tests
             Assert.DoesNotContain("María", screen);
         }
 
-        // Q4: the contacts popup resends a quote to the customer's contacts; the server records the mail.
-        [Fact]
-        public void QuoteIsResentToTheContacts()
-        {
-            Open("Proforma");
-            Do("hold lstProformas María");
-            Assert.Contains("maria.rodriguez@correo.test", Do("tap imgResend"));
-            Assert.DoesNotContain("ContactosCliente", Do("tap Reenviar"));
-            Assert.Contains(Store.All("Correo"), m => (string)m["para"] == "maria.rodriguez@correo.test");
-        }
-
-        // J3, O9, O10: a new product with its CABYS code and activity picked from the lookups.
+        // A new product with its CABYS code and activity picked from the lookups.
         [Fact]
         public void ProductIsCreatedAndListed()
         {
@@ -157,7 +146,7 @@ namespace FenreTra.Tests
             Assert.Equal(1, (int)product["unidad_id"]);
         }
 
-        // J3 checks: without a CABYS code nothing is saved.
+        // Without a CABYS code nothing is saved.
         [Fact]
         public void ProductWithoutCabysIsNotSaved()
         {
@@ -175,7 +164,7 @@ namespace FenreTra.Tests
             Assert.Null(Record("Producto", "codigo", "TE-002"));
         }
 
-        // J4: editing a product changes its price.
+        // Editing a product changes its price.
         [Fact]
         public void ProductPriceIsEdited()
         {
@@ -189,7 +178,7 @@ namespace FenreTra.Tests
             Alert("tap \"Guardar cambios\"", "El producto se actualizó correctamente.");
         }
 
-        // J2: a product named by a price list is inactivated by a left swipe and activated by a right one.
+        // A product named by a price list is inactivated by a left swipe and activated by a right one.
         [Fact]
         public void ProductIsDeactivatedAndReactivated()
         {
@@ -202,7 +191,7 @@ namespace FenreTra.Tests
             Assert.True((bool)Record("Producto", "producto_id", 1)["estado"]);
         }
 
-        // J5: the taxes page adds a tax, refuses it twice, and deletes it.
+        // The taxes page adds a tax, refuses it twice, and deletes it.
         [Fact]
         public void ProductTaxIsAddedAndDeleted()
         {
@@ -217,7 +206,7 @@ namespace FenreTra.Tests
             Assert.Equal(new[] { "2" }, ((JArray)Record("Producto", "producto_id", 4)["impuestos"]).Select(t => (string)t));
         }
 
-        // O9: a CABYS category narrows the lookup (its picker was left empty by the null it sets while its list changes).
+        // A CABYS category narrows the lookup.
         [Fact]
         public void CabysCategoryNarrowsTheLookup()
         {
@@ -230,7 +219,7 @@ namespace FenreTra.Tests
             Assert.DoesNotContain("Computadoras portátiles", screen);
         }
 
-        // J1: the search narrows the list.
+        // The search narrows the list.
         [Fact]
         public void ProductSearchNarrowsTheList()
         {
@@ -240,7 +229,7 @@ namespace FenreTra.Tests
             Assert.DoesNotContain("Café", screen);
         }
 
-        // L1, L2: a price list is added (not without a name), renamed, and found by the search.
+        // A price list is added (not without a name), renamed, and found by the search.
         [Fact]
         public void PriceListIsAddedRenamedAndSearched()
         {
@@ -258,7 +247,7 @@ namespace FenreTra.Tests
             Assert.DoesNotContain("Mayoristas", screen);
         }
 
-        // L3: a price list is deleted after the confirmation.
+        // A price list is deleted after the confirmation.
         [Fact]
         public void PriceListIsDeleted()
         {
@@ -269,7 +258,7 @@ namespace FenreTra.Tests
             Assert.Null(Record("Precio", "nombre", "Temporada"));
         }
 
-        // L4-L7: a product is added to a list with its price (checked), refused twice, its price changed, and removed.
+        // A product is added to a list with its price (checked), refused twice, its price changed, and removed.
         [Fact]
         public void ProductPriceIsAddedChangedAndRemoved()
         {

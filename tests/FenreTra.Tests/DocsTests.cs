@@ -1,5 +1,4 @@
-// Part of the tests: tickets (issue 9) and proformas (issue 11), driven through the app's pages.
-using FenreTra.Portable.ViewModel;
+// Part of the tests: tickets and proformas, driven through the app's pages.
 using FenreTraApi;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -68,7 +67,7 @@ namespace FenreTra.Tests
 
         static JObject Last(string collection, string field, string value) => Store.All(collection).Last(r => (string)r[field] == value);
 
-        // D4: a ticket with two lines, issued (04, sent to Hacienda) and listed with its total.
+        // A ticket with two lines, issued (04, sent to Hacienda) and listed with its total.
         [Fact]
         public void TicketWithTwoLinesIsIssuedAndListed()
         {
@@ -87,7 +86,7 @@ namespace FenreTra.Tests
             Assert.Equal(2, ((JArray)ticket["doc_facturaDetalle"]).Count);
         }
 
-        // D4 checks: a ticket needs a customer and at least one line.
+        // A ticket needs a customer and at least one line.
         [Fact]
         public void TicketWithoutCustomerOrLinesIsNotIssued()
         {
@@ -100,7 +99,7 @@ namespace FenreTra.Tests
             Assert.Contains("Debe agregar al menos una línea de detalle.", Do("tap Registrar"));
         }
 
-        // D1: search by customer, clearing the search, the advanced filter by state.
+        // Search by customer, clearing the search, the advanced filter by state.
         [Fact]
         public void TicketsAreSearchedAndFiltered()
         {
@@ -118,15 +117,16 @@ namespace FenreTra.Tests
             Assert.DoesNotContain("Yuca Aceptada", screen);
         }
 
-        // M-15: the page's own view model pages the list the paging behavior loaded (it had none before).
+        // Clearing the search before any search shows again the first page the list loaded.
         [Fact]
         public void ClearedSearchPagesTheLoadedTickets()
         {
-            Open("Tiquetes");
-            Assert.NotEmpty(new TiquetesVM().GetPaginListTickets(0));
+            var rows = Open("Tiquetes").Split("ltvTickets:")[1];
+            Assert.DoesNotContain("0 rows", rows);
+            Assert.Contains(rows, Do("type searchBar"));
         }
 
-        // D2: tapping a pending ticket runs it; Hacienda's answer shows in the list. Holding it opens nothing.
+        // Tapping a pending ticket runs it; Hacienda's answer shows in the list. Holding it opens nothing.
         [Fact]
         public void PendingTicketIsRetried()
         {
@@ -137,7 +137,7 @@ namespace FenreTra.Tests
             Assert.Contains("| Aceptado", Do("answer Ejecutar Pendiente").Split('\n').Single(l => l.Contains("Zeta Pendiente")));
         }
 
-        // D3: holding an issued ticket opens its detail popup; Clone opens the ticket form filled from it.
+        // Holding an issued ticket opens its detail popup; Clone opens the ticket form filled from it.
         [Fact]
         public void IssuedTicketOpensItsDetail()
         {
@@ -153,7 +153,7 @@ namespace FenreTra.Tests
             Assert.Contains("1 rows\n  1. 2 | Agua mineral 600 ml", form);
         }
 
-        // G3: a proforma with two lines is saved and listed.
+        // A proforma with two lines is saved and listed.
         [Fact]
         public void ProformaWithTwoLinesIsSavedAndListed()
         {
@@ -168,7 +168,7 @@ namespace FenreTra.Tests
             Assert.Contains("| CRC 6,228.00 | Pendiente", App.Screen());
         }
 
-        // G3 check: a proforma needs at least one line.
+        // A proforma needs at least one line.
         [Fact]
         public void ProformaWithoutLinesIsNotSaved()
         {
@@ -179,7 +179,7 @@ namespace FenreTra.Tests
             Assert.Contains("Debe agregar al menos una línea de detalle.", Do("tap Crear proforma"));
         }
 
-        // G1: search by customer, clearing it, the advanced filter by dates.
+        // Search by customer, clearing it, the advanced filter by dates.
         [Fact]
         public void ProformasAreSearchedAndFiltered()
         {
@@ -193,7 +193,7 @@ namespace FenreTra.Tests
             Assert.Contains("lstProformas: 0 rows", Do("tap search.png"));
         }
 
-        // G2: the menu's download saves the PDF and opens it.
+        // The menu's download saves the PDF and opens it.
         [Fact]
         public void ProformaPdfDownloadsAndOpens()
         {
@@ -207,7 +207,7 @@ namespace FenreTra.Tests
             Assert.NotEmpty(Directory.GetFiles(Environment.GetEnvironmentVariable("FENRETRA_DATA"), "*.pdf", SearchOption.AllDirectories));
         }
 
-        // G2/G3: Edit opens the proforma's lines; a changed quantity is saved over it, charges recalculated.
+        // Edit opens the proforma's lines; a changed quantity is saved over it, charges recalculated.
         [Fact]
         public void ProformaEditChangesALine()
         {
@@ -226,7 +226,7 @@ namespace FenreTra.Tests
             Assert.Equal(5m, (decimal)quote["doc_proformaDetalle"][0]["cantidad"]);
         }
 
-        // G2: Invoice it fills the invoice form; once issued the proforma is invoiced and Edit is gone.
+        // Invoice it fills the invoice form; once issued the proforma is invoiced and Edit is gone.
         [Fact]
         public void ProformaIsInvoiced()
         {
@@ -245,7 +245,7 @@ namespace FenreTra.Tests
             Assert.Equal(9840m, (decimal)Last("Factura", "ClienteNombre", "Zeta Factura")["Total"]);
         }
 
-        // G2: Ticket it does the same with a ticket.
+        // Ticket it does the same with a ticket.
         [Fact]
         public void ProformaBecomesTicket()
         {
@@ -261,7 +261,7 @@ namespace FenreTra.Tests
             Assert.Equal(9840m, (decimal)Last("Tiquete", "ClienteNombre", "Zeta Tiquete")["Total"]);
         }
 
-        // G2: Resend sends the proforma to the customer's contacts.
+        // Resend sends the proforma to the customer's contacts.
         [Fact]
         public void ProformaIsResent()
         {
@@ -275,7 +275,7 @@ namespace FenreTra.Tests
             Assert.Contains("facturacion@lasabana.test", (string)mail["para"]);
         }
 
-        // G2: Delete asks, then removes the proforma.
+        // Delete asks, then removes the proforma.
         [Fact]
         public void ProformaIsDeleted()
         {

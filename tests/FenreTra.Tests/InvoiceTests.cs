@@ -1,4 +1,4 @@
-// Part of the tests: the invoices list and detail popup (issue 7) and creating and issuing an invoice (issue 8).
+// Part of the tests: the invoices list and detail popup and creating and issuing an invoice.
 using FenreTraApi;
 using Newtonsoft.Json.Linq;
 using Xunit;
