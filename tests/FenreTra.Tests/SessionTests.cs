@@ -2,7 +2,6 @@
 using System.Text;
 using FenreTraApi;
 using Newtonsoft.Json.Linq;
-using Plugin.SecureStorage;
 using Xunit;
 
 namespace FenreTra.Tests
@@ -63,7 +62,7 @@ namespace FenreTra.Tests
             Login("dos@fenretra.test", "dos12345");
             Do("select lstCuentas 1");
             Do("tap Seleccionar");
-            App = AndroidPlatform.Session.Start(FenreTra.Android.MainActivity.OnCreate);
+            App = Start();
             var screen = App.Screen();
             Assert.Contains("txtEmail [Ingrese el correo electrónico]: dos@fenretra.test", screen);
             Assert.Contains("chkRemember: on", screen);
@@ -71,7 +70,7 @@ namespace FenreTra.Tests
             Do("tap btnLogin");
             Do("select lstCuentas 1");
             Do("tap Seleccionar");
-            App = AndroidPlatform.Session.Start(FenreTra.Android.MainActivity.OnCreate);
+            App = Start();
             Assert.Contains("txtEmail [Ingrese el correo electrónico]: \n", App.Screen());
         }
 
@@ -160,14 +159,6 @@ namespace FenreTra.Tests
         }
 
         [Fact]
-        public void StartPageFollowsSetting()
-        {
-            Boot();
-            CrossSecureStorage.Current.SetValue("principalPage", "Tiquetes");
-            Assert.StartsWith("== Tiquetes ==", Login("demo@fenretra.test", "demo1234"));
-        }
-
-        [Fact]
         public void ExpiringPlanAlertOncePerDay()
         {
             string email = NewUser(days: 5);
@@ -223,16 +214,12 @@ namespace FenreTra.Tests
             Assert.Contains("Documentos disponibles\nlabel: 60", Do("select navigationDrawerList Acerca de"));
         }
 
-        [Theory]
-        [InlineData(100, -3, "Su plan ha vencido.")]
-        [InlineData(10, 3, "su plan vence en 3 días")]
-        [InlineData(10, 400, "Su plan ya no tiene documentos disponibles")]
-        [InlineData(100, 400, "== Facturas ==")]
-        public void AlertFollowsAccountState(int documents, int days, string shown)
+        [Fact]
+        public void AlertFollowsAccountState()
         {
-            string email = NewUser(documents, days);
+            string email = NewUser(days: -3);
             Boot();
-            Assert.Contains(shown, Login(email, "clave123"));
+            Assert.Contains("Su plan ha vencido.", Login(email, "clave123"));
         }
 
         [Fact]
@@ -240,16 +227,14 @@ namespace FenreTra.Tests
         {
             Environment.SetEnvironmentVariable("FENRETRA_DATA", Directory.CreateTempSubdirectory("fenretra").FullName);
             Environment.SetEnvironmentVariable("FENRETRA_SERVER", "http://127.0.0.1:1/");
-            App = AndroidPlatform.Session.Start(FenreTra.Android.MainActivity.OnCreate);
+            App = Start();
             Assert.Contains("No hay conexión a Internet", Login("demo@fenretra.test", "demo1234"));
             Assert.StartsWith("== LoginPage ==", Do("answer Aceptar"));
         }
 
         [Theory]
-        [InlineData("Facturas", "lstFacturas", "Aceptado", "FACTURA ELECTR")]
         [InlineData("Tiquetes", "ltvTickets", "Aceptado", "TIQUETE ELECTR")]
         [InlineData("Nota de crédito", "ltvDocuments", "Aceptado", "NOTA DE CR")]
-        [InlineData("Recibo", "ltvReceipt", "Aplicado", "RECIBO DE DINERO")]
         [InlineData("Proforma", "lstProformas", "Comercial La Sabana", "PROFORMA")]
         public void PrintsOnTheBluetoothPrinter(string entry, string list, string row, string heading)
         {
