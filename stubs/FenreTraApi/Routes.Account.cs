@@ -51,14 +51,14 @@ namespace FenreTraApi
                     return Reply.Of(true);
                 }, open: true);
 
-                // POST {email} -> Reply<bool>: gives the user a temporary password and mails it (the mail goes to the Correo outbox).
+                // POST {email} -> Reply<bool>: gives every user row with that e-mail (one per account) a temporary password and mails it (to the Correo outbox).
                 Map("Usuario/RecoverPassword", c =>
                 {
                     string email = ((string)c.Body?["email"])?.Trim();
                     var user = EmailOk(email) ? Store.Find("Usuario", "Email", email) : null;
                     if (user == null) return Reply.Fail("No hay un usuario con ese correo");
                     string temporal = Convert.ToHexString(RandomNumberGenerator.GetBytes(4)).ToLowerInvariant();
-                    lock (Store.Sync) user["Password"] = temporal;
+                    lock (Store.Sync) Store.All("Usuario").Where(u => Store.Same(u["Email"], email)).ToList().ForEach(u => u["Password"] = temporal);
                     Store.Add("Correo", new JObject { ["para"] = email, ["asunto"] = "Recuperación de contraseña", ["fecha"] = DateTime.Now,
                         ["cuerpo"] = $"Su contraseña temporal es {temporal}. Cámbiela al ingresar." });
                     Console.WriteLine($"Correo a {email}: contraseña temporal {temporal}");

@@ -122,6 +122,34 @@ namespace FenreTra.Tests
             Assert.StartsWith("== LoginPage ==", Do("tap Iniciar sesión"));
         }
 
+        // The temporary password opens every account of the e-mail, and the old one opens none.
+        [Fact]
+        public void RecoverPasswordOfAUserWithTwoAccounts()
+        {
+            try
+            {
+                Boot();
+                Do("tap ¿Olvidó su contraseña?");
+                Do("type Ingrese el correo electrónico dos@fenretra.test");
+                Do("tap Enviar");
+                Do("answer Aceptar");
+                string temporal = ((string)Store.All("Correo").Last()["cuerpo"]).Split(' ')[4].TrimEnd('.');
+                Do("tap Iniciar sesión");
+                Assert.Contains("No se encontró una cuenta activa para este usuario.", Login("dos@fenretra.test", "dos12345"));
+                Do("answer Aceptar");
+                var accounts = Login("dos@fenretra.test", temporal);
+                Assert.Contains("Tienda Dos", accounts);
+                Assert.Contains("Taller Tres", accounts);
+                Do("select lstCuentas Taller Tres");
+                // Taller Tres opens on its own notice: its plan of 20 documents is nearly used.
+                Assert.Contains("Su plan ya no tiene documentos disponibles", Do("tap Seleccionar"));
+            }
+            finally
+            {
+                Store.All("Usuario").Where(u => (string)u["Email"] == "dos@fenretra.test").ToList().ForEach(u => u["Password"] = "dos12345");
+            }
+        }
+
         [Fact]
         public void FaqFromLoginContactAndMailLink()
         {
