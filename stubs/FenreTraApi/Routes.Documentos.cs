@@ -347,13 +347,15 @@ namespace FenreTraApi
             };
 
             /// <summary>
-            /// The text of a stored document: company, number and key, customer, lines, totals and state, 40 columns wide. A format
+            /// The text of a stored document: company, number and key, customer, lines, totals and state, 40 columns wide; amounts
+            /// stored in colones are shown in the document's currency at its own exchange rate. A format
             /// name holding "Pos" (the receipt printer) leaves out the customer's contact data.
             /// </summary>
             static List<string> Lines(JObject d, string formato)
             {
                 var cia = Store.Find("Company", "Cia_id", (long)d["Cia_id"]);
                 string moneda = (string)F(d, "moneda_id") ?? "CRC";
+                decimal rate = (decimal?)F(d, "TipoCambio") is decimal r && r > 0 ? r : 1;
                 string Row(string left, decimal amount) { string right = Money(moneda, amount); return left.PadRight(Math.Max(left.Length + 1, 40 - right.Length)) + right; }
                 var t = new List<string> { (string)cia?["nombre"], "Céd. " + cia?["identificacion"] + "  Tel. " + cia?["telefono"], (string)cia?["direccion"], "" };
                 string numero = (string)d["Consecutivo"] ?? (string)(d["documentoId"] ?? d["proformaEncabezado_id"]);
@@ -368,9 +370,9 @@ namespace FenreTraApi
                 t.Add(new string('-', 40));
                 foreach (var l in (d["doc_facturaDetalle"] ?? d["doc_proformaDetalle"]) as JArray ?? new JArray())
                 {
-                    decimal cantidad = (decimal)l["cantidad"], precio = (decimal)l["precio"];
+                    decimal cantidad = (decimal)l["cantidad"], precio = (decimal)l["precio"] / rate;
                     t.Add(cantidad.ToString("0.##", Inv) + " x " + l["nombre"]);
-                    t.Add(Row("   " + precio.ToString("N2", Inv), cantidad * precio - (decimal)l["descuento"]));
+                    t.Add(Row("   " + precio.ToString("N2", Inv), cantidad * precio - (decimal)l["descuento"] / rate));
                 }
                 t.Add(new string('-', 40));
                 if (d["TotalRecibo"] != null)
@@ -382,7 +384,7 @@ namespace FenreTraApi
                 {
                     foreach (var (name, label) in new[] { ("SubTotal", "Subtotal"), ("Descuento", "Descuento"), ("Impuesto", "Impuesto"), ("monto_otrosCargos", "Otros cargos") })
                     {
-                        if (F(d, name) is JToken v && v.Type != JTokenType.Null) t.Add(Row(label, (decimal)v));
+                        if (F(d, name) is JToken v && v.Type != JTokenType.Null) t.Add(Row(label, (decimal)v / rate));
                     }
                     t.Add(Row("TOTAL", (decimal)F(d, "Total")));
                 }

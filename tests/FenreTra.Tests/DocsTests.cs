@@ -207,6 +207,27 @@ namespace FenreTra.Tests
             Assert.NotEmpty(Directory.GetFiles(Environment.GetEnvironmentVariable("FENRETRA_DATA"), "*.pdf", SearchOption.AllDirectories));
         }
 
+        // A quote in dollars: its PDF shows the prices, subtotal and tax at the quote's exchange rate, as its total.
+        [Fact]
+        public void ProformaInDollarsPdfShowsDollars()
+        {
+            Open("Proforma");
+            Do("tap add.png");
+            Do("pick coinPicker Dólar estadounidense");
+            Do("tap Obtener tipo de cambio");
+            Fill();
+            Do("tap Crear proforma");
+            Do("answer Aceptar");
+            Do("hold lstProformas 1");
+            Do("tap imgDownload");
+            var pdf = Do("answer Aceptar");
+            // 2 x 1.37 water, 8.98 coffee, their tax, and the total the app sent.
+            Assert.Contains("1.37                         USD 2.74", pdf);
+            Assert.Contains("Subtotal                       USD 11.72", pdf);
+            Assert.Contains("Impuesto                        USD 0.45", pdf);
+            Assert.Contains("TOTAL                          USD 12.17", pdf);
+        }
+
         // G2/G3: Edit opens the proforma's lines; a changed quantity is saved over it, charges recalculated.
         [Fact]
         public void ProformaEditChangesALine()

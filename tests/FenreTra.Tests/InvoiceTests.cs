@@ -155,7 +155,9 @@ namespace FenreTra.Tests
 
             Assert.Contains("La factura se creó correctamente", Do("tap Crear factura"));
             Assert.Contains("La factura en PDF se descargó", Do("answer Aceptar"));
-            Assert.Contains("TOTAL                          USD 54.33", Do("answer Aceptar"));
+            var pdf = Do("answer Aceptar");
+            Assert.Contains("Subtotal                       USD 47.50", pdf);
+            Assert.Contains("TOTAL                          USD 54.33", pdf);
             var invoice = LastInvoice();
             Assert.Equal(512.1m, (decimal)invoice["TipoCambio"]);
             Assert.Equal(2, ((JArray)invoice["doc_facturaDetalle"]).Count);
