@@ -322,7 +322,7 @@ namespace FenreTraApi
                 p["impuesto_id"] = main["impuesto_id"];
                 p["codigoImpuesto"] = main["Codigo"];
                 p["impuestoTipo_id"] = main["impuestoTipo_id"];
-                p["montoImpuesto"] = main["monto"];
+                p["montoImpuesto"] = ((decimal)main["monto"]).ToString("0");
             }
 
             static Reply SavePriceList(Call c, bool nueva)

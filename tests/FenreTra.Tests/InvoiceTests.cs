@@ -230,6 +230,19 @@ namespace FenreTra.Tests
             Assert.Equal((string)credit["Clave"], (string)invoice["InformacionReferencia"][0]["numero"]);
         }
 
+        // Paid by card, an IVA 4% line's tax is given back as IVA devuelto, and the issued invoice carries it.
+        [Fact]
+        public void CardPaymentGivesBackTheTaxOfAFourPercentLine()
+        {
+            SignIn();
+            NewInvoiceWithLine();
+            Do("pick taxesPicker IVA 4%");
+            Do("tap Agregar producto");
+            Assert.Contains("label: IVA devuelto\nlabel: 32,00", Do("pick paymentPicker Tarjeta"));
+            Do("tap Crear factura");
+            Assert.Equal(32m, (decimal)LastInvoice()["IvaDevuelto"]);
+        }
+
         [Fact]
         public void LineQuantityStockAndCreditDays()
         {

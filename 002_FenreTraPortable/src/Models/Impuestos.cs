@@ -19,7 +19,7 @@ namespace FenreTra.Portable.Models
         public string impuestoTipo_id { get; set; }
         public string nombre { get; set; }
         /// <summary>
-        /// Rate as text, e.g. "13".
+        /// Rate as text, e.g. "13.0".
         /// </summary>
         public string monto { get; set; }
         public int buttonID { get; set; }
