@@ -196,7 +196,9 @@ namespace FenreTra.Tests
 
             Assert.Contains("La factura se creó correctamente", Do("tap Crear factura"));
             Assert.Contains("La factura en PDF se descargó", Do("answer Aceptar"));
-            Assert.Contains("TOTAL                          USD 54.33", Do("answer Aceptar"));
+            var pdf = Do("answer Aceptar");
+            Assert.Contains("Subtotal                       USD 47.50", pdf);
+            Assert.Contains("TOTAL                          USD 54.33", pdf);
             var invoice = LastInvoice();
             Assert.Equal(512.1m, (decimal)invoice["TipoCambio"]);
             Assert.Equal(2, ((JArray)invoice["doc_facturaDetalle"]).Count);
@@ -296,6 +298,19 @@ namespace FenreTra.Tests
             var invoice = LastInvoice();
             Assert.Equal("3", (string)invoice["DocumentoTipo"]);
             Assert.Equal((string)credit["Clave"], (string)invoice["InformacionReferencia"][0]["numero"]);
+        }
+
+        // Paid by card, an IVA 4% line's tax is given back as IVA devuelto, and the issued invoice carries it.
+        [Fact]
+        public void CardPaymentGivesBackTheTaxOfAFourPercentLine()
+        {
+            SignIn();
+            NewInvoiceWithLine();
+            Do("pick taxesPicker IVA 4%");
+            Do("tap Agregar producto");
+            Assert.Contains("label: IVA devuelto\nlabel: 32,00", Do("pick paymentPicker Tarjeta"));
+            Do("tap Crear factura");
+            Assert.Equal(32m, (decimal)LastInvoice()["IvaDevuelto"]);
         }
 
         [Fact]
