@@ -202,6 +202,19 @@ namespace FenreTra.Tests
             Assert.True((bool)Record("Producto", "producto_id", 1)["estado"]);
         }
 
+        // J2, I2: a swipe the wrong way changes nothing and says which way to swipe.
+        [Fact]
+        public void WrongWaySwipeChangesNothing()
+        {
+            Open("Clientes");
+            Alert("swipe ltvCustomers María right", "El cliente ya está activo. Deslice hacia la izquierda para desactivarlo.");
+            Assert.True((bool)Record("Cliente", "Cliente_id", 2)["estado"]);
+            Do("menu");
+            Do("select navigationDrawerList Productos");
+            Alert("swipe ltvProducts Café right", "El producto ya está activo. Deslice hacia la izquierda para desactivarlo.");
+            Assert.True((bool)Record("Producto", "producto_id", 1)["estado"]);
+        }
+
         // J5: the taxes page adds a tax, refuses it twice, and deletes it.
         [Fact]
         public void ProductTaxIsAddedAndDeleted()
@@ -256,6 +269,30 @@ namespace FenreTra.Tests
             var screen = Do("type search mino");
             Assert.Contains("Minoristas", screen);
             Assert.DoesNotContain("Mayoristas", screen);
+        }
+
+        // I1, J1, L1: the customer, product and price lists show all their rows again after a search in a lookup they opened.
+        [Fact]
+        public void ListsComeBackUnfilteredAfterALookupSearch()
+        {
+            Open("Clientes");
+            Do("tap add.png");
+            Do("tap categoryPriceSearch");
+            Do("type search may");
+            Do("select ltvCategoryPrice Mayoristas");
+            Assert.Contains("María", Do("back"));
+            Do("menu");
+            Do("select navigationDrawerList Productos");
+            Do("tap add.png");
+            Do("tap \"Buscar actividad económica\"");
+            Do("type search venta");
+            Do("select ltvCodeActivity Venta al por menor");
+            Assert.Contains("Agua mineral", Do("back"));
+            Do("menu");
+            Do("select navigationDrawerList Precios");
+            Do("tap ltvPrices Mayoristas productos.png");
+            Do("type search zzz");
+            Assert.Contains("Mayoristas", Do("back"));
         }
 
         // L3: a price list is deleted after the confirmation.

@@ -118,6 +118,16 @@ namespace FenreTra.Tests
             Assert.DoesNotContain("Yuca Aceptada", screen);
         }
 
+        // D1: a state filter that matches no ticket empties the list.
+        [Fact]
+        public void TicketFilterWithNoMatchEmptiesTheList()
+        {
+            Open("Tiquetes");
+            Do("tap Búsqueda avanzada");
+            Do("pick Estado Rechazado");
+            Assert.Contains("ltvTickets: 0 rows", Do("tap search.png"));
+        }
+
         // M-15: the page's own view model pages the list the paging behavior loaded (it had none before).
         [Fact]
         public void ClearedSearchPagesTheLoadedTickets()

@@ -78,6 +78,21 @@ namespace FenreTra.Tests
             Assert.Matches(@"\| " + note["documentoId"] + @" \| 0 \| [-0-9]+ \| USD [0-9.]+ \| Aceptado", Do("answer Ejecutar Pendiente"));
         }
 
+        // The credit-note list shows its notes again after a search in the customer lookup of a new note.
+        [Fact]
+        public void CreditNoteListComesBackUnfilteredAfterACustomerSearch()
+        {
+            Open("Nota de crédito");
+            Find("", "Otro tipo de documento");
+            Do("tap Agregar cliente");
+            Do("type Buscar zzz");
+            Do("back");
+            Do("back");
+            var screen = Do("back");
+            Assert.StartsWith("== Notas de crédito ==", screen);
+            Assert.DoesNotContain("ltvDocuments: 0 rows", screen);
+        }
+
         [Fact]
         public void UnknownOrMissingNumberShowsItsMessage()
         {

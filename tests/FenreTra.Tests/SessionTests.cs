@@ -55,6 +55,17 @@ namespace FenreTra.Tests
             Assert.Contains("Tienda Dos S.A.", Do("select navigationDrawerList Acerca de"));
         }
 
+        // A refused sign-in after Back from the account list shows its message and stays on the login page.
+        [Fact]
+        public void RefusedSignInAfterBackFromAccounts()
+        {
+            Boot();
+            Assert.Contains("Tienda Dos", Login("dos@fenretra.test", "dos12345"));
+            Do("back");
+            Assert.Contains("No se encontró una cuenta activa para este usuario.", Login("dos@fenretra.test", "otra12345"));
+            Assert.StartsWith("== LoginPage ==", Do("answer Aceptar"));
+        }
+
         [Fact]
         public void RememberMeOnNextStart()
         {

@@ -142,11 +142,12 @@ namespace FenreTra.Portable.ViewModel
 
                     Cuenta cuentasSL = new Cuenta();
                     List<Cuenta> account = await cuentasSL.GetAccounts(Usuario.Email, Usuario.Password);
-                    // Cuentas is replaced only when GetAccounts returns a list. On a null result
-                    // it keeps its previous value, which is null on the first attempt and leads to
-                    // ErrorAccount below.
+                    // Cuentas takes the list GetAccounts returns; a null result clears it, which
+                    // leads to ErrorAccount below.
                     if (account != null)
                         Cuentas = new ObservableCollection<Cuenta>(account);
+                    else
+                        Cuentas = null;
 
                     if (Cuentas != null)
                     {

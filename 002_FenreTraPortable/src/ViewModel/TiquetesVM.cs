@@ -187,11 +187,11 @@ namespace FenreTra.Portable.ViewModel
             if (Tickets == null)
                 Tickets = new ObservableCollection<Tiquete>(JsonConvert.DeserializeObject<List<Tiquete>>(CrossSecureStorage.Current.GetValue("Tickets") ?? "[]"));
 
-            // With nothing to show, Records becomes 0 and the current page is returned unchanged.
+            // With nothing to show, Records becomes 0 and an empty page is returned.
             if (Tickets.Count == 0)
             {
                 Records = Tickets.Count;
-                return TicketsTemporal;
+                return TicketsTemporal = new ObservableCollection<Tiquete>();
             }
 
             // index is the offset of the first item on the page, and a page holds 5 items. With 12

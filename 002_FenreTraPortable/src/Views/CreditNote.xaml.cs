@@ -70,6 +70,8 @@ namespace FenreTra.Portable.Views
             // is already on.
             if (count != 0)
             {
+                // The customer and product pages share "buscador": the list takes back its own text.
+                CrossSecureStorage.Current.SetValue("buscador", searchBar.Text?.ToLower() ?? "");
                 var index = dataPager.PageIndex;
                 dataPager.MoveToPage(index);
             }

@@ -94,6 +94,8 @@ namespace FenreTra.Portable.Views
             // returns refresh the current page.
             if (count != 0)
             {
+                // The customer and product pages share "buscador": the list takes back its own text.
+                CrossSecureStorage.Current.SetValue("buscador", searchBar.Text?.ToLower() ?? "");
                 int index = dataPager.PageIndex;
                 dataPager.MoveToPage(index);
             }

@@ -93,6 +93,8 @@ namespace FenreTra.Portable.Views
             // current page, so edits made on other pages show up.
             if (count != 0)
             {
+                // The lookup pages share "buscador": the list takes back its own text.
+                CrossSecureStorage.Current.SetValue("buscador", search.Text?.ToLower() ?? "");
                 var pageNah = dataPager.PageIndex;
                 dataPager.MoveToPage(pageNah);
             }

@@ -101,6 +101,8 @@ namespace FenreTra.Portable.Views
             // closed popup, reloads the current pager page.
             if (count != 0)
             {
+                // The lookup pages share "buscador": the list takes back its own text.
+                CrossSecureStorage.Current.SetValue("buscador", search.Text?.ToLower() ?? "");
                 var currentIndex = dataPager.PageIndex;
                 dataPager.MoveToPage(currentIndex);
             }

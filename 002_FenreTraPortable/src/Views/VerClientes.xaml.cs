@@ -97,6 +97,8 @@ namespace FenreTra.Portable.Views
             {
                 // Clears the selection so the same customer can be tapped again after returning.
                 ltvCustomers.SelectedItem = null;
+                // The lookup pages share "buscador": the list takes back its own text.
+                CrossSecureStorage.Current.SetValue("buscador", search.Text?.ToLower() ?? "");
                 var pageIndex = dataPager.PageIndex;
                 dataPager.MoveToPage(pageIndex);
             }
