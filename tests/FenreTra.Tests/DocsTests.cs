@@ -117,6 +117,16 @@ namespace FenreTra.Tests
             Assert.DoesNotContain("Yuca Aceptada", screen);
         }
 
+        // A state filter that matches no ticket empties the list.
+        [Fact]
+        public void TicketFilterWithNoMatchEmptiesTheList()
+        {
+            Open("Tiquetes");
+            Do("tap Búsqueda avanzada");
+            Do("pick Estado Rechazado");
+            Assert.Contains("ltvTickets: 0 rows", Do("tap search.png"));
+        }
+
         // Clearing the search before any search shows again the first page the list loaded.
         [Fact]
         public void ClearedSearchPagesTheLoadedTickets()
