@@ -43,6 +43,20 @@ namespace FenreTra.Tests
             }
         }
 
+        // The invoice list shows its invoices again after a search in the customer lookup of a new invoice.
+        [Fact]
+        public void ListComesBackUnfilteredAfterACustomerSearch()
+        {
+            SignIn();
+            Do("tap add.png");
+            Do("tap Agregar cliente");
+            Do("type search zzz");
+            Do("back");
+            var screen = Do("back");
+            Assert.StartsWith("== Facturas ==", screen);
+            Assert.DoesNotContain("lstFacturas: 0 rows", screen);
+        }
+
         [Fact]
         public void ListSearchAndAdvancedFilter()
         {

@@ -96,6 +96,8 @@ namespace FenreTra.Portable.Views
             // appearances reload the current page to pick up changes made on other screens.
             if (count != 0)
             {
+                // The customer and product pages share "buscador": the list takes back its own text.
+                CrossSecureStorage.Current.SetValue("buscador", searchBar.Text?.ToLower() ?? "");
                 int index = dataPager.PageIndex;
                 dataPager.MoveToPage(index);
             }
