@@ -75,9 +75,9 @@ namespace FenreTra.Tests
             Open("Clientes");
             Do("tap add.png");
             Assert.Contains("Hable ahora", Do("tap record.png"));
-            Assert.Contains("entry [Ingrese el nombre]: \n", Do("answer Cancelar"));
-            Do("tap record.png");
             Assert.Contains("entry [Ingrese el nombre]: Juan Pérez Soto", Do("answer Juan Pérez Soto"));
+            Do("tap record.png");
+            Assert.Contains("entry [Ingrese el nombre]: Juan Pérez Soto", Do("answer Cancelar"));
             Do("pick \"Seleccione el tipo de identificación\" Cédula Física");
             Do("type \"Ingrese el número de identificación\" 109870111");
             Do("type \"Ingrese el correo electrónico\" juan@correo.test");

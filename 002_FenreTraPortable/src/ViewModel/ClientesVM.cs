@@ -500,7 +500,8 @@ namespace FenreTra.Portable.ViewModel
             var speech = DependencyService.Get<ISpeechToText>();
             if (speech != null)
             {
-                Name = await speech.SpeechToTextAsync();
+                // A cancelled prompt gives null, and the name typed stays.
+                Name = await speech.SpeechToTextAsync() ?? Name;
             }
         }
 
