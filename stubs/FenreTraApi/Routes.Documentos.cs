@@ -59,6 +59,10 @@ namespace FenreTraApi
                 Map("Tiquete/RunPending", c => RunPending(c, "Tiquete", "FacturaId"));
                 Map("Document/RunPending", c => RunPending(c, "Document", "documentoId"));
 
+                // POST ?tipo (FC, TQ) and idDocumento, or ?documentoId of a note -> Reply<string>: records a rejected document as reversed; its state stays.
+                Map("Factura/ReverseDocument", c => Reverse(Find(c, c.Q("tipo") == "TQ" ? "Tiquete" : "Factura", "FacturaId", c.Long("idDocumento"))));
+                Map("Document/ReverseDocument", c => Reverse(Find(c, "Document", "documentoId", c.Long("documentoId"))));
+
                 // POST the invoice page's positional list -> Reply<FacturaPostResult>: the invoice (header tipo FC) or ticket (TQ) issued, signed and sent (4 Hacienda).
                 Map("Factura/PostInvoce", c =>
                 {
@@ -285,6 +289,15 @@ namespace FenreTraApi
                 bool ok;
                 lock (Store.Sync) ok = Docs.Decide(d, Checks(c, d, collection == "Tiquete"));
                 return Reply.Of(ok, 0, (string)d["MensajeHacienda"] ?? (string)d["NombreEstado"]);
+            }
+
+            static object Reverse(JObject d)
+            {
+                if (d == null) return Reply.Fail("No existe el documento");
+                if ((int)d["Estado"] != 6) return Reply.Fail("Solo se reversa un documento rechazado");
+                if ((bool?)d["Reversado"] == true) return Reply.Fail("El documento ya está reversado");
+                lock (Store.Sync) d["Reversado"] = true;
+                return Reply.Of("Documento " + (d["FacturaId"] ?? d["documentoId"]) + " reversado");
             }
 
             /// <summary>What Hacienda checks in a document besides its key: receiver, lines, payments, and the document a note or a VAT payment refers to.</summary>

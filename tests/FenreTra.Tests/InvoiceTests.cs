@@ -99,7 +99,9 @@ namespace FenreTra.Tests
             var invoice = AddInvoice("Detalle Prueba", 5);
             SignIn();
             Do("type Buscar detalle prueba");
-            Assert.Contains("image imgDownloadXMLResponse", Do("hold lstFacturas 1"));
+            var screen = Do("hold lstFacturas 1");
+            Assert.Contains("image imgDownloadXMLResponse", screen);
+            Assert.DoesNotContain("imgReverse", screen);
             Assert.Contains("El documento PDF se descargó", Do("tap imgDownloadPDF"));
             Assert.Contains("FACTURA ELECTRONICA", Do("answer Aceptar"));
             Assert.True(File.Exists(Data("Download/Factura_" + invoice["FacturaId"] + ".pdf")));
@@ -113,7 +115,7 @@ namespace FenreTra.Tests
             Assert.Contains("<Clave>" + invoice["Clave"] + "</Clave>", File.ReadAllText(Data("Download/Factura_" + invoice["FacturaId"] + ".xml")));
             Assert.Contains("<Mensaje>1</Mensaje>", File.ReadAllText(Data("Download/Factura_" + invoice["FacturaId"] + "_respuesta.xml")));
 
-            var screen = Do("tap resend.png");
+            screen = Do("tap resend.png");
             Assert.Contains("compras@lasabana.test", screen);
             Assert.Contains("facturacion@lasabana.test", screen);
             Assert.StartsWith("== Facturas ==", Do("tap Reenviar"));
@@ -147,6 +149,28 @@ namespace FenreTra.Tests
             Assert.Contains("FACTURA ELECTRONICA", Do("tap printer.png"));
             var file = "Factura_" + invoice["FacturaId"] + ".pdf";
             Assert.Equal(File.ReadAllBytes(Data("Download/" + file)), File.ReadAllBytes(Data("printers/" + file)));
+        }
+
+        // A rejected invoice is reversed once from its popup and keeps its state; a refused reversal says so.
+        [Fact]
+        public void RejectedInvoiceIsReversedOnce()
+        {
+            var other = AddInvoice("Reversada Prueba", 6);
+            var invoice = AddInvoice("Reversar Prueba", 6);
+            SignIn();
+            Do("hold lstFacturas 1");
+            Assert.Contains("El documento se reversó correctamente.", Do("tap imgReverse"));
+            Assert.StartsWith("== Facturas ==", Do("answer Aceptar"));
+            Assert.True((bool)invoice["Reversado"]);
+            Assert.Equal(6, (int)invoice["Estado"]);
+            Assert.DoesNotContain("imgReverse", Do("hold lstFacturas 1"));
+            Do("back");
+
+            // Reversed elsewhere after the list was loaded: the server refuses it.
+            Do("type Buscar reversada prueba");
+            Do("hold lstFacturas 1");
+            other["Reversado"] = true;
+            Assert.Contains("No se pudo reversar el documento.", Do("tap imgReverse"));
         }
 
         [Fact]
@@ -268,7 +292,7 @@ namespace FenreTra.Tests
             Assert.Contains("date: 2024-03-01", screen);
             Assert.Contains("entry [Ingrese el porcentaje]: 13", screen);
             Do("type \"Ingrese el número de documento\" AL-0");
-            Assert.Contains("dialog: Mensaje: No se encontró", Do("tap search.png"));
+            Assert.Contains("dialog: Mensaje: No se encontró la información solicitada.", Do("tap search.png"));
         }
 
         [Fact]

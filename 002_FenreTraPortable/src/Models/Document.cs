@@ -27,6 +27,10 @@ namespace FenreTra.Portable.Models
         /// Receipts only: true once the receipt was voided (AnularRecibo).
         /// </summary>
         public bool anulado { get; set; }
+        /// <summary>
+        /// Notes only: true once a rejected note was reversed (ReverseDocument).
+        /// </summary>
+        public bool Reversado { get; set; }
         public DateTime fechaRegistro { get; set; }
         public string TotalShow { get; set; }
         public string TotalReciboShow { get; set; }
@@ -54,6 +58,14 @@ namespace FenreTra.Portable.Models
         public Task<Reply<string>> AnularRecibo(long documentoId, string serie, string sucursal, string terminal)
         {
             return ServiceClient.Post<Reply<string>>("Document/AnularRecibo", Token, null, new { cia_id = Cia_id, documentoId, serie, sucursal, terminal });
+        }
+
+        /// <summary>
+        /// Records a rejected note as reversed.
+        /// </summary>
+        public Task<Reply<string>> ReverseDocument(long documentoId)
+        {
+            return ServiceClient.Post<Reply<string>>("Document/ReverseDocument", Token, null, new { cia_id = Cia_id, documentoId });
         }
 
         /// <summary>

@@ -41,6 +41,10 @@ namespace FenreTra.Portable.Models
         /// </summary>
         public int Estado { get; set; }
         public string NombreEstado { get; set; }
+        /// <summary>
+        /// True once a rejected document was reversed (ReverseDocument).
+        /// </summary>
+        public bool Reversado { get; set; }
         public string Sucursal_id { get; set; }
         public string Terminal_id { get; set; }
         public string Serie_id { get; set; }
@@ -67,6 +71,14 @@ namespace FenreTra.Portable.Models
         public Task<Reply<bool>> runPending(Factura factura)
         {
             return ServiceClient.Post<Reply<bool>>("Factura/runPending", Token, new { factura.Cia_id, factura.FacturaId });
+        }
+
+        /// <summary>
+        /// Records a rejected invoice or ticket (tipo "FC" or "TQ") as reversed.
+        /// </summary>
+        public Task<Reply<string>> ReverseDocument(string tipo, long idDocumento)
+        {
+            return ServiceClient.Post<Reply<string>>("Factura/ReverseDocument", Token, null, new { cia_id = Cia_id, tipo, idDocumento });
         }
 
         /// <summary>

@@ -96,9 +96,9 @@ namespace FenreTra.Portable.ViewModel
         }
 
       
-        public async void GotoDetailDocument()
+        public async void GotoDetailDocument(Action reversed)
         {
-            var detailDocumentPage = new DetailDocumentPage("Nota Credito");
+            var detailDocumentPage = new DetailDocumentPage("Nota Credito", reversed);
 
             await Xamarin.Forms.Application.Current.MainPage.Navigation.PushPopupAsync(detailDocumentPage);
         }

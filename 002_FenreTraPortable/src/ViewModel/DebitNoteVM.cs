@@ -117,9 +117,9 @@ namespace FenreTra.Portable.ViewModel
             await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new CreateCreditNote(Languages.DebitNote, "ND"));
 
         }
-        public async void GotoDetailDocument()
+        public async void GotoDetailDocument(Action reversed)
         {
-            var detailDocumentPage = new DetailDocumentPage("Nota Debito");
+            var detailDocumentPage = new DetailDocumentPage("Nota Debito", reversed);
 
             await Xamarin.Forms.Application.Current.MainPage.Navigation.PushPopupAsync(detailDocumentPage);
         }

@@ -22,6 +22,7 @@ namespace FenreTra.Portable.ViewModel
         readonly string name;
         readonly Factura invoice;
         readonly Document note;
+        readonly Action reversed;
 
         public bool IsNote { get; set; }
         public bool PermiteAccion { get; set; }
@@ -42,10 +43,13 @@ namespace FenreTra.Portable.ViewModel
         public Command downloadXMLResponseHaciendaCommand { get; set; }
         public Command resendCommand { get; set; }
         public Command printCommand { get; set; }
+        public Command reverseDocumentCommand { get; set; }
 
-        public DetailDocumentVM(string name)
+        /// <param name="reversed">Run once the document is reversed: the list page it was held on reloads.</param>
+        public DetailDocumentVM(string name, Action reversed)
         {
             this.name = name;
+            this.reversed = reversed;
             // PrintPageVM picks the document kind by this name.
             CrossSecureStorage.Current.SetValue("nameDocumentPrint", name);
             string json = CrossSecureStorage.Current.GetValue("dataDocument");
@@ -64,6 +68,8 @@ namespace FenreTra.Portable.ViewModel
             }
             // Hacienda's answer exists once the document was accepted (5) or rejected (6).
             IsRequest = (invoice?.Estado ?? note.Estado) >= 5;
+            // A rejected document (6) is reversed once.
+            IsReverse = (invoice?.Estado ?? note.Estado) == 6 && !(invoice?.Reversado ?? note.Reversado);
 
             creditNoteCommand = new Command(() => OpenNote(Languages.CreditNote, "NC"));
             receiptCommand = new Command(() => OpenNote(Languages.Receipt, "RC"));
@@ -78,6 +84,7 @@ namespace FenreTra.Portable.ViewModel
             downloadXMLCommand = new Command(() => DownloadXML(false));
             downloadXMLResponseHaciendaCommand = new Command(() => DownloadXML(true));
             resendCommand = new Command(Resend);
+            reverseDocumentCommand = new Command(ReverseDocument);
             printCommand = new Command(async () =>
             {
                 await Application.Current.MainPage.Navigation.PopPopupAsync();
@@ -158,6 +165,36 @@ namespace FenreTra.Portable.ViewModel
             catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert(Languages.Error, answer ? Languages.ErrorMessageXMLHacienda : Languages.ErrorMessageXMLApproved, Languages.Accept);
+            }
+        }
+
+        /// <summary>
+        /// Records the rejected document as reversed.
+        /// </summary>
+        async void ReverseDocument()
+        {
+            try
+            {
+                using (UserDialogs.Instance.Loading(Languages.Reversing))
+                {
+                    long cia = long.Parse(CrossSecureStorage.Current.GetValue("ciaFCL"));
+                    string token = CrossSecureStorage.Current.GetValue("tokenFCL");
+                    Reply<string> response = invoice != null
+                        ? await new Factura { Cia_id = cia, Token = token }.ReverseDocument(Tipo, invoice.FacturaId)
+                        : await new Document { Cia_id = cia, Token = token }.ReverseDocument(note.documentoId);
+                    if (!response.Ok)
+                    {
+                        await Application.Current.MainPage.DisplayAlert(Languages.Error, Languages.ErrorDocumentReverseMessage, Languages.Accept);
+                        return;
+                    }
+                    await Application.Current.MainPage.DisplayAlert(Languages.Message, Languages.MessageResponseReverseDocument, Languages.Accept);
+                    await Application.Current.MainPage.Navigation.PopPopupAsync();
+                    reversed();
+                }
+            }
+            catch (Exception)
+            {
+                await Application.Current.MainPage.DisplayAlert(Languages.Error, Languages.ErrorDocumentReverseMessage, Languages.Accept);
             }
         }
 

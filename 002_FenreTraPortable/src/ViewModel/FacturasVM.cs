@@ -243,9 +243,9 @@ namespace FenreTra.Portable.ViewModel
             }
         }
 
-        public async void GotoDetailDocument()
+        public async void GotoDetailDocument(Action reversed)
         {
-            DetailDocumentPage detailDocumentPage = new DetailDocumentPage("Factura");
+            DetailDocumentPage detailDocumentPage = new DetailDocumentPage("Factura", reversed);
             await Application.Current.MainPage.Navigation.PushPopupAsync(detailDocumentPage);
            
         }

@@ -129,9 +129,9 @@ namespace FenreTra.Portable.ViewModel
         /// navega a la página detalle documento para descargar el tiquete electrónico
         /// </summary>
         /// <returns>void</returns>
-        public async void GotoDetailDocument()
+        public async void GotoDetailDocument(Action reversed)
         {
-            DetailDocumentPage detailPage = new DetailDocumentPage("Tiquete");
+            DetailDocumentPage detailPage = new DetailDocumentPage("Tiquete", reversed);
             await Application.Current.MainPage.Navigation.PushPopupAsync(detailPage);
         }
 

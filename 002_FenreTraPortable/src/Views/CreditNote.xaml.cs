@@ -59,7 +59,8 @@ namespace FenreTra.Portable.Views
             if (doc.Estado > 3)
             {
                 CrossSecureStorage.Current.SetValue("dataDocument", JsonConvert.SerializeObject(doc));
-                creditNoteVM.GotoDetailDocument();
+                // A reversed document reloads this page, so its row no longer offers the reversal.
+                creditNoteVM.GotoDetailDocument(() => dataPager.MoveToPage(dataPager.PageIndex));
             }
         }
 

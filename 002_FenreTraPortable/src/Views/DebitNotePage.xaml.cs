@@ -60,7 +60,8 @@ namespace FenreTra.Portable.Views
             if (document.Estado > 3)
             {
                 CrossSecureStorage.Current.SetValue("dataDocument", JsonConvert.SerializeObject(document));
-                debitNoteVM.GotoDetailDocument();
+                // A reversed document reloads this page, so its row no longer offers the reversal.
+                debitNoteVM.GotoDetailDocument(() => dataPager.MoveToPage(dataPager.PageIndex));
             }
         }
 

@@ -11,11 +11,11 @@ namespace FenreTra.Portable.Views
     public partial class DetailDocumentPage : PopupPage
     {
         
- 	    public DetailDocumentPage (string name)
+ 	    public DetailDocumentPage (string name, Action reversed)
 		{
 			InitializeComponent ();
             // Every row's visibility flag and tap command in the XAML binds to this view model.
-            BindingContext = new DetailDocumentVM(name);
+            BindingContext = new DetailDocumentVM(name, reversed);
 		}
 
         

@@ -58,7 +58,8 @@ namespace FenreTra.Portable.Views
             if(factura.Estado > 3)
             {
                 CrossSecureStorage.Current.SetValue("dataDocument", JsonConvert.SerializeObject(factura));
-                facturasVM.GotoDetailDocument();
+                // A reversed document reloads this page, so its row no longer offers the reversal.
+                facturasVM.GotoDetailDocument(() => dataPager.MoveToPage(dataPager.PageIndex));
             }            
         }
 

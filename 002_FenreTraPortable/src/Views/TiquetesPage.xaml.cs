@@ -65,7 +65,8 @@ namespace FenreTra.Portable.Views
             if (tick.Estado > 3)
             {
                 CrossSecureStorage.Current.SetValue("dataDocument", JsonConvert.SerializeObject(tick));
-                this.tiquetesVM.GotoDetailDocument();
+                // A reversed document reloads this page, so its row no longer offers the reversal.
+                this.tiquetesVM.GotoDetailDocument(() => this.dataPager.MoveToPage(this.dataPager.PageIndex));
             }
         }
 
