@@ -206,6 +206,9 @@ namespace FenreTraApi
 
             static JToken F(JObject d, string name) => d.GetValue(name, StringComparison.OrdinalIgnoreCase);
 
+            /// <summary>The document's exchange rate to colones; 1 when it has none.</summary>
+            static decimal Rate(JObject d) => (decimal?)F(d, "TipoCambio") is decimal r && r > 0 ? r : 1;
+
             static JObject Find(Call c, string collection, string idField, long id) => c.Mine(collection).FirstOrDefault(d => Store.Same(d[idField], id));
 
             static string Money(string moneda, decimal amount) => moneda + " " + amount.ToString("N2", Inv);
@@ -271,7 +274,7 @@ namespace FenreTraApi
             /// <summary>Total in the document's currency: subtotal - discount + tax - VAT returned + other charges (all local), over the rate.</summary>
             static void Totals(JObject d)
             {
-                decimal rate = (decimal?)d["TipoCambio"] is decimal r && r > 0 ? r : 1;
+                decimal rate = Rate(d);
                 decimal total = Math.Round(((decimal)d["SubTotal"] - (decimal)d["Descuento"] + (decimal)d["Impuesto"] - (decimal)d["IvaDevuelto"] + (decimal)d["monto_otrosCargos"]) / rate, 2);
                 d["Total"] = total;
                 d["TotalShow"] = Money((string)d["Moneda_id"], total);
@@ -368,7 +371,7 @@ namespace FenreTraApi
             {
                 var cia = Store.Find("Company", "Cia_id", (long)d["Cia_id"]);
                 string moneda = (string)F(d, "moneda_id") ?? "CRC";
-                decimal rate = (decimal?)F(d, "TipoCambio") is decimal r && r > 0 ? r : 1;
+                decimal rate = Rate(d);
                 string Row(string left, decimal amount) { string right = Money(moneda, amount); return left.PadRight(Math.Max(left.Length + 1, 40 - right.Length)) + right; }
                 var t = new List<string> { (string)cia?["nombre"], "Céd. " + cia?["identificacion"] + "  Tel. " + cia?["telefono"], (string)cia?["direccion"], "" };
                 string numero = (string)d["Consecutivo"] ?? (string)(d["documentoId"] ?? d["proformaEncabezado_id"]);

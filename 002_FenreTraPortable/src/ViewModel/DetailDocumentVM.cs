@@ -66,10 +66,11 @@ namespace FenreTra.Portable.ViewModel
             {
                 note = JsonConvert.DeserializeObject<Document>(json);
             }
+            int estado = invoice?.Estado ?? note.Estado;
             // Hacienda's answer exists once the document was accepted (5) or rejected (6).
-            IsRequest = (invoice?.Estado ?? note.Estado) >= 5;
+            IsRequest = estado >= 5;
             // A rejected document (6) is reversed once.
-            IsReverse = (invoice?.Estado ?? note.Estado) == 6 && !(invoice?.Reversado ?? note.Reversado);
+            IsReverse = estado == 6 && !(invoice?.Reversado ?? note.Reversado);
 
             creditNoteCommand = new Command(() => OpenNote(Languages.CreditNote, "NC"));
             receiptCommand = new Command(() => OpenNote(Languages.Receipt, "RC"));
