@@ -7,7 +7,7 @@ using FenreTra.Portable.Views;
 namespace FenreTra.Portable.ViewModel
 {
     /// <summary>
-    /// Wraps the current activities page so it can be round-tripped as XML through XmlSerializer.
+    /// Wraps the current activities page; the page itself is left out of the XML written by XmlSerializer.
     /// </summary>
     public class ActivityData
     {
@@ -20,6 +20,7 @@ namespace FenreTra.Portable.ViewModel
             currentActivity = new ActivitiesPage();
         }
 
+        [XmlIgnore]
         public ActivitiesPage currentActivity { get; set; }
 
         public string Serialize()
