@@ -247,6 +247,10 @@ namespace FenreTra.Tests
             var screen = Do("tap search.png");
             Assert.Contains("Agua mineral embotellada", screen);
             Assert.DoesNotContain("Computadoras portátiles", screen);
+            // Back to every level-1 category, the level-2 choice no longer narrows the lookup.
+            Do("pick codecabys2Picker Bebidas");
+            Do("pick codecabys1Picker Todos");
+            Assert.Contains("Computadoras portátiles", Do("tap search.png"));
         }
 
         // The search narrows the list.

@@ -56,6 +56,7 @@ namespace FenreTra.Portable.ViewModel
                 }
                 else
                 {
+                    SelectCategory2 = null;
                     IsVisible = false;
                 }
             }
