@@ -305,7 +305,7 @@ namespace FenreTra.Portable.ViewModel
                     {
                         // Convert.ToDecimal below needs a parseable value. Under "es-CR" the dot
                         // is swapped for a comma as on the lines.
-                        exonerationTemporal = customerData.exoneracion_porcentaje_compra.Replace(".", ",");
+                        exonerationTemporal = customerData.exoneracion_porcentaje_compra?.Replace(".", ",");
                     }
                     else
                     {
