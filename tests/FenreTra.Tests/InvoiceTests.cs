@@ -346,6 +346,7 @@ namespace FenreTra.Tests
             NewInvoiceWithLine();
             Do("pick taxesPicker IVA 4%");
             Do("tap Agregar producto");
+            Assert.Contains("label: IVA devuelto\nlabel: 0,00", Do("pick paymentPicker Transferencia"));
             Assert.Contains("label: IVA devuelto\nlabel: 32,00", Do("pick paymentPicker Tarjeta"));
             Do("tap Crear factura");
             Assert.Equal(32m, (decimal)LastInvoice()["IvaDevuelto"]);

@@ -64,10 +64,12 @@ namespace FenreTra.Portable.ViewModel
                 {
                     product.descuento = 0;
                     product.precio = 0;
-                    // A free item keeps its reference price from the stored
-                    // "precioProductoOriginal" value for its tax base. That is a single stored
-                    // value, so every free line receives the same one.
-                    product.precioOriginal = Convert.ToDecimal(CrossSecureStorage.Current.GetValue("precioProductoOriginal", null));
+                    // A free item keeps its own reference price for its tax base. Only a line
+                    // without one takes the stored "precioProductoOriginal" value.
+                    if (product.precioOriginal == 0)
+                    {
+                        product.precioOriginal = Convert.ToDecimal(CrossSecureStorage.Current.GetValue("precioProductoOriginal", null));
+                    }
                 }
                 //Actualiza el total del producto
                 product.total = product.cantidad * product.precio;
@@ -116,7 +118,7 @@ namespace FenreTra.Portable.ViewModel
                 {
                     // For free items the tax base uses precioOriginal, because precio was set to 0
                     // above.
-                    decimal temporalAmount = ((product.precioOriginal * product.cantidad) - product.descuento) * existingTaxe;
+                    decimal temporalAmount = ((product.precioOriginal * product.cantidad) - (product.cantidad * (product.precioOriginal * (product.descuentoPorcentaje / 100)))) * existingTaxe;
                     monto_exonerado = temporalAmount * existingIva;
                     product.monto_exonerado = monto_exonerado;
                 }
@@ -156,17 +158,18 @@ namespace FenreTra.Portable.ViewModel
                 {
                     var existingPaymentMethod = JsonConvert.DeserializeObject<FormaDePago>(CrossSecureStorage.Current.GetValue("tipoPago", null));
                     // Only lines taxed at "4.0" with a "Tarjeta" payment add their tax to
-                    // ivaDevuelto. Other 4% lines take it back off and set their line value to 0.
+                    // ivaDevuelto. Other 4% lines take their previous returned VAT off and set
+                    // their line value to 0.
                     if (existingPaymentMethod.nombre == "Tarjeta" && product.montoImpuesto == "4.0")
                     {
-                        ivaDevuelto = ivaDevuelto + lineaimpuestoProducto;
+                        ivaDevuelto = ivaDevuelto - product.lineaivadevuelto + lineaimpuestoProducto;
                         product.lineaivadevuelto = lineaimpuestoProducto;
                     }
                     else
                     {
                         if (product.montoImpuesto == "4.0")
                         {
-                            ivaDevuelto = ivaDevuelto - lineaimpuestoProducto;
+                            ivaDevuelto = ivaDevuelto - product.lineaivadevuelto;
                             product.lineaivadevuelto = 0;
                         }
                     }
