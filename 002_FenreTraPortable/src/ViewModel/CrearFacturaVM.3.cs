@@ -473,11 +473,11 @@ namespace FenreTra.Portable.ViewModel
 
                                     if (CrossSecureStorage.Current.GetValue("Language") == "es-CR")
                                     {
-                                        porcentTemporalCustomer = Convert.ToDouble(Proforma.gen_cliente.exoneracion_porcentaje_compra.Replace(".", ","));
+                                        porcentTemporalCustomer = Convert.ToDouble(String.IsNullOrEmpty(Proforma.gen_cliente.exoneracion_porcentaje_compra) ? null : Proforma.gen_cliente.exoneracion_porcentaje_compra.Replace(".", ","));
                                     }
                                     else
                                     {
-                                        porcentTemporalCustomer = Convert.ToDouble(Proforma.gen_cliente.exoneracion_porcentaje_compra);
+                                        porcentTemporalCustomer = Convert.ToDouble(String.IsNullOrEmpty(Proforma.gen_cliente.exoneracion_porcentaje_compra) ? null : Proforma.gen_cliente.exoneracion_porcentaje_compra);
                                     }
 
                                     
@@ -1011,11 +1011,11 @@ namespace FenreTra.Portable.ViewModel
                                         // gives 0.
                                         if (CrossSecureStorage.Current.GetValue("Language") == "es-CR")
                                         {
-                                            porcentTemporalCustomer = Convert.ToDouble(Factura.gen_cliente.exoneracion_porcentaje_compra.Replace(".", ","));
+                                            porcentTemporalCustomer = Convert.ToDouble(String.IsNullOrEmpty(Factura.gen_cliente.exoneracion_porcentaje_compra) ? null : Factura.gen_cliente.exoneracion_porcentaje_compra.Replace(".", ","));
                                         }
                                         else
                                         {
-                                            porcentTemporalCustomer = Convert.ToDouble(Factura.gen_cliente.exoneracion_porcentaje_compra);
+                                            porcentTemporalCustomer = Convert.ToDouble(String.IsNullOrEmpty(Factura.gen_cliente.exoneracion_porcentaje_compra) ? null : Factura.gen_cliente.exoneracion_porcentaje_compra);
                                         }
 
 
