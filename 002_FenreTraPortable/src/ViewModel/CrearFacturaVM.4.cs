@@ -148,20 +148,27 @@ namespace FenreTra.Portable.ViewModel
                 else
                 {
                     // When the date-based lookup returns no object, the rate falls back to
-                    // GetExchangeRateBCCR. A null Obj from the fallback throws here, and this
-                    // async void method does not catch it.
-                    if (CrossSecureStorage.Current.GetValue("Language") == "es-CR")
+                    // GetExchangeRateBCCR. A null Obj or a failed call from the fallback is
+                    // caught and logged, and typeChange keeps its previous value.
+                    try
                     {
-                        var response2 = await moneda.GetExchangeRateBCCR();
+                        if (CrossSecureStorage.Current.GetValue("Language") == "es-CR")
+                        {
+                            var response2 = await moneda.GetExchangeRateBCCR();
 
-                        var numero = Convert.ToDouble(response2.Obj.Replace(".", ","));
-                        typeChange = numero.ToString();
+                            var numero = Convert.ToDouble(response2.Obj.Replace(".", ","));
+                            typeChange = numero.ToString();
+                        }
+                        else
+                        {
+                            var response2 = await moneda.GetExchangeRateBCCR();
+                            var numero = Convert.ToDouble(response2.Obj);
+                            typeChange = numero.ToString();
+                        }
                     }
-                    else
+                    catch (Exception e)
                     {
-                        var response2 = await moneda.GetExchangeRateBCCR();
-                        var numero = Convert.ToDouble(response2.Obj);
-                        typeChange = numero.ToString();
+                        System.Console.WriteLine(e.ToString());
                     }
                 }
             }
