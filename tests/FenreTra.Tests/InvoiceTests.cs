@@ -374,6 +374,9 @@ namespace FenreTra.Tests
             Do("pick typePayPicker Crédito");
             Assert.Contains("Debe ingresar los días de crédito.", Do("tap Crear factura"));
             Do("answer Aceptar");
+            Do("type \"Días de crédito\" ");
+            Assert.Contains("Debe ingresar los días de crédito.", Do("tap Crear factura"));
+            Do("answer Aceptar");
             Assert.Equal(count, Store.All("Factura").Count);
             Do("type \"Días de crédito\" 30");
             Do("tap Crear factura");

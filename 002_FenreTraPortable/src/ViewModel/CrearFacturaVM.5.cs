@@ -76,9 +76,8 @@ namespace FenreTra.Portable.ViewModel
 
             if(SelectedTypePay.descripcion == "Crédito")
             {
-                // daysCredit must hold integer text, because int.Parse throws instead of showing
-                // an alert.
-                if(int.Parse(daysCredit)< 1)
+                // Empty or non-numeric daysCredit gets the same alert as a value below 1.
+                if(!int.TryParse(daysCredit, out int days) || days < 1)
                 {
                     await Application.Current.MainPage.DisplayAlert(Languages.Error, Languages.ErrorDaysCredit, Languages.Accept);
                     return false;
