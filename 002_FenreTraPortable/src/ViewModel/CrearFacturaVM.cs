@@ -492,8 +492,8 @@ namespace FenreTra.Portable.ViewModel
             decimal por = 0;
             string jsonLsit;
 
-            // The line's previously returned VAT is subtracted. Later this value is replaced
-            // outright for card payments at the 4 rate.
+            // The line's previously returned VAT is subtracted. Later the line's new one is added
+            // back for card payments at the 4 rate.
             ivaDevuelto = Convert.ToDecimal(Plugin.SecureStorage.CrossSecureStorage.Current.GetValue("ivaDevuelto"));
 
             ivaDevuelto = ivaDevuelto - productExoneration.lineaivadevuelto;
@@ -549,10 +549,13 @@ namespace FenreTra.Portable.ViewModel
             if (productExoneration.regalia)
             {
                 // For a gift line, the price and discount are zero. Tax is instead based on the
-                // original price kept under "precioProductoOriginal".
+                // line's original price, or the one kept under "precioProductoOriginal".
                 productExoneration.descuento = 0;
                 productExoneration.precio = 0;
-                productExoneration.precioOriginal = Convert.ToDecimal(Plugin.SecureStorage.CrossSecureStorage.Current.GetValue("precioProductoOriginal"));
+                if (productExoneration.precioOriginal == 0)
+                {
+                    productExoneration.precioOriginal = Convert.ToDecimal(Plugin.SecureStorage.CrossSecureStorage.Current.GetValue("precioProductoOriginal"));
+                }
             }
 
             productExoneration.total = productExoneration.cantidad * productExoneration.precio;
@@ -586,6 +589,10 @@ namespace FenreTra.Portable.ViewModel
             {
                 taxeEspecialTotal = Convert.ToDecimal(Plugin.SecureStorage.CrossSecureStorage.Current.GetValue("impuestoTotalEspecial"));
             }
+
+            taxeEspecialTotal = taxeEspecialTotal + productExoneration.lineaimpuestoEspecial;
+
+            Plugin.SecureStorage.CrossSecureStorage.Current.SetValue("impuestoTotalEspecial", taxeEspecialTotal.ToString());
 
             // The rate text becomes a fraction. For example, "13.0" becomes "13", which divided by
             // 100 gives 0.13.
@@ -647,18 +654,19 @@ namespace FenreTra.Portable.ViewModel
                 Plugin.SecureStorage.CrossSecureStorage.Current.SetValue("impuestoTotal", taxeTotal.ToString());
             }
 
+            productExoneration.lineaivadevuelto = 0;
+
             if (!string.IsNullOrEmpty(Plugin.SecureStorage.CrossSecureStorage.Current.GetValue("tipoPago")))
             {
                 var type = JsonConvert.DeserializeObject<FormaDePago>(Plugin.SecureStorage.CrossSecureStorage.Current.GetValue("tipoPago"));
-                // Only for card payments on a line taxed at "4.0", the returned VAT is set to this
-                // line's tax. It replaces the running value instead of being added to it.
+                // Only for card payments on a line taxed at "4.0", this line's tax is added to the
+                // running returned VAT.
                 if (type.nombre == "Tarjeta" && productExoneration.montoImpuesto == "4.0")
                 {
-                    ivaDevuelto = montoimpuesto;
+                    ivaDevuelto = ivaDevuelto + montoimpuesto;
+                    productExoneration.lineaivadevuelto = montoimpuesto;
                 }
             }
-
-            productExoneration.lineaivadevuelto = montoimpuesto;
 
             Plugin.SecureStorage.CrossSecureStorage.Current.SetValue("ivaDevuelto", ivaDevuelto.ToString());
 
