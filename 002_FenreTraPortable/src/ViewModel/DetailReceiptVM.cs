@@ -62,23 +62,30 @@ namespace FenreTra.Portable.ViewModel
         }
         public async void ResendReceipt()
         {
-            Cliente customerSL = new Cliente();
+            try
+            {
+                Cliente customerSL = new Cliente();
 
-            // Expects "ciaFCL" to hold a numeric id; Int64.Parse throws on a missing or
-            // non-numeric value.
-            customerSL.Cia_id = Int64.Parse(CrossSecureStorage.Current.GetValue("ciaFCL", null));
-            customerSL.Token = CrossSecureStorage.Current.GetValue("tokenFCL", null);
+                // Expects "ciaFCL" to hold a numeric id; Int64.Parse throws on a missing or
+                // non-numeric value.
+                customerSL.Cia_id = Int64.Parse(CrossSecureStorage.Current.GetValue("ciaFCL", null));
+                customerSL.Token = CrossSecureStorage.Current.GetValue("tokenFCL", null);
 
-            // The contacts popup gets only the customer and a title. The receipt and its kind are
-            // left in secure storage before it opens.
-            CrossSecureStorage.Current.SetValue("resendDocument", "Recibo");
-            CrossSecureStorage.Current.SetValue("getDocument", JsonConvert.SerializeObject(Receipt));
+                // The contacts popup gets only the customer and a title. The receipt and its kind are
+                // left in secure storage before it opens.
+                CrossSecureStorage.Current.SetValue("resendDocument", "Recibo");
+                CrossSecureStorage.Current.SetValue("getDocument", JsonConvert.SerializeObject(Receipt));
 
-            var Customer = await customerSL.GetOne(Receipt.cliente_id);
+                var Customer = await customerSL.GetOne(Receipt.cliente_id);
 
-            ContactosCliente contactscustomerPage = new ContactosCliente(Customer, Languages.ResendReceipt);
+                ContactosCliente contactscustomerPage = new ContactosCliente(Customer, Languages.ResendReceipt);
 
-            await Application.Current.MainPage.Navigation.PushPopupAsync(contactscustomerPage);
+                await Application.Current.MainPage.Navigation.PushPopupAsync(contactscustomerPage);
+            }
+            catch (Exception)
+            {
+                await Application.Current.MainPage.DisplayAlert(Languages.Error, Languages.ErrorMessage, Languages.Accept);
+            }
         }
         public async void DonwloadReceipt()
         {
