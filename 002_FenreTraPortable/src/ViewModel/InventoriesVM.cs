@@ -365,7 +365,7 @@ namespace FenreTra.Portable.ViewModel
                             // saved warehouse id. FirstOrDefault yields null if that warehouse is
                             // not in the list.
                             await GetBodegas();
-                            BodegaSelect = ListStorage.Where(a => a.idBodega == response.Obj.id_Bodega).FirstOrDefault();
+                            BodegaSelect = ListStorage?.Where(a => a.idBodega == response.Obj.id_Bodega).FirstOrDefault();
                             EditMode = true;
                             IsDisable = true;
                             CiaSelected = true;
