@@ -96,8 +96,8 @@ namespace FenreTra.Portable.ViewModel
             }
 
             // Inventory choices from an earlier session are cleared every time this view model is
-            // built, so a new sign-in does not read them. VerifyAccounts writes
-            // ConfiguracionInventarios again, but Login does not.
+            // built, so a new sign-in does not read them. VerifyAccounts and Login write
+            // ConfiguracionInventarios again.
             CrossSecureStorage.Current.DeleteKey("ConfirmSaveConfigInventarios");
             CrossSecureStorage.Current.DeleteKey("AfectaInventarios");
             CrossSecureStorage.Current.DeleteKey("ProviderSelected");
@@ -241,16 +241,15 @@ namespace FenreTra.Portable.ViewModel
                                     dis.player_id = player_idOnesignal;
                                     dis.app_codigo = "013";
 
-                                    // Any exception caught here goes on to the outer catch, which
-                                    // shows ErrorLogin even though the session keys above are
-                                    // already stored. Login ignores the same failure.
+                                    // Any exception caught here is only logged, because the session
+                                    // keys above are already stored. Login ignores the same failure.
                                     try
                                     {
                                         dis.PostDispositivoRegistrar(Usuario.Token.Access_token);
                                     }
                                     catch(Exception ex)
                                     {
-                                        throw ex;
+                                        Console.WriteLine(ex.Message);
                                     }
                                 }
 
@@ -404,6 +403,24 @@ namespace FenreTra.Portable.ViewModel
                             catch (Exception)
                             {
                             }
+                        }
+
+                        ConfiguracionInventarios inventariosConfig = new ConfiguracionInventarios()
+                        {
+                            Cia_id = Usuario.Token.cId,
+                            Token = Usuario.Token.Access_token
+                        };
+
+                        //Obtenemos la configuración de inventarios al iniciar sesión
+                        Reply<ConfiguracionInventarios> resInventarios = await inventariosConfig.GetConfiguracionInventarios();
+                        if (resInventarios.Ok && resInventarios.Obj != null)
+                        {
+                            CrossSecureStorage.Current.SetValue("ConfiguracionInventarios", JsonConvert.SerializeObject(resInventarios.Obj));
+                        }
+                        else
+                        {
+                            CrossSecureStorage.Current.SetValue("ConfiguracionInventarios", "");
+                            Console.WriteLine(resInventarios.Msg);
                         }
 
                         Application.Current.MainPage = new NavigationPage(new HamburgerMenu());
