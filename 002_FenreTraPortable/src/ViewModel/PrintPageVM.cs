@@ -209,7 +209,7 @@ namespace FenreTra.Portable.ViewModel
         /// Initializes a new instance of the <see cref="PrintPageVM"/> class.
         /// </summary>
         /// <param name="data">The Data.</param>
-        public PrintPageVM(object data = null)
+        public PrintPageVM(object data = null) : this()
         {
             // The stored "nameDocumentPrint" value picks which field receives data. The cast
             // throws if data's type does not match that name. An unknown name leaves every field
