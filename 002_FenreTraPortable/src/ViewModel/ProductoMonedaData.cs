@@ -32,7 +32,7 @@ namespace FenreTra.Portable.ViewModel
         /// <returns></returns>
         public string Serialize()
         {
-            var serializer = new XmlSerializer(typeof(ClienteData));
+            var serializer = new XmlSerializer(typeof(ProductoMonedaData));
 
             // The XML is built in memory and returned as a string. Nothing is written to disk.
             using (var writer = new StringWriter())
