@@ -583,6 +583,7 @@ namespace FenreTra.Portable.ViewModel
                 };
             }
 
+            listReports = listReports ?? new List<Reports>();
             int count = 0;
             // All stops at the first element whose predicate returns false, so the lambda must
             // return true for every item to number them all. Items get Button_id 0, 1, 2 and so on
