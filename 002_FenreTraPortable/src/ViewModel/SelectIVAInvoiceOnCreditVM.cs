@@ -197,8 +197,8 @@ namespace FenreTra.Portable.ViewModel
 					Factura invoice_service = new Factura();
 					invoice_service.Cia_id = long.Parse(Cia_id);
 					invoice_service.Token = CrossSecureStorage.Current.GetValue("tokenFCL");
-					// Unlike GetListInvoices, this query passes "0" instead of ClienteId.
-					var x = await invoice_service.GetInvoices(FechaInicio, FechaFin, 5, word, true, "0", "0");
+					// Like GetListInvoices, this query passes ClienteId, or "0" when no client is stored.
+					var x = await invoice_service.GetInvoices(FechaInicio, FechaFin, 5, word, true, ClienteId ?? "0", "0");
 					var temporalList = x.Obj;
 					Invoices = new ObservableCollection<Factura>(temporalList);
 					Records = x.Obj.Count;
