@@ -143,12 +143,12 @@ namespace FenreTra.Portable.ViewModel
                         List<ProductoMoneda> temporalList = res.Obj;
                         int countButtonId = 0;
                         // All with a predicate that always returns true is used only to visit
-                        // every item. Items get button ids 0, 1, 2… in server order, and every
-                        // product's moneda is reset to "CRC" whatever the server sent.
+                        // every item. Items get button ids 0, 1, 2… in server order, and a
+                        // product with no moneda from the server gets "CRC".
                         temporalList.All(a =>
                         {
                             a.button1ID = countButtonId++;
-                            a.moneda = "CRC";
+                            if (string.IsNullOrEmpty(a.moneda)) a.moneda = "CRC";
                             return true;
                         });
 
@@ -414,10 +414,11 @@ namespace FenreTra.Portable.ViewModel
                 using (UserDialogs.Instance.Loading(FenreTra.Portable.Helpers.Languages.Create, null, null, true, MaskType.Black))
                 {
                     long Cia_id = long.Parse(CrossSecureStorage.Current.GetValue("ciaFCL"));
-                    // This reloads the product list before sending, so every product carries
-                    // moneda "CRC" at this point. GetConfiguracion handles its own errors, so the
-                    // send goes ahead even if that reload failed.
+                    // This reloads the product list before sending. GetConfiguracion shows its
+                    // own errors, so the send stops if the list was not reloaded.
+                    var previousProductos = Productos;
                     await GetConfiguracion();
+                    if (Productos == null || ReferenceEquals(Productos, previousProductos)) { return; }
                     List<Object> ListJsonNewProduct = new List<object>();
                     // The payload is a two-item list: the company id as text first, then the
                     // products.
