@@ -30,7 +30,7 @@ namespace FenreTra.Portable.Views
             SearchBar button = (SearchBar)sender;
             // The lower-cased search text is stored under "buscador" before the query runs; it is
             // written even when blank.
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? "").ToLower());
             if (string.IsNullOrWhiteSpace(e.NewTextValue))
             {
                 button.Text = "";
