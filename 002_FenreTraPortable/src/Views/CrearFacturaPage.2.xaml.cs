@@ -24,6 +24,8 @@ namespace FenreTra.Portable.Views
             // contacts pop-up, whose title is the contacts label followed by the customer's name.
             Cliente cliente = new Cliente();
             var json = CrossSecureStorage.Current.GetValue("datosCliente", null);
+            if (string.IsNullOrEmpty(json))
+                return;
             cliente = JsonConvert.DeserializeObject<Cliente>(json);
             var m = new ContactosCliente(cliente, (Languages.ContactsCustomer + cliente.nombre));
             // A pop-up pushed over the page does not trigger the page's own OnAppearing when it
