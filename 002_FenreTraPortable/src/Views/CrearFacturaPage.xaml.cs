@@ -82,8 +82,9 @@ namespace FenreTra.Portable.Views
         {
             Cliente customerData = new Cliente();
             var json = CrossSecureStorage.Current.GetValue("datosCliente", null);
-            // Assumes customer data was stored earlier; with no stored value the deserialized
-            // customer is used without a check.
+            // With no stored customer data there is nothing to show, so no popup opens.
+            if (string.IsNullOrEmpty(json))
+                return;
             customerData = JsonConvert.DeserializeObject<Cliente>(json);
 
             var contactscustomerPage = new ContactosCliente(customerData, Languages.ContactsCustomer + customerData.nombre);
