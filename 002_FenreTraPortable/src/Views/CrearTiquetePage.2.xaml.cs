@@ -20,10 +20,14 @@ namespace FenreTra.Portable.Views
         private async void btnShowContacts_Clicked(object sender, EventArgs e)
         {
             Cliente cliente = new Cliente();
-            // If nothing is stored, null reaches the deserializer and no customer is available for
-            // the popup title.
+            // If nothing is stored, no customer is available for the popup title, so the popup
+            // is not shown.
             string jsoncliente = CrossSecureStorage.Current.GetValue("datosCliente", null);
+            if (string.IsNullOrEmpty(jsoncliente))
+                return;
             cliente = JsonConvert.DeserializeObject<Cliente>(jsoncliente);
+            if (cliente == null)
+                return;
             ContactosCliente modal = new ContactosCliente(cliente, Languages.ContactsCustomer + cliente.nombre);     
             // Rg popups do not trigger this page's OnAppearing when they close, so each handler
             // calls it from Disappearing to refresh the page.
