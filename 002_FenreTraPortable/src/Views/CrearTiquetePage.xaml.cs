@@ -87,6 +87,10 @@ namespace FenreTra.Portable.Views
         {
             Cliente customerData = new Cliente();
             var json = CrossSecureStorage.Current.GetValue("datosCliente", (string)null);
+            if (json == null)
+            {
+                return;
+            }
             customerData = JsonConvert.DeserializeObject<Cliente>(json);
             ContactosCliente contactscustomerPage = new ContactosCliente(customerData, Languages.ContactsCustomer + customerData.nombre);
             // Pop-ups do not raise this page's appearing event when they close, so it is called by
