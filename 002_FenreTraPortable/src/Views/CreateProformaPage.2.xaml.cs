@@ -23,7 +23,7 @@ namespace FenreTra.Portable.Views
             // built with no client.
             string jsonCliente = CrossSecureStorage.Current.GetValue("datosCliente", null);
             // The freshly constructed Cliente is replaced here by the stored client.
-            cliente = JsonConvert.DeserializeObject<Cliente>(jsonCliente);
+            cliente = jsonCliente == null ? null : JsonConvert.DeserializeObject<Cliente>(jsonCliente);
             ContactosCliente popUp = new ContactosCliente(cliente, Languages.TitleDocument);
             popUp.Disappearing += delegate
             {
