@@ -41,6 +41,10 @@ namespace FenreTra.Portable.Views
         {
             Models.Cliente customerData = new Models.Cliente();
             string json = CrossSecureStorage.Current.GetValue(Constants.customerData);
+            if (string.IsNullOrEmpty(json))
+            {
+                return;
+            }
             customerData = JsonConvert.DeserializeObject<Cliente>(json);
             ContactosCliente contactscustomerPage = new ContactosCliente(customerData, Languages.TitleDocument);
             // Closing the pop-up raises Disappearing, which reruns OnAppearing to refresh the
