@@ -23,7 +23,8 @@ namespace FenreTra.Portable.Views
             // Reads the client JSON stored under "datosCliente"; with no stored client this yields
             // null before deserializing.
             string contactoCliente = CrossSecureStorage.Current.GetValue("datosCliente", null);
-            cliente = JsonConvert.DeserializeObject<FenreTra.Portable.Models.Cliente>(contactoCliente);
+            if (contactoCliente != null)
+                cliente = JsonConvert.DeserializeObject<FenreTra.Portable.Models.Cliente>(contactoCliente);
             var pagina = new ContactosCliente(cliente,Languages.TitleDocument);
             pagina.Disappearing += (sender2, e2) =>
             {
