@@ -24,7 +24,8 @@ namespace FenreTra.Portable.Views
             Cliente customerData = new Cliente();
             var json = CrossSecureStorage.Current.GetValue("datosCliente");
             // A missing "datosCliente" entry yields null json, and deserializing null throws.
-            customerData = JsonConvert.DeserializeObject<Cliente>(json);
+            if (json != null)
+                customerData = JsonConvert.DeserializeObject<Cliente>(json);
             ContactosCliente contactscustomerPage = new ContactosCliente(customerData, Languages.TitleDocument);
             contactscustomerPage.Disappearing += (sender2, e2) =>
             {
