@@ -70,7 +70,7 @@ namespace FenreTra.Portable.Views
             SearchBar searchBar = (SearchBar)sender;
             // The search text is saved lowercased on every change, including empty text, so paging
             // can keep applying the same filter.
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? "").ToLower());
             if (string.IsNullOrWhiteSpace(e.NewTextValue))
             {
                 searchBar.Text = "";
