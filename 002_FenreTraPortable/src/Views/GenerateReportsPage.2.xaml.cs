@@ -66,7 +66,7 @@ namespace FenreTra.Portable.Views
 
             // filters
             var filterGrid = new Grid();
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < 13; i++)
             {
                 filterGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             }
@@ -128,7 +128,7 @@ namespace FenreTra.Portable.Views
             optionsGrid.Children.Add(CreateCheckBox("IsDetailed", "IsDetailedShow"), 1, 0);
             optionsGrid.Children.Add(CreateLabel("OnlyCredit", "IsCreditShow"), 0, 1);
             optionsGrid.Children.Add(CreateCheckBox("IsCredit", "IsCreditShow"), 1, 1);
-            filterGrid.Children.Add(optionsGrid, 0, 2);
+            filterGrid.Children.Add(optionsGrid, 0, 12);
 
             // generate
             var generateButton = new Button
