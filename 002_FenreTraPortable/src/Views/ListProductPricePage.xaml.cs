@@ -29,9 +29,9 @@ namespace FenreTra.Portable.Views
         {
             // The lowercased filter is stored so page changes can reuse it; the pager's loading
             // event carries no search text.
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? string.Empty).ToLower());
 
-            var source = await listProductPriceVM.GetProductosPaging(e.NewTextValue.ToLower(), 5, 0);
+            var source = await listProductPriceVM.GetProductosPaging((e.NewTextValue ?? string.Empty).ToLower(), 5, 0);
             // Page count is the record total divided by 5, rounded up; Records 12 gives 2.4, so 3
             // pages. Dividing by the decimal 5M keeps the fraction that integer division would
             // drop.
