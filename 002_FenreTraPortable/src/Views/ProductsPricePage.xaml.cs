@@ -30,10 +30,10 @@ namespace FenreTra.Portable.Views
         {
             // The term is stored lowercased so that dataPager_OnDemandLoading can apply the same
             // filter when the user changes page.
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? string.Empty).ToLower());
 
             // A new search always restarts at the first page, with five items per page.
-            var productsTemporal = await productsPriceVM.GetProductsPricesPaging(e.NewTextValue.ToLower(), 5, 0);
+            var productsTemporal = await productsPriceVM.GetProductsPricesPaging((e.NewTextValue ?? string.Empty).ToLower(), 5, 0);
             this.dataPager.PageCount = Convert.ToInt32(Math.Ceiling(productsPriceVM.Records / 5));
             ltvProductsPrice.ItemsSource = productsTemporal;
         }
