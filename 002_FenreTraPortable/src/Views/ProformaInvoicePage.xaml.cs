@@ -43,7 +43,7 @@ namespace FenreTra.Portable.Views
 
             // The search text is stored lowercased on every change, including when it becomes
             // empty.
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? "").ToLower());
 
             // Empty or whitespace text drops the filter and reloads the unfiltered first page.
             if (string.IsNullOrWhiteSpace(e.NewTextValue))
