@@ -34,7 +34,7 @@ namespace FenreTra.Portable.Views
             var button = (SearchBar)sender;
             // Stores the lowercased text so DatePicker_PropertyChanged can reload with the same
             // filter.
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? "").ToLower());
             if (string.IsNullOrWhiteSpace(e.NewTextValue))
             {
                 // Whitespace-only input is cleared so the bar matches the empty filter used to
