@@ -31,10 +31,10 @@ namespace FenreTra.Portable.Views
         {
             // Stored in lower case so that later page loads reuse exactly the filter sent to this
             // first query.
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? "").ToLower());
 
             // A new filter always restarts at the first page: five items from index zero.
-            ObservableCollection<Prices> source = await this.categoryPriceVM.GetCategoryPricesPaging(e.NewTextValue.ToLower(), 5, 0);
+            ObservableCollection<Prices> source = await this.categoryPriceVM.GetCategoryPricesPaging((e.NewTextValue ?? "").ToLower(), 5, 0);
 
             dataPager.PageCount = Convert.ToInt32(Math.Ceiling(categoryPriceVM.Records / 5));
             ltvCategoryPrice.ItemsSource = source;

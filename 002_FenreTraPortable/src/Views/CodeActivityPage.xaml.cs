@@ -31,10 +31,10 @@ namespace FenreTra.Portable.Views
         {
             // Stored lowercased before the query, so the pager searches with the same text as the
             // first page.
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? "").ToLower());
 
             // Every text change restarts at page one: start index 0 with five rows.
-            var result = await codeActivityVM.GetCodeActivityPaging(e.NewTextValue.ToLower(), 5, 0);
+            var result = await codeActivityVM.GetCodeActivityPaging((e.NewTextValue ?? "").ToLower(), 5, 0);
             var decAcm = Convert.ToDecimal(codeActivityVM.Records);
 
             this.dataPager.PageCount = Convert.ToInt32(Math.Ceiling(decAcm / 5));

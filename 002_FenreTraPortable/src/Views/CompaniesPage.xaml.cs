@@ -30,7 +30,7 @@ namespace FenreTra.Portable.Views
 			var searchBar = (SearchBar)sender;
 
 			// Stores the lowercased filter so other code can reuse the current search.
-			CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+			CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? "").ToLower());
 
 			if (string.IsNullOrWhiteSpace(e.NewTextValue))
 			{

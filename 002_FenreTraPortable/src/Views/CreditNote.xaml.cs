@@ -115,7 +115,7 @@ namespace FenreTra.Portable.Views
             SearchBar search = (SearchBar)sender;
             // The search text is lowercased and stored under "buscador" before the empty check, so
             // even a cleared search overwrites the stored value.
-            var buscador = e.NewTextValue.ToLower();
+            var buscador = (e.NewTextValue ?? "").ToLower();
             CrossSecureStorage.Current.SetValue("buscador", buscador);
             if (string.IsNullOrWhiteSpace(e.NewTextValue))
             {

@@ -68,7 +68,7 @@ namespace FenreTra.Portable.Views
             var searchBar = (SearchBar)sender;
             // The lowered search text is kept under "buscador" so paging can reuse the current
             // filter; an empty value is stored too when the box is cleared.
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? "").ToLower());
             if (string.IsNullOrWhiteSpace(e.NewTextValue)) 
             {
                 // Whitespace-only input is reset to empty, so the search box and the stored filter

@@ -31,7 +31,7 @@ namespace FenreTra.Portable.Views
             SearchBar searchBar = (SearchBar)sender;
 
             // guarda el texto buscado
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? "").ToLower());
 
             if (string.IsNullOrWhiteSpace(e.NewTextValue))
             {

@@ -47,10 +47,10 @@ namespace FenreTra.Portable.Views
         {
             // The lower-cased term is stored so later pager requests in dataPager_OnDemandLoading
             // apply the same filter.
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? "").ToLower());
             // A new search always reloads from the first record (start index 0), five records per
             // page.
-            var prices = await pricesVM.GetPricesPaging(e.NewTextValue.ToLower(), 5, 0);
+            var prices = await pricesVM.GetPricesPaging((e.NewTextValue ?? "").ToLower(), 5, 0);
             dataPager.PageCount = Convert.ToInt32(Math.Ceiling(pricesVM.Records / 5));
             ltvPrices.ItemsSource = prices;
         }

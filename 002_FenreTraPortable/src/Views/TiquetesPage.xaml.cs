@@ -75,7 +75,7 @@ namespace FenreTra.Portable.Views
             var autocompleteStackLayout = (SearchBar)sender;
             // The filter text is stored even when it is empty, so that paging code reading
             // "buscador" sees the current filter.
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? "").ToLower());
             if (string.IsNullOrWhiteSpace(e.NewTextValue))
             {
                 // Normalises whitespace-only input to an empty string. Setting Text raises

@@ -70,7 +70,7 @@ namespace FenreTra.Portable.Views
             var button = sender as SearchBar;
 
             // Stored lower-cased so paging reuses the same filter as this search.
-            CrossSecureStorage.Current.SetValue("buscador", e.NewTextValue.ToLower());
+            CrossSecureStorage.Current.SetValue("buscador", (e.NewTextValue ?? "").ToLower());
 
             if (string.IsNullOrWhiteSpace(e.NewTextValue))
             {
