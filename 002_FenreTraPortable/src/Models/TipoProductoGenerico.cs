@@ -1,7 +1,7 @@
 namespace FenreTra.Portable.Models
 {
     /// <summary>
-    /// Imported with "using static" by CrearFacturaVM.3; none of its members are used.
+    /// Imported with "using static" by CrearFacturaVM.GetGenerals; none of its members are used.
     /// </summary>
     public static class TipoProductoGenerico
     {
