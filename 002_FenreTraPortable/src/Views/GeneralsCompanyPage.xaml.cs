@@ -13,6 +13,7 @@ namespace FenreTra.Portable.Views
 
         public GeneralsCompanyPage()
         {
+            // Builds the XAML layout; named elements stay null until this runs.
             InitializeComponent();
             // Reads the company saved on the device under "ciaGetOne" and rebuilds it from JSON
             // before the page binds to it.
