@@ -253,26 +253,7 @@ namespace FenreTra.Portable.ViewModel
                                     }
                                 }
 
-                                ConfiguracionInventarios inventariosConfig = new ConfiguracionInventarios()
-                                {
-                                    Cia_id = Usuario.Token.cId,
-                                    Token = Usuario.Token.Access_token
-                                };
-
-                                //Obtenemos la configuración de inventarios al iniciar sesión
-                                Reply<ConfiguracionInventarios> resInventarios = await inventariosConfig.GetConfiguracionInventarios();
-                                // A failed or empty reply stores an empty string rather than
-                                // deleting the key, so readers of ConfiguracionInventarios must
-                                // treat "" as no configuration. The reply message is only logged.
-                                if (resInventarios.Ok && resInventarios.Obj != null)
-                                {
-                                    CrossSecureStorage.Current.SetValue("ConfiguracionInventarios", JsonConvert.SerializeObject(resInventarios.Obj));
-                                }
-                                else
-                                {
-                                    CrossSecureStorage.Current.SetValue("ConfiguracionInventarios", "");
-                                    Console.WriteLine(resInventarios.Msg);
-                                }
+                                await StoreConfiguracionInventarios();
 
                                 // Replacing MainPage drops the login stack, so Back does not
                                 // return to the sign-in form.
@@ -405,23 +386,7 @@ namespace FenreTra.Portable.ViewModel
                             }
                         }
 
-                        ConfiguracionInventarios inventariosConfig = new ConfiguracionInventarios()
-                        {
-                            Cia_id = Usuario.Token.cId,
-                            Token = Usuario.Token.Access_token
-                        };
-
-                        //Obtenemos la configuración de inventarios al iniciar sesión
-                        Reply<ConfiguracionInventarios> resInventarios = await inventariosConfig.GetConfiguracionInventarios();
-                        if (resInventarios.Ok && resInventarios.Obj != null)
-                        {
-                            CrossSecureStorage.Current.SetValue("ConfiguracionInventarios", JsonConvert.SerializeObject(resInventarios.Obj));
-                        }
-                        else
-                        {
-                            CrossSecureStorage.Current.SetValue("ConfiguracionInventarios", "");
-                            Console.WriteLine(resInventarios.Msg);
-                        }
+                        await StoreConfiguracionInventarios();
 
                         Application.Current.MainPage = new NavigationPage(new HamburgerMenu());
                     }
@@ -448,6 +413,33 @@ namespace FenreTra.Portable.ViewModel
             {
                 isChecked = value;
                 OnPropertyChanged("IsChecked");
+            }
+        }
+
+        /// <summary>
+        /// Stores the signed-in company's inventory configuration under "ConfiguracionInventarios".
+        /// </summary>
+        private async Task StoreConfiguracionInventarios()
+        {
+            ConfiguracionInventarios inventariosConfig = new ConfiguracionInventarios()
+            {
+                Cia_id = Usuario.Token.cId,
+                Token = Usuario.Token.Access_token
+            };
+
+            //Obtenemos la configuración de inventarios al iniciar sesión
+            Reply<ConfiguracionInventarios> resInventarios = await inventariosConfig.GetConfiguracionInventarios();
+            // A failed or empty reply stores an empty string rather than
+            // deleting the key, so readers of ConfiguracionInventarios must
+            // treat "" as no configuration. The reply message is only logged.
+            if (resInventarios.Ok && resInventarios.Obj != null)
+            {
+                CrossSecureStorage.Current.SetValue("ConfiguracionInventarios", JsonConvert.SerializeObject(resInventarios.Obj));
+            }
+            else
+            {
+                CrossSecureStorage.Current.SetValue("ConfiguracionInventarios", "");
+                Console.WriteLine(resInventarios.Msg);
             }
         }
 
