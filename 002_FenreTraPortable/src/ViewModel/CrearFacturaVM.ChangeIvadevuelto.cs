@@ -186,9 +186,8 @@ namespace FenreTra.Portable.ViewModel
                 // handled so far.
                 totalDocument = subTotal - discountTotal + taxeTotal - ivaDevuelto;
                 product.total = product.cantidad * product.precio;
-                // lineaTotal holds the running document total after this line, not a per-line
-                // amount.
-                product.lineaTotal = subTotal - discountTotal + taxeTotal - ivaDevuelto;
+                // lineaTotal is the line's own amount less its discount, plus its tax.
+                product.lineaTotal = product.total - product.descuento + lineaimpuestoProducto;
                 CrossSecureStorage.Current.SetValue("totalDocumento", totalDocument.ToString());
                 // Every product is copied to the new list whatever its values, so its count and
                 // order match listproducts.

@@ -679,9 +679,8 @@ namespace FenreTra.Portable.ViewModel
             // discount, plus tax, minus returned VAT. For example, 2000 − 0 + 130 − 0 = 2130.
             totalDocument = (subTotal - discountTotal) + taxeTotal - ivaDevuelto;
             productExoneration.total = productExoneration.cantidad * productExoneration.precio;
-            // The line total stores the whole-document figure computed just above, not a per-line
-            // amount.
-            productExoneration.lineaTotal = (subTotal - discountTotal) + taxeTotal - ivaDevuelto;
+            // The line total is the line's own amount less its discount, plus its tax.
+            productExoneration.lineaTotal = productExoneration.total - productExoneration.descuento + montoimpuesto;
 
             Plugin.SecureStorage.CrossSecureStorage.Current.SetValue("totalDocumento", totalDocument.ToString());
 

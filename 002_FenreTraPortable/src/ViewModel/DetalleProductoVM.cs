@@ -535,7 +535,7 @@ namespace FenreTra.Portable.ViewModel
             decimal total = subTotal - discount + tax - ivaDevuelto;
             if (line != null)
             {
-                line.lineaTotal = total;
+                line.lineaTotal = line.lineaSubTotal - line.lineadescuento + line.lineaimpuesto;
             }
             CrossSecureStorage.Current.SetValue("descuentoTotal", discount.ToString());
             CrossSecureStorage.Current.SetValue("subTotal", subTotal.ToString());

@@ -48,13 +48,13 @@ namespace FenreTra.Portable.ViewModel
 
         /// <summary>
         /// Loads one page of products: cantidad items at indice, filtered by busqueda, with estado
-        /// passed through unchanged. It uses the token stored under tokenFCL at sign-in, which is
-        /// null if nobody has signed in.
+        /// passed through unchanged. It uses the company and token stored under ciaFCL and tokenFCL
+        /// at sign-in.
         /// </summary>
         public async Task<ObservableCollection<Producto>> GetProductos(string busqueda, int cantidad = 5, int indice = 0, int estado = 100)
         {
             Producto productosSL = new Producto();
-            productosSL.Cia_id = 860;
+            productosSL.Cia_id = long.Parse(CrossSecureStorage.Current.GetValue("ciaFCL"));
             productosSL.Token = CrossSecureStorage.Current.GetValue("tokenFCL", null);
             Reply<List<Producto>> res = await productosSL.GetProductsPaging(busqueda, cantidad, indice, estado);
             // Each call replaces the collection rather than appending, so a bound list shows only

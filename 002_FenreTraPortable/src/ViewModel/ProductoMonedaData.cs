@@ -46,14 +46,14 @@ namespace FenreTra.Portable.ViewModel
         /// </summary>
         /// <param name="strAppData">The string application data.</param>
         /// <returns></returns>
-        public static CompanyData Deserialize(string strAppData)
+        public static ProductoMonedaData Deserialize(string strAppData)
         {
-            var serializer = new XmlSerializer(typeof(CompanyData));
+            var serializer = new XmlSerializer(typeof(ProductoMonedaData));
             // The input is read from memory. A null string throws ArgumentNullException in the
             // StringReader constructor.
             using (var StrReader = new StringReader(strAppData)) // Deserializing Application Data  
             {
-                var obj = (CompanyData)serializer.Deserialize(StrReader);
+                var obj = (ProductoMonedaData)serializer.Deserialize(StrReader);
                 return obj;
             }
 

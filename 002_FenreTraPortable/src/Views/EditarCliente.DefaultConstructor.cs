@@ -1,6 +1,7 @@
 using Xamarin.Forms;
 using FenreTra.Portable.Helpers;
 using FenreTra.Portable.Models;
+using FenreTra.Portable.ViewModel;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.Buttons;
@@ -12,13 +13,14 @@ namespace FenreTra.Portable.Views
     public partial class EditarCliente : ContentPage
     {
         /// <summary>
-        /// This constructor sets no BindingContext, so the page's bindings resolve only after one
-        /// is assigned to the page.
+        /// With no customer given, the page binds to a ClientesVM for a new customer.
         /// </summary>
         public EditarCliente()
         {
             // Builds the XAML controls; exonerationPicker stays null until this has run.
             InitializeComponent();
+            clientesVM = new ClientesVM();
+            BindingContext = clientesVM;
         }
     }
 }
